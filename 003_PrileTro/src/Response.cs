@@ -1,0 +1,89 @@
+/*
+ * Holds the outcome of an operation. The generic Response carries a success flag, a message and a
+ * payload as a sequence, an array or a single item, while cls_ResponseData carries a reply with a
+ * numeric code and a string or object body. cls_TestDll checks whether the process can load a
+ * native library.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace PrileTro
+{
+    public class Response<T>
+    {
+        public bool IsSuccess { get; set; }
+        public string Message { get; set; }
+        public IEnumerable<T> LstData { get; set; }
+        public T[] ArryData { get; set; }
+        public T Data { get; set; }
+
+        public Response() { }
+
+        public Response(bool _Status, string _Message, IEnumerable<T> _LstData, T[] _ArryData)
+        {
+            IsSuccess = _Status;
+            Message = _Message;
+            LstData = _LstData;
+            ArryData = _ArryData;
+        }
+        /// <summary>
+        /// Same as the four-argument form but also fills Data, which that form leaves at
+        /// default(T).
+        /// </summary>
+        public Response(bool _Status, string _Message, IEnumerable<T> _LstData, T[] _ArryData, T _Data)
+        {
+            IsSuccess = _Status;
+            Message = _Message;
+            LstData = _LstData;
+            ArryData = _ArryData;
+            Data = _Data;
+        }
+    }
+
+    public class cls_ResponseData
+    {
+        /// <summary>
+        /// A fresh instance reads as a failure with empty text and code 0 until the caller fills
+        /// it.
+        /// </summary>
+        public cls_ResponseData()
+        {
+            IsSuccess = false;
+            MessageResult = "";
+            CoderResult = 0;
+            BodyStr = "";
+            BodyObj = null;
+            // Stamped with the local clock at construction, not taken from any reply.
+            ServerDate = DateTime.Now;
+        }
+        public bool IsSuccess { get; set; }
+        public string MessageResult { get; set; }
+        public int CoderResult { get; set; }
+        public string BodyStr { get; set; }
+        public object BodyObj { get; set; }
+        public DateTime ServerDate { get; set; }
+    }
+
+    public class cls_TestDll
+    {
+        [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "LoadLibrary")]
+        public static extern int LoadLibrary(string lpLibFileName);
+
+        [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "FreeLibrary")]
+        public static extern bool FreeLibrary(int hLibModule);
+
+        /// <summary>
+        /// Loads the library through the normal Windows search and frees it at once, so the result
+        /// shows only whether loading worked.
+        /// </summary>
+        public bool IsDllRegistered(string DllName)
+        {
+            int vLibModule = LoadLibrary(DllName);
+
+            if (vLibModule > 0)
+                FreeLibrary(vLibModule);
+
+            return vLibModule > 0;
+        }
+    }
+}

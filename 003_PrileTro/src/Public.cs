@@ -2,7 +2,6 @@
  * Declares shared enumerations for sync actions, device commands, device lookups, activation
  * results, batch results and user roles.
  */
-using PersianDateTime;
 using System;
 using System.Data.SqlClient;
 using System.IO.Ports;
@@ -45,11 +44,6 @@ namespace PrileTro
     {
         NotActiveProgram = 1, InvalidFile = 2, CorruptedFile = 3, NotRelatedSystemFile = 4, NotActiveSerial = 5, ExpireDate = 6, PleaseUpdateTime = 7, NotSerialRelatedSoftware = 8, EmptyCnnStr = 9,
         Exception = 100, Success = 200
-    }
-
-    public enum ResultBatch
-    {
-        None, BatchInsert_BelroroAccess, BatchInsert_BelroroAccessTempLog, BatchInsert_BelroroAccessDBTemp, DeleteDistinc_BelroroAccess, DeleteDistincOtherDb, DeleteDistinc_BelroroAccessDBTemp, ErrorFunction
     }
 
     public enum UserTypes { Admin = 0, Support = 1, User = 2, Visitor = 3 }

@@ -2,10 +2,8 @@
  * Declares enumerations for message kinds, how a response is delivered, notification channels,
  * device status lookups, and message box icons and buttons.
  */
-using DateTimeSelector;
 using PrileTro;
 using Newtonsoft.Json;
-using PersianDateTime;
 using System;
 using System.Data.SqlClient;
 using System.IO.Ports;
@@ -15,18 +13,10 @@ using System.Windows.Forms;
 
 namespace PrileTro
 {
-    public enum MessageType
-    {
-        /// <summary>
-        /// IsNull is 0 and the rest count up from it in declaration order.
-        /// </summary>
-        IsNull = 0, SuccessMessage, WarningMessage, ErrornMessage, Invoke_TotalCount, Invoke_Count, Invoke_List_DataRead, Invoke_Start, Invoke_Stop
-    }
-
-    public enum ResponseType
-    {
-        IsNull = 0, ShowMesageBox, Message, Invoke
-    }
+    /// <summary>
+    /// What the Suprema reader raises with each piece of data it reads.
+    /// </summary>
+    public delegate void ResponseEvent(string Data, ResponseType responseType, MessageType messageType);
 
     /// <summary>
     /// Channels have fixed codes, with None as 0.

@@ -64,6 +64,27 @@ namespace PrileTro
         public DateTime ServerDate { get; set; }
     }
 
+    public class ResponseData_MAW
+    {
+        /// <summary>
+        /// Starts as a failed, empty response, stamped with the local time at construction.
+        /// </summary>
+        public ResponseData_MAW()
+        {
+            IsSuccess = false;
+            ErrorMessage = "";
+            ServerDate = DateTime.Now;
+            TotalRecords = 0;
+        }
+
+        public DateTime ServerDate { get; set; }
+        public string Body { get; set; }
+        public int TotalRecords { get; set; }
+
+        public bool IsSuccess { get; set; }
+        public string ErrorMessage { get; set; }
+    }
+
     public class cls_TestDll
     {
         [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "LoadLibrary")]

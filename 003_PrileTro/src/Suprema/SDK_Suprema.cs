@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using System.Net;
 using PrileTro;
+using Suprema;
 
 namespace PrileTro.Suprema
 {
@@ -154,7 +155,7 @@ namespace PrileTro.Suprema
 
         private void OnErrorOccuredHandle(uint deviceID, int errCode)
         {
-            cls_WriteToFile.WriteToFileError(string.Format("Got ssl error{0} Device[{1}].", (BS2ErrorCode)errCode, deviceID), PublicPublic.LogPath_Error);
+            cls_WriteToFile.WriteToFileError(string.Format("Got ssl error{0} Device[{1}].", (BS2ErrorCode)errCode, deviceID), cls_PublicClass.LogPath_Error);
         }
 
 

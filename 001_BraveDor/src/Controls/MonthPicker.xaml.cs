@@ -82,8 +82,8 @@ namespace BraveDor.Controls
         DependencyProperty.Register("Title", typeof(string), typeof(MonthPicker));
 
         public static readonly DependencyProperty DateProperty =
-        DependencyProperty.Register("Date", typeof(DateTime?), typeof(MonthPicker),
-        new PropertyMetadata(null, new PropertyChangedCallback(OnDatePropertyChanged)));
+        DependencyProperty.Register("Date", typeof(DateTime), typeof(MonthPicker),
+        new PropertyMetadata(DateTime.MinValue, new PropertyChangedCallback(OnDatePropertyChanged)));
 
         public static readonly DependencyProperty MonthProperty =
         DependencyProperty.Register("Month", typeof(int), typeof(MonthPicker),

@@ -43,7 +43,7 @@ namespace BraveDor.Model
 
         public static List<Calendar_Tbl> SelectByDate(int y, int m, int d)
         {
-            return AccessDB.ExecuteCommand<Calendar_Tbl>("select * from Calendar_Tbl where DYear=" + y.ToString() + "and DMonth=" + m.ToString() + "and DDay=" + d.ToString() + ";");
+            return AccessDB.ExecuteCommand<Calendar_Tbl>("select * from Calendar_Tbl where DYear=" + y.ToString() + " and DMonth=" + m.ToString() + " and DDay=" + d.ToString() + ";");
         }
 
         public static bool Insert(Calendar_Tbl obj)

@@ -277,9 +277,8 @@ namespace BraveDor.Windows
                     pdpDate.DateString = data.IODate;
                     tpiBTime.Text = data.BeginTime;
                     tpiETime.Text = data.EndTime;
-                    // Selects the person by display text; this relies on PersonnelName matching
-                    // the combo box text.
-                    cbxSelPersonnel.Text = data.PersonnelName;
+                    // Selects the person by item, as PermissionFrm does.
+                    cbxSelPersonnel.SelectedItem = PersonnelList.Where(r => r.ID == data.PersonnelID).FirstOrDefault();
                     dgrIOInfoSel.ItemsSource = null;
                     // The upper grid lists every row for the same person on the selected day,
                     // taken from the current range.
@@ -301,14 +300,14 @@ namespace BraveDor.Windows
         private void PdpBDate_SelectedDateChange(object sender, SelectionChangedEventArgs e)
         {
             // Only fills an empty end date, setting it to the last day of the start month, so an
-            // end chosen by the user is never replaced. For example, 1402/7/10 gives 1402/7/30.
+            // end chosen by the user is never replaced. For example, 1402/07/10 gives 1402/07/30.
             if (string.IsNullOrEmpty(pdpEDate.DateString))
             {
                 var y = BelroroUtils.PersianDate.GetYear(pdpBDate.Date);
                 var m = BelroroUtils.PersianDate.GetMonth(pdpBDate.Date);
                 var d = BelroroUtils.PersianDate.GetLastDayOfMonth(y, m);
-                // Built without zero padding, so a month below 10 becomes, for example, 1402/7/30.
-                pdpEDate.DateString = y.ToString()+"/"+m.ToString()+"/"+d.ToString();
+                // Zero-padded as the date picker writes it, for example 1402/07/30.
+                pdpEDate.DateString = y.ToString()+"/"+m.ToString().PadLeft(2, '0')+"/"+d.ToString().PadLeft(2, '0');
             }
         }
 

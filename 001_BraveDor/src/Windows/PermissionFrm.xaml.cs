@@ -87,7 +87,7 @@ namespace BraveDor.Windows
         {
             if (
                 string.IsNullOrEmpty(this.pdpBDate.DateString) ||
-                string.IsNullOrEmpty(this.pdpBDate.DateString) ||
+                string.IsNullOrEmpty(this.pdpEDate.DateString) ||
                 string.IsNullOrEmpty(this.tpiBTime.Text) ||
                 string.IsNullOrEmpty(this.tpiETime.Text) ||
                 this.cbxSelPersonnel.SelectedIndex == -1 ||
@@ -156,7 +156,7 @@ namespace BraveDor.Windows
 
             if (
                 string.IsNullOrEmpty(this.pdpBDate.DateString) ||
-                string.IsNullOrEmpty(this.pdpBDate.DateString) ||
+                string.IsNullOrEmpty(this.pdpEDate.DateString) ||
                 string.IsNullOrEmpty(this.tpiBTime.Text) ||
                 string.IsNullOrEmpty(this.tpiETime.Text) ||
                 this.cbxSelPersonnel.SelectedIndex == -1 ||
@@ -289,7 +289,7 @@ namespace BraveDor.Windows
 
         private void CbxType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Index 2 is the third type item (Tag 3). It may only be hourly, so hourly is forced
+            // Index 2 is the third type item (Tag 2, overtime). It may only be hourly, so hourly is forced
             // and the daily choice is hidden. Any other type makes daily selectable again.
             if (this.cbxType.SelectedIndex == 2)
             {

@@ -595,7 +595,7 @@ namespace BraveDor.Windows
 
         /// <summary>
         /// Fills the end date with the last day of the start month only when no end date is set
-        /// yet; for example start 1402/07/05 gives 1402/7/30, without zero padding.
+        /// yet; for example start 1402/07/05 gives 1402/07/30, zero-padded as the date picker writes it.
         /// </summary>
         private void DpkBDate_SelectedDateChange(object sender, SelectionChangedEventArgs e)
         {
@@ -605,7 +605,7 @@ namespace BraveDor.Windows
                 int m = PersianDate.GetMonth(dpkBDate.Date);
                 int d = PersianDate.GetLastDayOfMonth(y, m);
 
-                dpkEDate.DateString = y.ToString() + "/" + m.ToString() + "/" + d.ToString();
+                dpkEDate.DateString = y.ToString() + "/" + m.ToString().PadLeft(2, '0') + "/" + d.ToString().PadLeft(2, '0');
             }
         }
 

@@ -131,18 +131,18 @@ namespace BraveDor.Windows
 
                 try
                 {
-                    bool flag = false;
-                    string tmp = inf["ADate"].ToString();
+                    // Only the date part is read: a date written into the row as a DateTime comes
+                    // back as culture text with its time after a space.
+                    string tmp = inf["ADate"].ToString().Split(' ')[0];
                     // Anything that is not three slash-separated parts becomes 1900/01/01, which
                     // falls before FDate and is silently skipped as out of range.
                     if (tmp.Split('/').Length != 3) tmp = "1900/01/01";
                     DateTime dt;
                     // A year starting 13, 14 or 15 is read as Shamsi; anything else is parsed as
-                    // an en-US Gregorian date and then stored in ADate as Shamsi, so every kept
-                    // record has a Shamsi ADate.
+                    // an en-US Gregorian date; either way ADate is stored as zero-padded Shamsi
+                    // text, so every kept record has the yyyy/MM/dd form the range queries compare.
                     if (tmp[0] == '1' && (tmp[1] == '3' || tmp[1] == '4' || tmp[1] == '5'))
                     {
-                        flag = true;
                         dt = PersianDate.ShamsiToMilady(tmp, '/');
                     }
                     else
@@ -156,7 +156,7 @@ namespace BraveDor.Windows
                     if (dt >= FDate && dt <= EDate)
                     {
 
-                        if (!flag) inf["ADate"] = PersianDate.MiladyToShamsi(dt);
+                        inf["ADate"] = PersianDate.MiladyToShamsi(dt);
                         Attendance_Tbl adb = new Attendance_Tbl
                         {
                             CardNo = int.Parse(inf["CardNo"].ToString()),
@@ -285,6 +285,8 @@ namespace BraveDor.Windows
             FDate = PersianDate.ShamsiToMilady(dpkBDate.DateString, '/');
             EDate = PersianDate.ShamsiToMilady(dpkEDate.DateString, '/');
             SetColumns();
+            // A second load in the same window pairs only the punches of the file it reads.
+            IODataLst.Clear();
 
             DataTable dt = new DataTable();
             string[] Lines = File.ReadAllLines(tbxAddress.Text);
@@ -386,9 +388,9 @@ namespace BraveDor.Windows
                 case 1:
                     string[] dd = line.Split(',');
                     newrow["CardNo"] = dd[0];
-                    // ATime keeps a " : " form as-is; otherwise a four-digit HHMM like 0830
-                    // becomes 08:30.
-                    newrow["ATime"] = (dd[2].Contains(" : ") ? dd[2] : String.Format("{0}:{1}", dd[2].Substring(0, 2), dd[2].Substring(2, 2)));
+                    // ATime takes an "HH : mm" form without its spaces, as the HH:mm readers of
+                    // Attendance_Tbl and IOInfo_Tbl expect; a four-digit HHMM like 0830 becomes 08:30.
+                    newrow["ATime"] = (dd[2].Contains(" : ") ? dd[2].Replace(" ", "") : String.Format("{0}:{1}", dd[2].Substring(0, 2), dd[2].Substring(2, 2)));
                     // The two-digit year gets the 13 prefix, for example 020315 becomes
                     // 1302/03/15. The padding checks never fire because Substring(2, 2) always has
                     // length 2.
@@ -446,7 +448,7 @@ namespace BraveDor.Windows
                         newrow["ADate"] = String.Format("{0}/{1}/{2}", Allidc[2].Replace("\"", "").Substring(0, 4), Allidc[2].Replace("\"", "").Substring(4, 2), Allidc[2].Replace("\"", "").Substring(6, 2));
                     else
                         newrow["ADate"] = String.Format("13{0}/{1}/{2}", Allidc[2].Replace("\"", "").Substring(0, 2), Allidc[2].Replace("\"", "").Substring(2, 2), Allidc[2].Replace("\"", "").Substring(4, 2));
-                    newrow["ATime"] = (Allidc[1].Replace("\"", "").Substring(0, 2) + " : " + Allidc[1].Replace("\"", "").Substring(2, 2));
+                    newrow["ATime"] = (Allidc[1].Replace("\"", "").Substring(0, 2) + ":" + Allidc[1].Replace("\"", "").Substring(2, 2));
                     newrow["Type"] = "0";
                     break;
                 case 8:

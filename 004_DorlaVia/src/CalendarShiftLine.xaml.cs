@@ -23,6 +23,10 @@ namespace DorlaVia
             InitializeComponent();
         }
 
+        /// <summary>
+        /// X1 moves the bar without changing its Width, so the right end moves with it. Set X1
+        /// before X2.
+        /// </summary>
         public double X1
         {
             get { return x1; }
@@ -33,6 +37,10 @@ namespace DorlaVia
             }
         }
 
+        /// <summary>
+        /// X2 is stored as a width relative to X1: X1=100 then X2=250 gives Width 150. X2 below X1
+        /// gives a negative Width, which WPF rejects.
+        /// </summary>
         public double X2
         {
             get { return x1 + borLine.Width; }

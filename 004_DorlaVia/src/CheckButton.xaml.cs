@@ -19,7 +19,7 @@ namespace DorlaVia
     {
         public static readonly DependencyProperty IconProperty =
             DependencyProperty.Register("Icon", typeof(string),
-                                        typeof(GridButton));
+                                        typeof(CheckButton));
 
         private CheckButtonItem item;
 
@@ -59,6 +59,9 @@ namespace DorlaVia
             get { return tbkCaption.Text; }
             set { tbkCaption.Text = value; }
         }
+        /// <summary>
+        /// Hover handlers overwrite this brush with DarkOrange, then with Orange on leave.
+        /// </summary>
         public new Brush Background
         {
             get { return borBack.Background; }
@@ -81,6 +84,7 @@ namespace DorlaVia
 
         private void borBack_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            // The check box ignores hits, so the toggle happens here and is copied to the item.
             var newIsSelectedValue = !(chxSelect.IsChecked == true);
             chxSelect.IsChecked = newIsSelectedValue;
             if (item != null)

@@ -7,7 +7,7 @@
  * text box.
  */
 using DorlaVia.Source;
-using MehrUtils;
+using BelroroUtils;
 using System.Collections;
 using System.Reflection;
 using System.Windows;

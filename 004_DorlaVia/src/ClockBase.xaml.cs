@@ -6,7 +6,7 @@
  * Loaded then creates a new timer.
  */
 using DorlaVia.Source;
-using MehrUtils;
+using BelroroUtils;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -5,7 +5,7 @@
  * and drops the timer, and the next Loaded builds a fresh one.
  */
 using DorlaVia.Source;
-using MehrUtils;
+using BelroroUtils;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using MeltaTor;
+using BelroroUtils;
 using DorlaVia.Source;
 using System.Globalization;
 

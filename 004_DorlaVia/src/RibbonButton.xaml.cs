@@ -13,6 +13,10 @@ namespace DorlaVia
     /// </summary>
     public partial class RibbonButton : UserControl
     {
+        /// <summary>
+        /// Raised from the inner button's click with this control as sender, so handlers never see
+        /// the inner button.
+        /// </summary>
         public event RoutedEventHandler Click;
         public RibbonButton()
         {

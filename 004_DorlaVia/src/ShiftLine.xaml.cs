@@ -75,6 +75,9 @@ namespace DorlaVia
                 tbkStart.FontSize = value;
             }
         }
+        /// <summary>
+        /// Delete and the other menu events pass this Shift as the sender and null event args.
+        /// </summary>
         public Shift Shift;
         public bool HasIntersection;
         public Brush Stroke { get => linLine.Background; set => linLine.Background = value; }

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using MehrUtils;
+using BelroroUtils;
 
 namespace DorlaVia
 {

@@ -11,9 +11,9 @@ namespace DorlaVia
 {
     public partial class PersianDatePickerBaseOp : UserControl
     {
-        public static readonly DependencyProperty _Date =
-            DependencyProperty.Register("Date", typeof(DateTime?), typeof(PersianDatePickerBaseOp),
-            new PropertyMetadata(null, OnDatePropertyChanged));
+        public static readonly DependencyProperty DateProperty =
+            DependencyProperty.Register("Date", typeof(DateTime), typeof(PersianDatePickerBaseOp),
+            new PropertyMetadata(DateTime.Now, OnDatePropertyChanged));
 
         private static void OnDatePropertyChanged(DependencyObject d,
           DependencyPropertyChangedEventArgs e)
@@ -30,8 +30,8 @@ namespace DorlaVia
         }
         public DateTime Date
         {
-            get { return (DateTime)GetValue(_Date); }
-            set { SetValue(_Date, value); }
+            get { return (DateTime)GetValue(DateProperty); }
+            set { SetValue(DateProperty, value); }
         }
         public static readonly RoutedEvent DateChangedEvent =
             EventManager.RegisterRoutedEvent("SelectedDateChanged",
@@ -448,7 +448,7 @@ namespace DorlaVia
             btn.Foreground = Brushes.White;
             btn.Background = new SolidColorBrush(Color.FromArgb(255, 120, 180, 0));
             int index;
-            for (index = 0; index < 12; index++)
+            for (index = 0; index < years.Length; index++)
             {
                 if (years[index] == btn)
                 {

@@ -16,9 +16,9 @@ namespace DorlaVia
     {
         public event RoutedEventHandler Click;   
 
-        public static readonly DependencyProperty _Date =
-        DependencyProperty.Register("Date", typeof(DateTime?), typeof(PersianDatePickerOp),
-        new PropertyMetadata(null, new PropertyChangedCallback(OnDatePropertyChanged)));
+        public static readonly DependencyProperty DateProperty =
+        DependencyProperty.Register("Date", typeof(DateTime), typeof(PersianDatePickerOp),
+        new PropertyMetadata(DateTime.Now, new PropertyChangedCallback(OnDatePropertyChanged)));
 
        bool IsSet = false;  
        /// <summary>
@@ -42,18 +42,17 @@ namespace DorlaVia
        }
 
        /// <summary>
-       /// Reading throws while the property still holds its default null, until a value has been
-       /// set.
+       /// Until a value is set it holds the time the type was first loaded.
        /// </summary>
        public DateTime Date
        {
            get
            {
-               return (DateTime)GetValue(_Date);
+               return (DateTime)GetValue(DateProperty);
            }
            set
            {
-               SetValue(_Date, value);
+               SetValue(DateProperty, value);
            }
        }
 
@@ -469,7 +468,7 @@ namespace DorlaVia
             btn.Background = new SolidColorBrush(Color.FromArgb(255, 120, 180, 0));
 
             int y = 0;
-            for (y = 0; y < 12; ++y)
+            for (y = 0; y < years.Length; ++y)
             {
                 if (years[y] == btn)
                 {

@@ -22,7 +22,6 @@ namespace DorlaVia
         /// </summary>
         bool addednewday;
         bool EmptyFirstDay;
-        int PreDays;
         /// <summary>
         /// Set by the insert menu or the add button before InsertShift is raised: 0 appends, 1
         /// inserts after the first selected shift, and 2 inserts before it. AddShift reads the
@@ -33,7 +32,8 @@ namespace DorlaVia
         /// <summary>
         /// Number of leading rows that hold only the acceptable margin reaching back before the
         /// first shift's day. UpdateDayCaptions starts dating this many days before StartDate. It
-        /// holds the value left by the last shift SetShifts processed.
+        /// holds the value left by the last shift SetShifts processed, or the one given to
+        /// UpdateDayCaptions.
         /// </summary>
         int PreDaysCount;
         /// <summary>
@@ -648,7 +648,7 @@ namespace DorlaVia
         }
         public void UpdateDayCaptions(string StartDate, int PreDays)
         {
-            this.PreDays = PreDays;
+            this.PreDaysCount = PreDays;
             this.StartDate = StartDate;
             UpdateDayCaptions();
         }

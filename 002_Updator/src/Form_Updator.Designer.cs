@@ -22,6 +22,7 @@ namespace Updator
             this.lblCheck = new System.Windows.Forms.Label();
             this.progressBar1 = new System.Windows.Forms.ProgressBar();
             this.btn_OpenPrimarySoftware = new System.Windows.Forms.Button();
+            this.btn_Save = new System.Windows.Forms.Button();
             this.btn_UpdateNoDownload = new System.Windows.Forms.Button();
             this.btn_Update = new System.Windows.Forms.Button();
             this.label1 = new System.Windows.Forms.Label();
@@ -56,6 +57,7 @@ namespace Updator
             this.UpdatePanel.Controls.Add(this.lblCheck);
             this.UpdatePanel.Controls.Add(this.progressBar1);
             this.UpdatePanel.Controls.Add(this.btn_OpenPrimarySoftware);
+            this.UpdatePanel.Controls.Add(this.btn_Save);
             this.UpdatePanel.Controls.Add(this.btn_UpdateNoDownload);
             this.UpdatePanel.Controls.Add(this.btn_Update);
             this.UpdatePanel.Controls.Add(this.label1);
@@ -96,11 +98,11 @@ namespace Updator
             this.lblCheck.BackColor = System.Drawing.Color.FromArgb(206, 206, 206);
             this.lblCheck.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
             this.lblCheck.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.lblCheck.Location = new System.Drawing.Point(8, 138);
+            this.lblCheck.Location = new System.Drawing.Point(8, 166);
             this.lblCheck.Name = "lblCheck";
             this.lblCheck.Padding = new System.Windows.Forms.Padding(0, 10, 0, 0);
             this.lblCheck.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            this.lblCheck.Size = new System.Drawing.Size(476, 84);
+            this.lblCheck.Size = new System.Drawing.Size(476, 56);
             this.lblCheck.TabIndex = 62;
             // 
             // progressBar1
@@ -117,7 +119,7 @@ namespace Updator
             this.btn_OpenPrimarySoftware.ForeColor = System.Drawing.Color.White;
             this.btn_OpenPrimarySoftware.Image = global::Updator.Properties.Resources.Alpha_Quanerix_Icon_0509011111;
             this.btn_OpenPrimarySoftware.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.btn_OpenPrimarySoftware.Location = new System.Drawing.Point(169, 85);
+            this.btn_OpenPrimarySoftware.Location = new System.Drawing.Point(169, 122);
             this.btn_OpenPrimarySoftware.Name = "btn_OpenPrimarySoftware";
             this.btn_OpenPrimarySoftware.Padding = new System.Windows.Forms.Padding(10, 0, 7, 0);
             this.btn_OpenPrimarySoftware.RightToLeft = System.Windows.Forms.RightToLeft.No;
@@ -127,6 +129,24 @@ namespace Updator
             this.btn_OpenPrimarySoftware.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.btn_OpenPrimarySoftware.UseVisualStyleBackColor = false;
             this.btn_OpenPrimarySoftware.Click += new System.EventHandler(this.btn_OpenPrimarySoftware_Click);
+            // 
+            // btn_Save
+            // 
+            this.btn_Save.BackColor = System.Drawing.Color.FromArgb(0, 145, 134);
+            this.btn_Save.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.btn_Save.ForeColor = System.Drawing.Color.White;
+            this.btn_Save.Image = global::Updator.Properties.Resources.Save_icon;
+            this.btn_Save.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btn_Save.Location = new System.Drawing.Point(169, 84);
+            this.btn_Save.Name = "btn_Save";
+            this.btn_Save.Padding = new System.Windows.Forms.Padding(14, 0, 7, 0);
+            this.btn_Save.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.btn_Save.Size = new System.Drawing.Size(315, 38);
+            this.btn_Save.TabIndex = 2;
+            this.btn_Save.Text = "ذخیره فایل های اجرایی و نصب دستی توسط کاربر";
+            this.btn_Save.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.btn_Save.UseVisualStyleBackColor = false;
+            this.btn_Save.Click += new System.EventHandler(this.btn_Save_Click);
             // 
             // btn_UpdateNoDownload
             // 
@@ -343,6 +363,7 @@ namespace Updator
             this.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = " بروزرسانی نرم افزار";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form_Updator_FormClosing);
             this.Load += new System.EventHandler(this.Form_Updator_Load);
             this.UpdatePanel.ResumeLayout(false);
             this.panel1.ResumeLayout(false);
@@ -365,6 +386,7 @@ namespace Updator
         private System.Windows.Forms.Label lblCheck;
         private System.Windows.Forms.ProgressBar progressBar1;
         private System.Windows.Forms.Button btn_OpenPrimarySoftware;
+        private System.Windows.Forms.Button btn_Save;
         private System.Windows.Forms.Button btn_UpdateNoDownload;
         private System.Windows.Forms.Button btn_Update;
         private System.Windows.Forms.Label label1;

@@ -9,6 +9,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using Microsoft.Data.SqlClient;
+using Microsoft.SqlServer.Management.Common;
+using Microsoft.SqlServer.Management.Smo;
 using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
@@ -106,6 +109,9 @@ namespace Updator
                 if (Count >= CountUpdate)
                 {
                     UpdateApp();
+
+                    RunScript();
+
                     ChkUpdateApp();
                 }
             }
@@ -183,7 +189,10 @@ namespace Updator
                 }
 
             }
-
+            if (!Directory.Exists(Path.GetTempPath() + "SpUpdator\\Install"))
+            {
+                Directory.CreateDirectory(Path.GetTempPath() + "SpUpdator\\Install");
+            }
 
         }
 
@@ -191,8 +200,45 @@ namespace Updator
         {
             string[] directories = Directory.GetDirectories(UpdatorPath)
              .OrderBy(a => a).ToArray();
+            foreach (string SubDirectory in directories)
+            {
+                try
+                {
+                    if (Directory.Exists(SubDirectory + "\\Install"))
+                    {
+                        string[] files = Directory.GetFiles(SubDirectory + "\\Install");
+
+                        foreach (string file in files)
+                        {
+                            int count = 1;
+                            string fileNameOnly = Path.GetFileNameWithoutExtension(file);
+                            string extension = Path.GetExtension(file);
+                            string path = Path.GetTempPath() + "SpUpdator\\Install\\" + fileNameOnly + extension;
+                            while (File.Exists(path))
+                            {
+                                string tempFileName = fileNameOnly + "(" + count++ + ")";
+                                path = Path.GetTempPath() + "SpUpdator\\Install\\" + tempFileName + extension;
+                            }
+                            File.Move(file, path);
+                        }
+                    }
+
+
+                }
+                catch (Exception ex)
+                {
+                    string file_name = SubDirectory != "" ? SubDirectory.Substring(SubDirectory.LastIndexOf("\\") + 1) : "";
+                    cls_WriteToFile.WriteToFileError("Error in Function UpdateApp(Copy File Install => " + file_name + ")  =>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
+                }
+            }
+
             foreach (var item in directories)
             {
+                if (item.Contains("Install"))
+                {
+                    continue;
+                }
+
                 string currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 CopyDirectory(new DirectoryInfo(item), new DirectoryInfo(currentDirectory));
             }
@@ -278,7 +324,8 @@ namespace Updator
                 {
                     var destinationSubDirectory = Path.Combine(destination.FullName, sourceSubDirectory.Name);
 
-                    CopyDirectory(sourceSubDirectory, new DirectoryInfo(destinationSubDirectory));
+                    if (!sourceSubDirectory.Name.Contains("Install"))
+                        CopyDirectory(sourceSubDirectory, new DirectoryInfo(destinationSubDirectory));
                 }
             }
             catch (Exception ex)
@@ -292,8 +339,66 @@ namespace Updator
         }
 
 
+        public void RunScript()
+        {
+            string[] subFiles = Directory.GetFiles(Path.GetTempPath() + "SpUpdator\\Install");
+            foreach (string file in subFiles)
+            {
+                if (Path.GetExtension(file) == ".sql")
+                {
+                    try
+                    {
+                        string script = string.Empty;
+                        using (FileStream fileStream = File.Open(file, FileMode.Open))
+                        using (StreamReader streamReader = new StreamReader(fileStream))
+                            script = streamReader.ReadToEnd();
+
+                        RunScript(script);
+                    }
+                    catch (Exception ex)
+                    {
+                        string file_name = file != "" ? file.Substring(file.LastIndexOf("\\") + 1) : "";
+                        cls_WriteToFile.WriteToFileError("Error in Function UpdateApp(Unzip file " + file_name + ")  =>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
+                    }
+                }
+            }
+        }
+
+        public static void RunScript(string script)
+        {
+            ServerConnection conn = null;
+            try
+            {
+                conn = new ServerConnection(new SqlConnection(cls_PublicClass.SqlConnection));
+                Server server = new Server(conn);
+                conn.BeginTransaction();
+                server.ConnectionContext.ExecuteNonQuery(script);
+                conn.CommitTransaction();
+            }
+            catch (Exception ex)
+            {
+
+                if (ex.InnerException != null)
+                {
+                    cls_WriteToFile.WriteToFileError(ex.InnerException.Message, cls_PublicClass.LogPath_Error);
+                }
+                else
+                {
+                    cls_WriteToFile.WriteToFileError(Environment.NewLine + "MSG=> " + ex.ToString(), cls_PublicClass.LogPath_Error);
+
+                }
+            }
+            finally
+            {
+                conn?.Disconnect();
+            }
+        }
+
         private void ChkUpdateApp()
         {
+            string[] subFiles = Directory.GetFiles(Path.GetTempPath() + "SpUpdator\\Install");
+            subFiles = subFiles.Where(a => !a.Contains(".db") && !a.Contains(".sql")).ToArray();
+
             this.Invoke(new Action(() =>
             {
                 this.Cursor = Cursors.Default;
@@ -307,6 +412,10 @@ namespace Updator
 
                 this.Invoke(new Action(() =>
                 {
+                    if (subFiles.Length > 0)
+                    {
+                        btn_Save.Enabled = true;
+                    }
                     btn_UpdateNoDownload.Enabled = true;
                     lblCheck.Text = "بروز رسانی نرم افزار با خطا همراه گردید. برای تکمیل بروز رسانی لازم است موارد را بررسی نموده و دکمه بروز رسانی بدون دانلود را انتخاب نمایید. ";
                 }));
@@ -321,11 +430,22 @@ namespace Updator
                 {
                     btn_UpdateNoDownload.Enabled = false;
                 }));
-                this.Invoke(new Action(() =>
+                if (subFiles.Length > 0)
                 {
-                    lblCheck.Text = "بروز رسانی نرم افزار با موفقیت انجام گردید.";
+                    this.Invoke(new Action(() =>
+                    {
+                        btn_Save.Enabled = true;
+                        lblCheck.Text = "بروزرسانی نرم افزار با موفقیت انجام گردید. برای تکمیل بروزرسانی لازم است  موارد را توسط دکمه ذخیره برروی سیستم خود قرار داده و سپس نصب نمایید. ";
+                    }));
+                }
+                else
+                {
+                    this.Invoke(new Action(() =>
+                    {
+                        lblCheck.Text = "بروز رسانی نرم افزار با موفقیت انجام گردید.";
 
-                }));
+                    }));
+                }
                 MessageBox.Show(lblCheck.Text, "اطلاع", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
 
                 cls_PublicClass.SetCurrentVersion(lblNewVer.Text);
@@ -720,6 +840,7 @@ namespace Updator
             try
             {
 
+                btn_Save.Enabled = false;
                 btn_UpdateNoDownload.Enabled = false;
 
                 //GetSoftware
@@ -804,6 +925,20 @@ namespace Updator
                     MessageBox.Show("ورژن نرم افزار نامشخص می باشد", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Stop, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     return;
                 }
+
+                #region check Odbc
+                var Data = "<ODBC_DATA_KEY>";
+                var Datakey = CryptLib.getHashSha256("<ODBC_KEY_PREFIX>" + Data + "<ODBC_KEY_SUFFIX>", 31);
+                var odbc = cls_PublicClass.GetOdbc("belroro", Datakey, Data);
+                if ((cls_PublicClass.SoftwareName == "BelroroAccess.exe") && odbc == false)
+                {
+                    UpdatePanel.Enabled = false;
+                    IsError = true;
+                    this.Cursor = Cursors.Default;
+                    MessageBox.Show("ابتدا می بایست تنظیمات odb  را انجام دهید.", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
+                    return;
+                }  
+                #endregion
                 // get new version
                 System.Diagnostics.Debug.WriteLine("Start Get Version Time=>" + DateTime.Now.ToLongTimeString());
                 Response<string> getNewVersionResult = await cls_PublicClass.GetNewVersionAsync(cls_PublicClass.SoftwareName);
@@ -1091,6 +1226,7 @@ namespace Updator
             Thread childref = new Thread(new ThreadStart(() =>
             {
                 CopyApp();
+                RunScript();
                 ChkUpdateApp();
                 this.Invoke(new Action(() =>
                 {
@@ -1099,6 +1235,50 @@ namespace Updator
             }))
             { IsBackground = true };
             childref.Start();
+        }
+
+        private void btn_Save_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                StrMsg.Clear();
+                string[] subFiles = Directory.GetFiles(Path.GetTempPath() + "SpUpdator\\Install");
+                subFiles = subFiles.Where(a => !a.Contains(".db") && !a.Contains(".sql")).ToArray();
+
+                FolderBrowserDialog fbd = new FolderBrowserDialog();
+                if (fbd.ShowDialog() == DialogResult.OK)
+                {
+                    foreach (string file in subFiles)
+                    {
+                        try
+                        {
+                            string path = fbd.SelectedPath + "\\" + Path.GetFileName(file);
+                            if (File.Exists(path))
+                            {
+                                File.Delete(path);
+                            }
+                            File.Copy(file, path);
+                        }
+                        catch (Exception ex)
+                        {
+                            StrMsg.Add("خطا در ذخیره فایل" + Path.GetFileName(file) + Environment.NewLine + " متن خطا " + ex.ToString());
+                            cls_WriteToFile.WriteToFileError(Environment.NewLine + "MSG=> " + ex.ToString(), cls_PublicClass.LogPath_Error);
+                        }
+                    }
+
+                    if (StrMsg.Count > 0)
+                    {
+                        Form_ErrorMessage frmErr = new Form_ErrorMessage(StrMsg);
+                        frmErr.ShowDialog();
+                    }
+                    else
+                        MessageBox.Show("فایل ها با موفقیت ذخیره گردید .برای استفاده از ابزارها،آنها را نصب نمایید.", "ذخیره", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
+                }
+            }
+            catch (Exception ex)
+            {
+                cls_WriteToFile.WriteToFileError("Error in Function btn_Save_Click =>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
+            }
         }
 
         private void btn_OpenPrimarySoftware_Click(object sender, EventArgs e)

@@ -18,6 +18,7 @@ namespace BraveDor
         public static zkemkeeper.CZKEM axCZKEM1 = null;
         public static Model.Settings_Tbl Settings;
         public static ActiveSerial.ReturnTheResult ActiveResult;
+        public static ActiveSerial.Active Active = new ActiveSerial.Active();
         public static int SoftCode = 4;
         public static string Version = "3.0.0.0";
         public static string SoftwareName = "Zenlaza.exe";
@@ -38,7 +39,7 @@ namespace BraveDor
             };
             // The install path is checked before any database access; on failure the app shuts
             // down without touching the data file.
-            if (!Regex.IsMatch(MehrUtils.AccessDB.CurrentPath, @"^[a-zA-Z0-9. -_?]*$"))
+            if (!Regex.IsMatch(BelroroUtils.AccessDB.CurrentPath, @"^[a-zA-Z0-9. -_?]*$"))
             {
                 new Windows.PersianMessageBox().Show("مسیر نصب نرم افزار نباید حاوی حروفی غیر از حروف زبان انگلیسی باشد" + "\n" + "لطفا نرم افزار را در مسیری با پوشه هایی با نام انگلیسی نصب نمایید.", "خطا", BraveDor.Windows.PMBButtons.OK, BraveDor.Windows.PMBIcons.Error);
                 Current.Shutdown();
@@ -48,7 +49,7 @@ namespace BraveDor
             {
                 // The data file is looked up in AccessDB.CurrentPath, so it must sit next to the
                 // program.
-                if (!File.Exists(MehrUtils.AccessDB.CurrentPath + @"\" + DatabaseName))
+                if (!File.Exists(BelroroUtils.AccessDB.CurrentPath + @"\" + DatabaseName))
                 {
                     new Windows.PersianMessageBox().Show("در هنگام بارگذاری فایل های نرم افزار مشکلی رخ داده است." + "\n" + " لطفا با پشتیبانی تماس بگیرید.", "خطا", BraveDor.Windows.PMBButtons.OK, BraveDor.Windows.PMBIcons.Error);
                     Current.Shutdown();
@@ -57,12 +58,12 @@ namespace BraveDor
             }
             catch (Exception ex)
             {
-                MehrUtils.ErrorHandler.ErrorHandleCustomMessage(ex, "Loading files error");
+                BelroroUtils.ErrorHandler.ErrorHandleCustomMessage(ex, "Loading files error");
                 return;
             }
             try
             {
-                MehrUtils.AccessDB.SetConnectionString("YOUR_DATABASE_PASSWORD", DatabaseName, true);
+                BelroroUtils.AccessDB.SetConnectionString("YOUR_DATABASE_PASSWORD", DatabaseName, true);
             }
             catch (Exception)
             {
@@ -88,7 +89,7 @@ namespace BraveDor
             {
                 CultureInfo culture = new CultureInfo("fa-IR");
 
-                MehrUtils.PersianCultureHelper.SetPersianOptions(culture);
+                BelroroUtils.PersianCultureHelper.SetPersianOptions(culture);
                 Thread.CurrentThread.CurrentCulture = culture;
                 Thread.CurrentThread.CurrentUICulture = culture;
             }
@@ -130,7 +131,7 @@ namespace BraveDor
                 Settings.AppColor = "#FFFF7C10";
                 Model.Settings_Tbl.Update(Settings);
             }
-            DorlaVia.Source.ControlBrush.SetBrush(Resources["BaseColor"] as SolidColorBrush);
+            DorlaVia.Source.ControlBrush.SetBrush(Settings.AppColorBrush);
             base.OnStartup(e);
         }
 
@@ -179,7 +180,7 @@ namespace BraveDor
             // thread culture here is fa-IR.
             var ActiveDate = Convert.ToDateTime(ActiveResult.headerSerialResult.ExpireDate, new System.Globalization.CultureInfo("en-US", false).DateTimeFormat);
             // Strictly greater: a date equal to the expiry day is still accepted.
-            if (MehrUtils.PersianDate.ShamsiToMilady(datePicker.DateString, '/') > ActiveDate)
+            if (BelroroUtils.PersianDate.ShamsiToMilady(datePicker.DateString, '/') > ActiveDate)
             {
                 if (new Windows.PersianMessageBox().Show(
                    "لطفا ابتدا تاریخ : " + datePicker.DateString + " وارد شده را بررسی نمایید " + "\n" +
@@ -264,11 +265,11 @@ namespace BraveDor
         {
             try
             {
-                MehrUtils.AccessDB.CreateDatabaseBackup(MehrUtils.AccessDB.CurrentPath + @"\Backups\" + GetBackupFileName());
+                BelroroUtils.AccessDB.CreateDatabaseBackup(BelroroUtils.AccessDB.CurrentPath + @"\Backups\" + GetBackupFileName());
             }
             catch (Exception ex)
             {
-                MehrUtils.ErrorHandler.ErrorHandle(ex, false);
+                BelroroUtils.ErrorHandler.ErrorHandle(ex, false);
             }
         }
         public static string GetBackupFileName()
@@ -276,7 +277,7 @@ namespace BraveDor
             // ActiveResult must be set before this is called. Example: CustomerID 42 gives
             // "BSE00042 <Shamsi date> 03.15.07.bac". The time uses dots because colons are not
             // allowed in Windows file names, and "hh" is a 12-hour clock.
-            return "BSE" + ActiveResult.customerResult.CustomerID.ToString("00000") + " " + MehrUtils.PersianDate.MiladyToShamsiDot(DateTime.Now) + " " + DateTime.Now.ToString("hh.mm.ss") + ".bac";
+            return "BSE" + ActiveResult.customerResult.CustomerID.ToString("00000") + " " + BelroroUtils.PersianDate.MiladyToShamsiDot(DateTime.Now) + " " + DateTime.Now.ToString("hh.mm.ss") + ".bac";
         }
     }
 }

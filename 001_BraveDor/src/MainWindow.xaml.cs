@@ -85,7 +85,7 @@ namespace BraveDor
                 PersianCalendar PersianDate = new PersianCalendar();
 
                 string time = string.Format("{0:HH:mm tt}", DateTime.Now);
-                this.notMessages.DisplayNotification(0, 1, "ساعت ورود : " + time);
+                this.notMessages.DisplayNotification(0, 1, "ساعت ورود : " + time, 7000, false, false);
 
                 if (!App.ActiveResult.headerSerialResult.IsSupport)
                 {
@@ -140,7 +140,7 @@ namespace BraveDor
 
             await Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                this.notMessages.DisplayNotification(0, 2, msg);
+                this.notMessages.DisplayNotification(0, 2, msg, 7000, false, false);
             }, System.Windows.Threading.DispatcherPriority.Background);
         }
 

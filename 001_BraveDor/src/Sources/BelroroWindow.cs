@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using BelroroUtils;
-using DorlaVia.Controls;
 
 namespace BraveDor.Sources
 {

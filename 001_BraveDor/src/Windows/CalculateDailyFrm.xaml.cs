@@ -1,19 +1,19 @@
 using BraveDor.Model;
-using MehrUtils;
+using BelroroUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using static MehrUtils.DateTimeUtils;
-using static MehrUtils.ExportToExcel2;
+using static BelroroUtils.DateTimeUtils;
+using static BelroroUtils.ExportToExcel2;
 
 namespace BraveDor.Windows
 {
     /// <summary>
     /// Interaction logic for CalculateDailyFrm.xaml
     /// </summary>
-    public partial class CalculateDailyFrm : Sources.MehrWindow
+    public partial class CalculateDailyFrm : Sources.BelroroWindow
     {
         bool Daily;
         string bdate, edate;
@@ -1289,7 +1289,7 @@ namespace BraveDor.Windows
             }
         }
 
-        private void MehrWindow_Loaded(object sender, RoutedEventArgs e)
+        private void BelroroWindow_Loaded(object sender, RoutedEventArgs e)
         {
             if (!String.IsNullOrEmpty(bdate))
                 pdpBDate.DateString = bdate;

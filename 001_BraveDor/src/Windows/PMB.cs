@@ -33,5 +33,6 @@ namespace BraveDor.Windows
         Cancel,
         OKCancel,
         YesNoCancel,
+        None,
     }
 }

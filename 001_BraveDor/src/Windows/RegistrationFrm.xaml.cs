@@ -19,14 +19,14 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using BraveDor.Sources;
-using ErrorHandler = MehrUtils.ErrorHandler;
+using ErrorHandler = BelroroUtils.ErrorHandler;
 
 namespace BraveDor.Windows
 {
     /// <summary>
     /// Interaction logic for RegistrationFrm.xaml
     /// </summary>
-    public partial class RegistrationFrm : MehrWindow
+    public partial class RegistrationFrm : BelroroWindow
     {
         /// <summary>
         /// Matches any run of non-digit characters; the PreviewTextInput handlers mark input as
@@ -84,7 +84,7 @@ namespace BraveDor.Windows
             second = 300;
         }
 
-        private void MehrWindow_Loaded(object sender, RoutedEventArgs e)
+        private void BelroroWindow_Loaded(object sender, RoutedEventArgs e)
         {
             LoadInformation();
         }
@@ -402,7 +402,7 @@ namespace BraveDor.Windows
 
             if (tbxPhone.Text.Length == 8)
             {
-                MehrUtils.Utils.GoToNextControl();
+                BelroroUtils.Utils.GoToNextControl();
             }
         }
 
@@ -412,7 +412,7 @@ namespace BraveDor.Windows
 
             if (tbxMobile.Text.Length == 11)
             {
-                MehrUtils.Utils.GoToNextControl();
+                BelroroUtils.Utils.GoToNextControl();
             }
         }
 
@@ -422,7 +422,7 @@ namespace BraveDor.Windows
 
             if (tbxRegMobile.Text.Length == 11)
             {
-                MehrUtils.Utils.GoToNextControl();
+                BelroroUtils.Utils.GoToNextControl();
             }
         }
 

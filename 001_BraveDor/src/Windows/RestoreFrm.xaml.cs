@@ -6,7 +6,7 @@
  */
 using BraveDor.Model;
 using BraveDor.Sources;
-using MehrUtils;
+using BelroroUtils;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -17,7 +17,7 @@ namespace BraveDor.Windows
     /// <summary>
     /// Interaction logic for RestoreFrm.xaml
     /// </summary>
-    public partial class RestoreFrm : MehrWindow
+    public partial class RestoreFrm : BelroroWindow
     {
         public RestoreFrm()
         {

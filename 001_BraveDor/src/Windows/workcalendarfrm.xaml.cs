@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Cafinc.System.Windows;
 using BraveDor.Sources;
 using BelroroUtils;
 

@@ -20,7 +20,7 @@ namespace BelroroUtils
         public static int CheckRange(string text, int min, int max)
         {
             long value;
-            if (string.IsNullOrEmpty(text) || !long.TryParse(CheckNonstandardDigits(text), out value))
+            if (string.IsNullOrEmpty(text) || !long.TryParse(text, out value))
                 return -2;
             if (value < min)
                 return -1;

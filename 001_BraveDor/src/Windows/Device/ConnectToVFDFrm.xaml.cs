@@ -32,7 +32,7 @@ namespace BraveDor.Windows.Device
                 try
                 {
                     var Items = Device_Tbl.SelectAll();
-                    cbxDev.ItemsSource = Items.Where(r => r.DType == (int)DType.VingerPrint).ToList();
+                    cbxDev.ItemsSource = Items.Where(r => r.DType == (int)DType.Face).ToList();
                 }
                 catch (Exception ex) { ErrorHandler.ErrorHandle(ex); }
             }));
@@ -270,7 +270,7 @@ namespace BraveDor.Windows.Device
                 int day = PersianDate.GetLastDayOfMonth(year, month);
                 // Fills the end date with the last day of the start date's month, only while the
                 // end date is empty, so a chosen end date is never overwritten.
-                pdpEDate.DateString = year.ToString() + @"/" + month.ToString() + @"/" + day.ToString();
+                pdpEDate.DateString = year.ToString() + @"/" + month.ToString("00") + @"/" + day.ToString("00");
             }
         }
     }

@@ -204,7 +204,7 @@ namespace BraveDor.Windows.Device
                 int year = PersianDate.GetYear(pdpBDate.Date);
                 int month = PersianDate.GetMonth(pdpBDate.Date);
                 int day = PersianDate.GetLastDayOfMonth(year, month);
-                pdpEDate.DateString = year.ToString() + @"/" + month.ToString() + @"/" + day.ToString();
+                pdpEDate.DateString = year.ToString() + @"/" + month.ToString("00") + @"/" + day.ToString("00");
             }
         }
     }

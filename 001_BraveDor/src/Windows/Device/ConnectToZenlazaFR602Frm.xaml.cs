@@ -442,13 +442,13 @@ namespace BraveDor.Windows.Device
         private void PdpBDate_SelectedDateChange(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             // Only fills an empty end date, so an end date the user already chose is kept. A begin
-            // date in month 7 gives "year/7/lastDay" with no zero padding.
+            // date in month 7 gives "year/07/lastDay".
             if (string.IsNullOrEmpty(pdpEDate.DateString))
             {
                 int year = PersianDate.GetYear(pdpBDate.Date);
                 int month = PersianDate.GetMonth(pdpBDate.Date);
                 int lastDay = PersianDate.GetLastDayOfMonth(year, month);
-                pdpEDate.DateString = string.Format("{0}/{1}/{2}", year, month, lastDay);
+                pdpEDate.DateString = string.Format("{0}/{1:00}/{2:00}", year, month, lastDay);
             }
         }
     }

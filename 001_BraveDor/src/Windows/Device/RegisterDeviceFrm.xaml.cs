@@ -59,6 +59,10 @@ namespace BraveDor.Windows.Device
             {
                 cbiZenlazaFD.IsEnabled = false;
             }
+            if (!App.ActiveResult.headerSerialResult.MenuList.Contains("Zenlaza_T304F_Device"))
+            {
+                cbiZenlazaFR602.IsEnabled = false;
+            }
             // The device list is loaded at Background priority so the window can draw first; until
             // that runs, DeviceList and the grid are empty.
             Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Action(() =>
@@ -144,7 +148,7 @@ namespace BraveDor.Windows.Device
                     DName = tbxDevName.Text,
                     DNumber = int.Parse(tbxDevNo.Text),
                     IP = tbxDevIP.Text,
-                    DType = cbxDevType.SelectedIndex,
+                    DType = cbxDevType.SelectedIndex + 1,
                     Port = int.Parse(tbxDevPort.Text),
                     Pass = tbxDevPass.Text
                 };
@@ -198,7 +202,7 @@ namespace BraveDor.Windows.Device
                 // object; the catch reports the failure.
                 device.DNumber = int.Parse(tbxDevNo.Text);
                 device.IP = tbxDevIP.Text;
-                device.DType = cbxDevType.SelectedIndex;
+                device.DType = cbxDevType.SelectedIndex + 1;
                 device.Port = int.Parse(tbxDevPort.Text);
                 device.Pass = tbxDevPass.Text;
 
@@ -275,10 +279,10 @@ namespace BraveDor.Windows.Device
                     tbxDevName.Text = device.DName;
                     tbxDevNo.Text = device.DNumber.ToString();
                     tbxDevIP.Text = device.IP;
-                    // DType is the combo box index, so the order of the items in the XAML is what
-                    // the saved value means; reordering or inserting items would change the brand
-                    // of every stored device.
-                    cbxDevType.SelectedIndex = device.DType;
+                    // DType is the combo box index plus one (ZK = 1, as Device_Tbl.TypeName reads
+                    // it), so the order of the items in the XAML is what the saved value means;
+                    // reordering or inserting items would change the brand of every stored device.
+                    cbxDevType.SelectedIndex = device.DType - 1;
                     tbxDevPort.Text = device.Port.ToString();
                     tbxDevPass.Text = device.Pass;
                 }

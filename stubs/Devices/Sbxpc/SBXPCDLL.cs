@@ -56,7 +56,7 @@ namespace sbxpc
         public static bool GetAllUserID(int machineNumber, out int enrollNumber, out int eMachineNumber, out int passwordMode,
             out int machinePrivilege, out int enable)
         {
-            enrollNumber = eMachineNumber = backupNumber = machinePrivilege = enable = 0;
+            enrollNumber = eMachineNumber = passwordMode = machinePrivilege = enable = 0;
             return false;
         }
 

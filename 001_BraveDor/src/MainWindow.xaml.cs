@@ -349,6 +349,8 @@ namespace BraveDor
         {
         }
 
+        #region [ Form Border Buttons ]
+
         private void BtnExit_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
@@ -528,6 +530,8 @@ namespace BraveDor
             this.lbdown = false;
             this.movelock = false;
         }
+
+        #endregion
 
         private void BtnInsta_Click(object sender, RoutedEventArgs e)
         {

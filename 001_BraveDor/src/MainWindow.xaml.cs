@@ -520,6 +520,7 @@ namespace BraveDor
                     }
                     catch
                     {
+                        // ignored
                     }
                 }
             }
@@ -541,6 +542,7 @@ namespace BraveDor
             }
             catch
             {
+                // ignored
             }
         }
 
@@ -552,6 +554,7 @@ namespace BraveDor
             }
             catch
             {
+                // ignored
             }
         }
 

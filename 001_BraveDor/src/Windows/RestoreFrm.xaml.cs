@@ -35,6 +35,8 @@ namespace BraveDor.Windows
             }
             else if (e.Key == Key.Return)
             {
+                // Enter behaves like the restore button, so an empty path shows the reminder
+                // instead.
                 RestoreBackup();
             }
         }
@@ -63,6 +65,7 @@ namespace BraveDor.Windows
                 openFileDialog.RestoreDirectory = true;
                 openFileDialog.Filter = "Backup Files|*.bac|All Files|*.*";
 
+                // Cancelling keeps any previously chosen path.
                 if (openFileDialog.ShowDialog() == Forms.DialogResult.OK)
                 {
                     tbxFileName.Text = openFileDialog.FileName;
@@ -85,20 +88,27 @@ namespace BraveDor.Windows
         {
             if (string.IsNullOrEmpty(tbxFileName.Text) == false)
             {
+                // The current data is backed up only when both credentials are set; otherwise it
+                // is overwritten without a backup.
                 if (!string.IsNullOrEmpty(App.Settings.AppPassword) && !string.IsNullOrEmpty(App.Settings.AppUsername))
                 {
+                    //Create backup in current database
                     App.CreateAutoBackup();
                 }
 
+                // On failure the dialog stays open so another file can be chosen.
                 if (AccessDB.DatabaseRestore(tbxFileName.Text))
                 {
                     try
                     {
                         // Select runs before Update; when credentials were set, App.Settings is
                         // then written back through Settings_Tbl.
+                        // This runs before the settings write-back and inside the try, so if it
+                        // throws, the error message is shown and the dialog stays open.
                         Settings_Tbl.Select();
                         if (!string.IsNullOrEmpty(App.Settings.AppPassword) && !string.IsNullOrEmpty(App.Settings.AppUsername))
                         {
+                            //Update settings
                             Settings_Tbl.Update(App.Settings);
                         }
                         PersianMessageBox persianMessageBox = new PersianMessageBox();

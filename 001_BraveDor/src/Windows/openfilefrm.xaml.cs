@@ -139,8 +139,9 @@ namespace BraveDor.Windows
                     if (tmp.Split('/').Length != 3) tmp = "1900/01/01";
                     DateTime dt;
                     // A year starting 13, 14 or 15 is read as Shamsi; anything else is parsed as
-                    // an en-US Gregorian date; either way ADate is stored as zero-padded Shamsi
-                    // text, so every kept record has the yyyy/MM/dd form the range queries compare.
+                    // an en-US Gregorian date and then stored in ADate as Shamsi, so every kept
+                    // record has a Shamsi ADate; both are written back zero-padded (yyyy/MM/dd),
+                    // the form the range queries compare.
                     if (tmp[0] == '1' && (tmp[1] == '3' || tmp[1] == '4' || tmp[1] == '5'))
                     {
                         dt = PersianDate.ShamsiToMilady(tmp, '/');
@@ -389,7 +390,8 @@ namespace BraveDor.Windows
                     string[] dd = line.Split(',');
                     newrow["CardNo"] = dd[0];
                     // ATime takes an "HH : mm" form without its spaces, as the HH:mm readers of
-                    // Attendance_Tbl and IOInfo_Tbl expect; a four-digit HHMM like 0830 becomes 08:30.
+                    // Attendance_Tbl and IOInfo_Tbl expect; a four-digit HHMM like 0830
+                    // becomes 08:30.
                     newrow["ATime"] = (dd[2].Contains(" : ") ? dd[2].Replace(" ", "") : String.Format("{0}:{1}", dd[2].Substring(0, 2), dd[2].Substring(2, 2)));
                     // The two-digit year gets the 13 prefix, for example 020315 becomes
                     // 1302/03/15. The padding checks never fire because Substring(2, 2) always has

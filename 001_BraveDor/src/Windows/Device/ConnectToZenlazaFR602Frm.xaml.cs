@@ -145,6 +145,12 @@ namespace BraveDor.Windows.Device
                         this.Cursor = null;
                         new PersianMessageBox().Show("دستگاه با موفقیت شناسایی شد.", "پیام", PMBButtons.OK, PMBIcons.Notification);
                     }
+                    else
+                    {
+                        this.Cursor = null;
+                        tbkStatus.Text = "خطا در اتصال با دستگاه!";
+                        new PersianMessageBox().Show("دستگاه با موفقیت شناسایی نشد.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                    }
                 }
                 else
                 {

@@ -279,9 +279,10 @@ namespace BraveDor.Windows.Device
                     tbxDevName.Text = device.DName;
                     tbxDevNo.Text = device.DNumber.ToString();
                     tbxDevIP.Text = device.IP;
-                    // DType is the combo box index plus one (ZK = 1, as Device_Tbl.TypeName reads
-                    // it), so the order of the items in the XAML is what the saved value means;
-                    // reordering or inserting items would change the brand of every stored device.
+                    // DType is the combo box index plus one, as Device_Tbl.TypeName reads it
+                    // (ZK = 1), so the order of the items in the XAML is what
+                    // the saved value means; reordering or inserting items would change the brand
+                    // of every stored device.
                     cbxDevType.SelectedIndex = device.DType - 1;
                     tbxDevPort.Text = device.Port.ToString();
                     tbxDevPass.Text = device.Pass;

@@ -16,7 +16,7 @@ namespace BraveDor.Windows.Device
     /// <summary>
     /// Interaction logic for ZenlazaListFrm.xaml
     /// </summary>
-    public partial class ZenlazaListFrm : BelroroWindow
+    public partial class ZenlazaListFrm
     {
         public ZenlazaListFrm()
         {

@@ -349,6 +349,8 @@ namespace BraveDor
         {
         }
 
+        #region [ Form Border Buttons ]
+
         private void BtnExit_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
@@ -518,6 +520,7 @@ namespace BraveDor
                     }
                     catch
                     {
+                        // ignored
                     }
                 }
             }
@@ -529,6 +532,8 @@ namespace BraveDor
             this.movelock = false;
         }
 
+        #endregion
+
         private void BtnInsta_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -537,6 +542,7 @@ namespace BraveDor
             }
             catch
             {
+                // ignored
             }
         }
 
@@ -548,6 +554,7 @@ namespace BraveDor
             }
             catch
             {
+                // ignored
             }
         }
 

@@ -131,17 +131,18 @@ namespace BraveDor.Windows
 
                 try
                 {
+                    string tmp = inf["ADate"].ToString();
                     // Only the date part is read: a date written into the row as a DateTime comes
                     // back as culture text with its time after a space.
-                    string tmp = inf["ADate"].ToString().Split(' ')[0];
+                    tmp = tmp.Split(' ')[0];
                     // Anything that is not three slash-separated parts becomes 1900/01/01, which
                     // falls before FDate and is silently skipped as out of range.
                     if (tmp.Split('/').Length != 3) tmp = "1900/01/01";
                     DateTime dt;
                     // A year starting 13, 14 or 15 is read as Shamsi; anything else is parsed as
                     // an en-US Gregorian date and then stored in ADate as Shamsi, so every kept
-                    // record has a Shamsi ADate; both are written back zero-padded (yyyy/MM/dd),
-                    // the form the range queries compare.
+                    // record has a Shamsi ADate.
+                    // Both are written back zero-padded (yyyy/MM/dd), the form the range queries compare.
                     if (tmp[0] == '1' && (tmp[1] == '3' || tmp[1] == '4' || tmp[1] == '5'))
                     {
                         dt = PersianDate.ShamsiToMilady(tmp, '/');

@@ -42,6 +42,13 @@ namespace BraveDor.Windows
                     cbxST5.ItemsSource = ShiftTypeList;
                     cbxST6.ItemsSource = ShiftTypeList;
                     cbxST7.ItemsSource = ShiftTypeList;
+                    cbxST1.DisplayMemberPath = "SName";
+                    cbxST2.DisplayMemberPath = "SName";
+                    cbxST3.DisplayMemberPath = "SName";
+                    cbxST4.DisplayMemberPath = "SName";
+                    cbxST5.DisplayMemberPath = "SName";
+                    cbxST6.DisplayMemberPath = "SName";
+                    cbxST7.DisplayMemberPath = "SName";
                     // This is a static assignment, so the list is set for every use of
                     // WorkCalendarDetail_Tbl, not only this form.
                     WorkCalendarDetail_Tbl.ShiftTypeList = ShiftTypeList;

@@ -131,6 +131,7 @@ namespace BraveDor.Windows
 
                 try
                 {
+                    bool flag = false;
                     string tmp = inf["ADate"].ToString();
                     // Only the date part is read: a date written into the row as a DateTime comes
                     // back as culture text with its time after a space.
@@ -145,7 +146,9 @@ namespace BraveDor.Windows
                     // Both are written back zero-padded (yyyy/MM/dd), the form the range queries compare.
                     if (tmp[0] == '1' && (tmp[1] == '3' || tmp[1] == '4' || tmp[1] == '5'))
                     {
+                        flag = true;
                         dt = PersianDate.ShamsiToMilady(tmp, '/');
+                        inf["ADate"] = PersianDate.MiladyToShamsi(dt);
                     }
                     else
                     {
@@ -158,12 +161,14 @@ namespace BraveDor.Windows
                     if (dt >= FDate && dt <= EDate)
                     {
 
-                        inf["ADate"] = PersianDate.MiladyToShamsi(dt);
+                        if (!flag) inf["ADate"] = PersianDate.MiladyToShamsi(dt);
                         Attendance_Tbl adb = new Attendance_Tbl
                         {
                             CardNo = int.Parse(inf["CardNo"].ToString()),
                             ADate = inf["ADate"].ToString(),
-                            ATime = inf["ATime"].ToString()
+                            // An "HH : mm" time is read without its spaces, as the HH:mm readers of
+                            // Attendance_Tbl and IOInfo_Tbl expect.
+                            ATime = inf["ATime"].ToString().Replace(" ", "")
                         };
 
                         try
@@ -390,10 +395,9 @@ namespace BraveDor.Windows
                 case 1:
                     string[] dd = line.Split(',');
                     newrow["CardNo"] = dd[0];
-                    // ATime takes an "HH : mm" form without its spaces, as the HH:mm readers of
-                    // Attendance_Tbl and IOInfo_Tbl expect; a four-digit HHMM like 0830
+                    // ATime keeps a " : " form as-is; otherwise a four-digit HHMM like 0830
                     // becomes 08:30.
-                    newrow["ATime"] = (dd[2].Contains(" : ") ? dd[2].Replace(" ", "") : String.Format("{0}:{1}", dd[2].Substring(0, 2), dd[2].Substring(2, 2)));
+                    newrow["ATime"] = (dd[2].Contains(" : ") ? dd[2] : String.Format("{0}:{1}", dd[2].Substring(0, 2), dd[2].Substring(2, 2)));
                     // The two-digit year gets the 13 prefix, for example 020315 becomes
                     // 1302/03/15. The padding checks never fire because Substring(2, 2) always has
                     // length 2.
@@ -451,7 +455,7 @@ namespace BraveDor.Windows
                         newrow["ADate"] = String.Format("{0}/{1}/{2}", Allidc[2].Replace("\"", "").Substring(0, 4), Allidc[2].Replace("\"", "").Substring(4, 2), Allidc[2].Replace("\"", "").Substring(6, 2));
                     else
                         newrow["ADate"] = String.Format("13{0}/{1}/{2}", Allidc[2].Replace("\"", "").Substring(0, 2), Allidc[2].Replace("\"", "").Substring(2, 2), Allidc[2].Replace("\"", "").Substring(4, 2));
-                    newrow["ATime"] = (Allidc[1].Replace("\"", "").Substring(0, 2) + ":" + Allidc[1].Replace("\"", "").Substring(2, 2));
+                    newrow["ATime"] = (Allidc[1].Replace("\"", "").Substring(0, 2) + " : " + Allidc[1].Replace("\"", "").Substring(2, 2));
                     newrow["Type"] = "0";
                     break;
                 case 8:

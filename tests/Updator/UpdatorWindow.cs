@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using global::Updator;
@@ -9,49 +10,50 @@ using global::Updator;
 namespace Tests.Updator
 {
     /// <summary>
-    /// Shows Form_Updator (so its Load handler runs as at start), calls its handlers on its UI
-    /// thread and closes every dialog it opens, keeping their text in Messages. A folder dialog
-    /// is answered with SaveFolder. Mono's WinForms posts every await back to the first thread
-    /// that ran a message loop, so all windows share one UI thread that lives for the whole run
-    /// (and runs its loop again after Application.Exit).
+    /// Runs Form_Updator on its own UI thread as Program.Main does (so its Load handler runs),
+    /// calls its handlers on that thread and closes every dialog it opens, keeping their text in
+    /// Messages. A folder dialog is answered with SaveFolder.
     /// </summary>
     public sealed class UpdatorWindow : IDisposable
     {
         private const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        private static readonly Control host = StartHost();
         public Form_Updator Form;
         public readonly List<string> Messages = new List<string>();
         public string SaveFolder;
+        private readonly Thread ui;
         private readonly Thread closer;
         private volatile bool running = true;
 
-        private static Control StartHost()
+        public UpdatorWindow()
         {
-            Control control = null;
             ManualResetEvent made = new ManualResetEvent(false);
-            Thread ui = new Thread(() =>
+            ui = new Thread(() =>
             {
-                control = new Control();
-                control.CreateControl();
+                PostAwaitsHere();
+                Form = new Form_Updator();
                 made.Set();
-                while (true)
-                    Application.Run();
-            }) { IsBackground = true };
+                Application.Run(Form);
+            });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
             made.WaitOne();
-            return control;
-        }
-
-        public UpdatorWindow()
-        {
-            host.Invoke(new Action(() =>
-            {
-                Form = new Form_Updator();
-                Form.Show();
-            }));
+            WaitFor(() => Form.IsHandleCreated);
             closer = new Thread(CloseDialogs) { IsBackground = true };
             closer.Start();
+        }
+
+        /// <summary>
+        /// Mono's WinForms posts every await back through one static control, made on the first
+        /// thread that ran a message loop; a program has one UI thread, the tests one per window,
+        /// so each window's thread takes that control over.
+        /// </summary>
+        private static void PostAwaitsHere()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
+            FieldInfo invoker = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+            Control control = new Control();
+            control.CreateControl();
+            invoker.SetValue(null, control);
         }
 
         private void CloseDialogs()
@@ -63,7 +65,7 @@ namespace Tests.Updator
                 Form[] open;
                 try { open = Application.OpenForms.Cast<Form>().ToArray(); }
                 catch (Exception) { continue; }
-                foreach (Form dialog in open.Where(f => f != Form && !closed.Contains(f) && f.IsHandleCreated && f.Visible))
+                foreach (Form dialog in open.Where(f => !(f is Form_Updator) && !closed.Contains(f) && f.IsHandleCreated && f.Visible))
                 {
                     string text = dialog.GetType().GetField("msgbox_text", Any)?.GetValue(dialog) as string
                         ?? string.Join(Environment.NewLine, dialog.Controls.OfType<TextBox>().SelectMany(t => t.Lines));
@@ -115,12 +117,17 @@ namespace Tests.Updator
 
         public void Dispose()
         {
-            host.Invoke(new Action(() =>
+            try
             {
-                if (!Form.IsDisposed)
-                    Form.Close();
-            }));
+                Form.BeginInvoke(new Action(Form.Close));
+            }
+            catch (InvalidOperationException)
+            {
+                // Open has already ended the program.
+            }
+            ui.Join(30000);
             running = false;
+            closer.Join();
         }
     }
 }

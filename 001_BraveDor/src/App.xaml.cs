@@ -131,7 +131,8 @@ namespace BraveDor
                 Settings.AppColor = "#FFFF7C10";
                 Model.Settings_Tbl.Update(Settings);
             }
-            DorlaVia.Source.ControlBrush.SetBrush(Settings.AppColorBrush);
+            Resources["BaseColor"] = Settings.AppColorBrush;
+            DorlaVia.Source.ControlBrush.SetBrush(Resources["BaseColor"] as SolidColorBrush);
             base.OnStartup(e);
         }
 

@@ -9,6 +9,10 @@ using System.Collections.Generic;
 
 namespace PrileTro
 {
+    /// <summary>
+    /// Carries a success flag and message, with the payload as a sequence, an array or a single
+    /// value, depending on the constructor used.
+    /// </summary>
     public class Response<T>
     {
         public bool IsSuccess { get; set; }

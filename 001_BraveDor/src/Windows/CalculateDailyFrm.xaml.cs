@@ -1289,7 +1289,7 @@ namespace BraveDor.Windows
             }
         }
 
-        private void BelroroWindow_Loaded(object sender, RoutedEventArgs e)
+        private void MehrWindow_Loaded(object sender, RoutedEventArgs e)
         {
             if (!String.IsNullOrEmpty(bdate))
                 pdpBDate.DateString = bdate;

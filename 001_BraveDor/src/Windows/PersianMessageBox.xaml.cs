@@ -30,13 +30,13 @@ namespace BraveDor.Windows
         /// Each instance is meant to be shown once; buttons are only made visible and never hidden
         /// again, and the call blocks until the dialog closes.
         /// </summary>
-        public PMBResult Show(string text, string title = "پیام", PMBButtons btn = PMBButtons.OK, PMBIcons icon = PMBIcons.None)
+        public PMBResult Show(string text, string title = "پیام", PMBButtons Button = PMBButtons.OK, PMBIcons Icon = PMBIcons.None)
         {
             Title = title;
             tbkDesc.Text = text;
             // Every button starts collapsed in XAML, so a case lists every button it needs; None
             // shows none, leaving Escape or the close box as the only way out.
-            switch (btn)
+            switch (Button)
             {
                 case PMBButtons.None:
                     break;
@@ -69,7 +69,7 @@ namespace BraveDor.Windows
                     break;
             }
 
-            switch (icon)
+            switch (Icon)
             {
                 case PMBIcons.Error:
                     // Each icon is loaded from a path relative to the application, so the images

@@ -84,7 +84,7 @@ namespace BraveDor.Windows
             second = 300;
         }
 
-        private void BelroroWindow_Loaded(object sender, RoutedEventArgs e)
+        private void MehrWindow_Loaded(object sender, RoutedEventArgs e)
         {
             LoadInformation();
         }

@@ -82,7 +82,7 @@ namespace BraveDor.Windows.Device
         {
             if (string.IsNullOrEmpty(tbxDevIP.Text))
             {
-                new PersianMessageBox().Show("لطفا آی پی مورد نظر را وارد نمایید", "پیام", PMBButtons.OK, PMBIcons.Information);
+                new PersianMessageBox().Show("لطفا آی پی مورد نظر را وارد نمایید", "پیام", Button: PMBButtons.OK, Icon: PMBIcons.Information);
                 return;
             }
 
@@ -107,7 +107,7 @@ namespace BraveDor.Windows.Device
                     connected = true;
                     gbxSettings.IsEnabled = true;
                     tbkStatus.Text = "اتصال برقرار است";
-                    new PersianMessageBox().Show("ارتباط با دستگاه برقرار می باشد.", "پیام", PMBButtons.OK, PMBIcons.Notification);
+                    new PersianMessageBox().Show("ارتباط با دستگاه برقرار می باشد.", "پیام", Button: PMBButtons.OK, Icon: PMBIcons.Notification);
                     btnDisconnect.IsEnabled = true;
                 }
                 else
@@ -119,7 +119,7 @@ namespace BraveDor.Windows.Device
 
                     this.FingerPrintclass.ReturnResultPrint(errorCode);
                     tbkStatus.Text = "اتصال با دستگاه با خطا مواجه شد";
-                    new PersianMessageBox().Show("ارتباط با دستگاه برقرار نمی باشد \n لطفا از شبکه و موارد وارد شده در فیلدها مطمئن شوید." + "\n" + "کد خطا : " + errorCode.ToString(), "خطا", PMBButtons.OK, PMBIcons.Error);
+                    new PersianMessageBox().Show("ارتباط با دستگاه برقرار نمی باشد \n لطفا از شبکه و موارد وارد شده در فیلدها مطمئن شوید." + "\n" + "کد خطا : " + errorCode.ToString(), "خطا", Button: PMBButtons.OK, Icon: PMBIcons.Error);
                 }
             }
             catch (Exception ex)
@@ -150,7 +150,7 @@ namespace BraveDor.Windows.Device
                     connected = false;
                     gbxSettings.IsEnabled = false;
                     btnDisconnect.IsEnabled = false;
-                    new PersianMessageBox().Show("قطع ارتباط با موفقیت انجام شد.", "پیام", PMBButtons.OK, PMBIcons.Notification);
+                    new PersianMessageBox().Show("قطع ارتباط با موفقیت انجام شد.", "پیام", Button: PMBButtons.OK, Icon: PMBIcons.Notification);
                 }
                 catch (Exception ex)
                 {
@@ -184,7 +184,7 @@ namespace BraveDor.Windows.Device
             else
             {
                 this.Cursor = Cursors.Arrow;
-                new PersianMessageBox().Show("لطفا مسیر فایل مورد نظر را مشخص کنید.", "پیام", PMBButtons.OK, PMBIcons.Information);
+                new PersianMessageBox().Show("لطفا مسیر فایل مورد نظر را مشخص کنید.", "پیام", Button: PMBButtons.OK, Icon: PMBIcons.Information);
             }
         }
 

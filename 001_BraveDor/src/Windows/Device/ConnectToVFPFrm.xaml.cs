@@ -97,17 +97,17 @@ namespace BraveDor.Windows.Device
             bool blnIsConnected = false;
             if (string.IsNullOrEmpty(tbxDevNo.Text))
             {
-                new PersianMessageBox().Show("لطفا شماره دستگاه را وارد نمایید.", "یادآوری", PMBButtons.OK, PMBIcons.Warning);
+                new PersianMessageBox().Show("لطفا شماره دستگاه را وارد نمایید.", "یادآوری", Button: PMBButtons.OK, Icon: PMBIcons.Warning);
                 return;
             }
             if (string.IsNullOrEmpty(tbxDevIP.Text))
             {
-                new PersianMessageBox().Show("لطفا آی پی دستگاه را وارد نمایید.", "یادآوری", PMBButtons.OK, PMBIcons.Warning);
+                new PersianMessageBox().Show("لطفا آی پی دستگاه را وارد نمایید.", "یادآوری", Button: PMBButtons.OK, Icon: PMBIcons.Warning);
                 return;
             }
             if (string.IsNullOrEmpty(tbxDevPort.Text))
             {
-                new PersianMessageBox().Show("لطفا پورت دستگاه را وارد نمایید.", "یادآوری", PMBButtons.OK, PMBIcons.Warning);
+                new PersianMessageBox().Show("لطفا پورت دستگاه را وارد نمایید.", "یادآوری", Button: PMBButtons.OK, Icon: PMBIcons.Warning);
                 return;
             }
             try
@@ -147,11 +147,11 @@ namespace BraveDor.Windows.Device
                     this.gbxSettings.IsEnabled = true;
                     this.btnConnect.IsEnabled = false;
                     this.btnDisconnect.IsEnabled = true;
-                    new PersianMessageBox().Show("دستگاه با موفقیت شناسایی شد.", "پیام", PMBButtons.OK, PMBIcons.Information);
+                    new PersianMessageBox().Show("دستگاه با موفقیت شناسایی شد.", "پیام", Button: PMBButtons.OK, Icon: PMBIcons.Information);
                 }
                 else
                 {
-                    new PersianMessageBox().Show("دستگاه با موفقیت شناسایی نشد.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                    new PersianMessageBox().Show("دستگاه با موفقیت شناسایی نشد.", "خطا", Button: PMBButtons.OK, Icon: PMBIcons.Error);
                 }
             }
         }
@@ -177,7 +177,7 @@ namespace BraveDor.Windows.Device
                     btnConnect.IsEnabled = true;
                     gbxSettings.IsEnabled = false;
                     btnDisconnect.IsEnabled = false;
-                    new PersianMessageBox().Show("قطع اتصال با موفقیت انجام شد", "پیام", PMBButtons.OK, PMBIcons.Information);
+                    new PersianMessageBox().Show("قطع اتصال با موفقیت انجام شد", "پیام", Button: PMBButtons.OK, Icon: PMBIcons.Information);
                 }
                 catch (Exception ex)
                 {
@@ -210,11 +210,11 @@ namespace BraveDor.Windows.Device
             {
                 if (blnRes)
                 {
-                    new PersianMessageBox().Show("تنظیم ساعت با موفقیت انجام شد.", "پیام", PMBButtons.OK, PMBIcons.Information);
+                    new PersianMessageBox().Show("تنظیم ساعت با موفقیت انجام شد.", "پیام", Button: PMBButtons.OK, Icon: PMBIcons.Information);
                 }
                 else
                 {
-                    new PersianMessageBox().Show("تنظیم ساعت با موفقیت انجام نشد.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                    new PersianMessageBox().Show("تنظیم ساعت با موفقیت انجام نشد.", "خطا", Button: PMBButtons.OK, Icon: PMBIcons.Error);
                 }
             }
         }
@@ -242,7 +242,7 @@ namespace BraveDor.Windows.Device
             bool blnRes = true;
             if (string.IsNullOrEmpty(tbxAddress.Text))
             {
-                new PersianMessageBox().Show("لطفا مسیر فایل را مشخص نمایید.", "یادآوری", PMBButtons.OK, PMBIcons.Warning);
+                new PersianMessageBox().Show("لطفا مسیر فایل را مشخص نمایید.", "یادآوری", Button: PMBButtons.OK, Icon: PMBIcons.Warning);
                 return;
             }
 
@@ -269,7 +269,7 @@ namespace BraveDor.Windows.Device
                 blnRes &= axFP_CLOCK.ReadAllGLogData(devno);
                 if (!blnRes)
                 {
-                    new PersianMessageBox().Show("خواندن اطلاعات از دستگاه با موفقیت انجام نشد.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                    new PersianMessageBox().Show("خواندن اطلاعات از دستگاه با موفقیت انجام نشد.", "خطا", Button: PMBButtons.OK, Icon: PMBIcons.Error);
                     axFP_CLOCK.EnableDevice(devno, 1);
 
                     this.Cursor = Cursors.Arrow;
@@ -308,7 +308,7 @@ namespace BraveDor.Windows.Device
                 // dates are passed only to OpenFileFrm.
                 File.WriteAllLines(tbxAddress.Text, records);
                 axFP_CLOCK.EnableDevice(devno, 1);
-                new PersianMessageBox().Show("تردد ها با موفقیت ذخیره شد.", "پیام", PMBButtons.OK, PMBIcons.Information);
+                new PersianMessageBox().Show("تردد ها با موفقیت ذخیره شد.", "پیام", Button: PMBButtons.OK, Icon: PMBIcons.Information);
 
                 OpenFileFrm open = new OpenFileFrm(pdpBDate.DateString, pdpEDate.DateString, tbxAddress.Text);
                 open.ShowDialog();
@@ -316,7 +316,7 @@ namespace BraveDor.Windows.Device
             catch (Exception ex)
             {
                 BelroroUtils.ErrorHandler.ErrorHandle(ex, false);
-               new PersianMessageBox().Show("خواندن اطلاعات از دستگاه با موفقیت انجام نشد.", "خطا", PMBButtons.OK, PMBIcons.Error);
+               new PersianMessageBox().Show("خواندن اطلاعات از دستگاه با موفقیت انجام نشد.", "خطا", Button: PMBButtons.OK, Icon: PMBIcons.Error);
             }
             // Restores the cursor after both success and exception. The early-return path resets
             // it itself.

@@ -318,6 +318,8 @@ namespace BraveDor
                         foreach (string file in Directory.GetFiles(App.CurPath))
                         {
                             string name = Path.GetFileName(file);
+                            // The current updater's own files (its .exe.config holds its binding redirects) stay.
+                            if (name.StartsWith(App.UpdaterVersion)) continue;
                             if (!string.IsNullOrEmpty(name) && name.StartsWith("Updater_V") && name != App.UpdaterVersion)
                             {
                                 File.Delete(file);

@@ -20,6 +20,8 @@ namespace Tests.Updator
         private readonly string bin = ProgramFolder();
         private readonly string spUpdator = Path.Combine(Path.GetTempPath(), "SpUpdator");
         private readonly string address = cls_PublicClass.ServerAddress;
+        // The installed version as the build ships it beside the program (001_BraveDor/Version.txt).
+        private readonly string shipped;
 
         public UpdatorTests()
         {
@@ -27,7 +29,7 @@ namespace Tests.Updator
             string product = Path.Combine(bin, "Zenlaza.exe");
             File.WriteAllText(product, "#!/bin/sh\ntouch \"$(dirname \"$0\")/Zenlaza.started\"\n");
             Process.Start("chmod", "+x " + product).WaitForExit();
-            cls_PublicClass.SetCurrentVersion("6.0.0");
+            shipped = File.ReadAllText(Path.Combine(bin, "Version.txt"));
         }
 
         /// <summary>
@@ -50,8 +52,9 @@ namespace Tests.Updator
         {
             server.Dispose();
             cls_PublicClass.ServerAddress = address;
-            foreach (string file in new[] { "Zenlaza.exe", "Zenlaza.started", "Version.txt", "ServerAddress.txt", "UpdateNote.txt" })
+            foreach (string file in new[] { "Zenlaza.exe", "Zenlaza.started", "ServerAddress.txt", "UpdateNote.txt" })
                 File.Delete(Path.Combine(bin, file));
+            File.WriteAllText(Path.Combine(bin, "Version.txt"), shipped);
             foreach (string dir in new[] { Path.Combine(bin, "Changes"), spUpdator })
                 if (Directory.Exists(dir))
                     Directory.Delete(dir, true);
@@ -71,21 +74,21 @@ namespace Tests.Updator
         private void Extracted()
         {
             Directory.CreateDirectory(Path.Combine(spUpdator, "App"));
-            File.WriteAllText(Path.Combine(spUpdator, "App", "UpdateNote.txt"), "6.0.2");
+            File.WriteAllText(Path.Combine(spUpdator, "App", "UpdateNote.txt"), "3.0.0.2");
             Directory.CreateDirectory(Path.Combine(spUpdator, "Install"));
             File.WriteAllText(Path.Combine(spUpdator, "Install", "Tool.txt"), "tool");
-            File.WriteAllText(Path.Combine(spUpdator, "Install", "602.sql"), "SELECT 1");
+            File.WriteAllText(Path.Combine(spUpdator, "Install", "3002.sql"), "SELECT 1");
         }
 
         [Fact]
-        public void Start_shows_the_product_with_its_current_and_new_version()
+        public void Start_shows_the_product_with_its_shipped_version_and_the_new_one()
         {
             using (UpdatorWindow window = Loaded())
             {
                 Assert.Empty(window.Messages);
                 Assert.Equal("Zenlaza.exe", cls_PublicClass.SoftwareName);
-                Assert.Equal("6.0.0", window.Text("lblCurentVer"));
-                Assert.Equal("6.0.2", window.Text("lblNewVer"));
+                Assert.Equal("3.0.0.0", window.Text("lblCurentVer"));
+                Assert.Equal("3.0.0.2", window.Text("lblNewVer"));
                 Assert.True(window.Enabled("UpdatePanel"));
             }
         }
@@ -93,17 +96,17 @@ namespace Tests.Updator
         [Fact]
         public void Update_downloads_app_and_newer_zips_copies_them_and_records_the_version()
         {
-            cls_PublicClass.SetCurrentVersion("6.0.1");
+            cls_PublicClass.SetCurrentVersion("3.0.0.1");
             using (UpdatorWindow window = Loaded())
             {
                 window.Call("btn_Update_Click");
-                UpdatorWindow.WaitFor(() => cls_PublicClass.CurrentVersion == "6.0.2", 120);
+                UpdatorWindow.WaitFor(() => cls_PublicClass.CurrentVersion == "3.0.0.2", 120);
 
                 Assert.True(File.Exists(Path.Combine(bin, "UpdateNote.txt")));
-                Assert.True(File.Exists(Path.Combine(bin, "Changes", "602.txt")));
-                Assert.False(File.Exists(Path.Combine(bin, "Changes", "601.txt")));
+                Assert.True(File.Exists(Path.Combine(bin, "Changes", "3002.txt")));
+                Assert.False(File.Exists(Path.Combine(bin, "Changes", "3001.txt")));
                 Assert.False(Directory.Exists(Path.Combine(bin, "Install")));
-                Assert.Equal("6.0.2", File.ReadAllText(Path.Combine(bin, "Version.txt")));
+                Assert.Equal("3.0.0.2", File.ReadAllText(Path.Combine(bin, "Version.txt")));
                 Assert.True(File.Exists(Path.Combine(spUpdator, "Install", "Tool.txt")));
                 Assert.True(window.Enabled("btn_Save"));
                 Assert.True(window.Said("دکمه ذخیره"));
@@ -117,10 +120,10 @@ namespace Tests.Updator
             using (UpdatorWindow window = Loaded())
             {
                 window.Call("btn_UpdateNoDownload_Click");
-                UpdatorWindow.WaitFor(() => cls_PublicClass.CurrentVersion == "6.0.2");
+                UpdatorWindow.WaitFor(() => cls_PublicClass.CurrentVersion == "3.0.0.2");
 
-                Assert.Equal("6.0.2", File.ReadAllText(Path.Combine(bin, "UpdateNote.txt")));
-                Assert.Equal("6.0.2", File.ReadAllText(Path.Combine(bin, "Version.txt")));
+                Assert.Equal("3.0.0.2", File.ReadAllText(Path.Combine(bin, "UpdateNote.txt")));
+                Assert.Equal("3.0.0.2", File.ReadAllText(Path.Combine(bin, "Version.txt")));
             }
         }
 
@@ -137,7 +140,7 @@ namespace Tests.Updator
 
                 Assert.True(window.Said("فایل ها با موفقیت ذخیره گردید"));
                 Assert.Equal("tool", File.ReadAllText(Path.Combine(folder, "Tool.txt")));
-                Assert.False(File.Exists(Path.Combine(folder, "602.sql")));
+                Assert.False(File.Exists(Path.Combine(folder, "3002.sql")));
             }
             Directory.Delete(folder, true);
         }
@@ -163,7 +166,7 @@ namespace Tests.Updator
                 UpdatorWindow.WaitFor(() => window.Said("اتصال به سرور برقرار شد"));
 
                 Assert.Equal(server.Address, File.ReadAllText(Path.Combine(bin, "ServerAddress.txt")));
-                Assert.Equal("6.0.2", window.Text("lblNewVer"));
+                Assert.Equal("3.0.0.2", window.Text("lblNewVer"));
                 Assert.True(window.Enabled("UpdatePanel"));
             }
         }
@@ -195,8 +198,8 @@ namespace Tests.Updator
         {
             cls_PublicClass.USA = cls_PublicClass.UpdatorServerAddress + "Zenlaza/";
             cls_PublicClass.GetNewVersion();
-            Assert.Equal("6.0.2", cls_PublicClass.NewVersion);
-            Assert.Equal("بروزرسانی 6.0.2", cls_PublicClass.NewVersionDesc.Split('~')[1]);
+            Assert.Equal("3.0.0.2", cls_PublicClass.NewVersion);
+            Assert.Equal("بروزرسانی 3.0.0.2", cls_PublicClass.NewVersionDesc.Split('~')[1]);
 
             cls_PublicClass.USA = cls_PublicClass.UpdatorServerAddress + "Other/";
             cls_PublicClass.GetNewVersion();

@@ -68,6 +68,8 @@ namespace BraveDor.Windows
                     setting.AppPassword = "1";
                     if (Settings_Tbl.Update(setting))
                     {
+                        App.Settings.AppUsername = setting.AppUsername;
+                        App.Settings.AppPassword = setting.AppPassword;
                         tbxUsername.Text = "admin";
                         pbxPassword.Password = "1";
                         new PersianMessageBox().Show(" نام کاربری شما به Admin و رمز عبور به 1 تغییر یافت.", "پیام", PMBButtons.OK, PMBIcons.Notification);

@@ -117,13 +117,6 @@ namespace BelroroUtils
             return GetYear(date).ToString("0000") + "/" + GetMonth(date).ToString("00") + "/" + GetDay(date).ToString("00");
         }
 
-        /// <summary>Gregorian text "y{sep}M{sep}d" as Persian text yyyy/MM/dd.</summary>
-        public static string MiladyToShamsi(string date, char separator)
-        {
-            string[] parts = date.Split(separator);
-            return MiladyToShamsi(new DateTime(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2])));
-        }
-
         public static string MiladyToShamsiDot(DateTime date)
         {
             return MiladyToShamsi(date).Replace('/', '.');

@@ -12,7 +12,6 @@ namespace Tests.BelroroUtils
             Assert.Equal(new DateTime(2024, 3, 20), PersianDate.ShamsiToMilady("1403/01/01", '/'));
             Assert.Equal(new DateTime(2024, 4, 1), PersianDate.ToDateTime("1403/01/13"));
             Assert.Equal("1403/01/13", PersianDate.MiladyToShamsi(new DateTime(2024, 4, 1, 17, 30, 0)));
-            Assert.Equal("1402/12/29", PersianDate.MiladyToShamsi("2024/03/19", '/'));
             Assert.Equal("1403.01.01", PersianDate.MiladyToShamsiDot(new DateTime(2024, 3, 20)));
             Assert.Equal(1403, PersianDate.GetYear(new DateTime(2024, 10, 1)));
             Assert.Equal(7, PersianDate.GetMonth(new DateTime(2024, 10, 1)));

@@ -29,7 +29,7 @@ namespace Tests.Updator
             string product = Path.Combine(bin, "Zenlaza.exe");
             File.WriteAllText(product, "#!/bin/sh\ntouch \"$(dirname \"$0\")/Zenlaza.started\"\n");
             Process.Start("chmod", "+x " + product).WaitForExit();
-            shipped = File.ReadAllText(Path.Combine(bin, "Version.txt"));
+            shipped = Installed();
         }
 
         /// <summary>
@@ -58,6 +58,16 @@ namespace Tests.Updator
             foreach (string dir in new[] { Path.Combine(bin, "Changes"), spUpdator })
                 if (Directory.Exists(dir))
                     Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// The version recorded beside the program: the last thing an update does, so waiting on it
+        /// waits for the whole update. It is read while the updater may be writing it.
+        /// </summary>
+        private string Installed()
+        {
+            using (StreamReader reader = new StreamReader(new FileStream(Path.Combine(bin, "Version.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
         }
 
         private static UpdatorWindow Loaded()
@@ -100,13 +110,12 @@ namespace Tests.Updator
             using (UpdatorWindow window = Loaded())
             {
                 window.Call("btn_Update_Click");
-                UpdatorWindow.WaitFor(() => cls_PublicClass.CurrentVersion == "3.0.0.2", 120);
+                UpdatorWindow.WaitFor(() => Installed() == "3.0.0.2", 120);
 
                 Assert.True(File.Exists(Path.Combine(bin, "UpdateNote.txt")));
                 Assert.True(File.Exists(Path.Combine(bin, "Changes", "3002.txt")));
                 Assert.False(File.Exists(Path.Combine(bin, "Changes", "3001.txt")));
                 Assert.False(Directory.Exists(Path.Combine(bin, "Install")));
-                Assert.Equal("3.0.0.2", File.ReadAllText(Path.Combine(bin, "Version.txt")));
                 Assert.True(File.Exists(Path.Combine(spUpdator, "Install", "Tool.txt")));
                 Assert.True(window.Enabled("btn_Save"));
                 Assert.True(window.Said("دکمه ذخیره"));
@@ -120,10 +129,9 @@ namespace Tests.Updator
             using (UpdatorWindow window = Loaded())
             {
                 window.Call("btn_UpdateNoDownload_Click");
-                UpdatorWindow.WaitFor(() => cls_PublicClass.CurrentVersion == "3.0.0.2");
+                UpdatorWindow.WaitFor(() => Installed() == "3.0.0.2");
 
                 Assert.Equal("3.0.0.2", File.ReadAllText(Path.Combine(bin, "UpdateNote.txt")));
-                Assert.Equal("3.0.0.2", File.ReadAllText(Path.Combine(bin, "Version.txt")));
             }
         }
 

@@ -190,6 +190,8 @@ namespace BraveDor.Controls
                 days[i].Content = i + 1 - startOfTheMonth;
                 days[i].Foreground = Brushes.White;
                 days[i].Background = Brushes.Transparent;
+                // A mark left from the year shown before is cleared; Holidays sets it again below.
+                days[i].Tag = null;
             }
 
             // Next-month cells restart at 1 and stay disabled, so they cannot be clicked.

@@ -84,7 +84,9 @@ namespace BraveDor.Windows
 
                 // Old daily rows for this range and these personnel are removed first, so
                 // recalculating does not leave duplicates.
-                DailyWork_Tbl.DeleteByDateRangeAndPersonnel(pdpBDate.DateString, pdpEDate.DateString, SelectedPersonnel);
+                // Only the daily mode writes them again, so only it deletes them.
+                if (Daily)
+                    DailyWork_Tbl.DeleteByDateRangeAndPersonnel(pdpBDate.DateString, pdpEDate.DateString, SelectedPersonnel);
 
                 List<IOInfo_Tbl> ios = IOInfo_Tbl.SelectByDateRange(pdpBDate.DateString, pdpEDate.DateString);
                 List<Permission_Tbl> perperiod= Permission_Tbl.SelectByDateRange(pdpBDate.DateString, pdpEDate.DateString);

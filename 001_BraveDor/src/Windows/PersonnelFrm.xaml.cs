@@ -140,6 +140,8 @@ namespace BraveDor.Windows
                     dgrPersonnel.ItemsSource = null;
                     PersonnelList = Personnel_Tbl.SelectAll();
                     dgrPersonnel.ItemsSource = PersonnelList;
+                    // The search box takes the same list, which edit then changes and delete shrinks.
+                    cbxPersonnel.ItemsSource = PersonnelList;
                     EmptyFields();
                     new PersianMessageBox().Show("عملیات با موفقیت انجام شد.", "پیام", PMBButtons.OK, PMBIcons.Information);
                 }

@@ -518,9 +518,9 @@ namespace BraveDor.Windows
                     string aram_2 = line.Trim();
                     newrow["CardNo"] = Convert.ToInt32(aram_2.Substring(7, 4)).ToString();
                     newrow["ATime"] = (aram_2.Length >= 16) ? aram_2.Trim().Substring(15, 2) + ":" + aram_2.Trim().Substring(17, 2) : aram_2;
-                    // The year is fixed in the string passed to the conversion; only month and day
+                    // The year is fixed and the Shamsi date is stored as built; only month and day
                     // come from the line.
-                    newrow["ADate"] = PersianDate.MiladyToShamsi("1398/" + aram_2.Trim().Substring(11, 2) + "/" + aram_2.Trim().Substring(13, 2), '/');
+                    newrow["ADate"] = "1398/" + aram_2.Trim().Substring(11, 2) + "/" + aram_2.Trim().Substring(13, 2);
                     break;
                 case 16:
                     string[] tij = line.Split(',');

@@ -2,7 +2,7 @@
  * The update client. The update server is a folder of static files read with plain GETs under
  * UpdatorServerAddress ("http://" + ServerAddress + "/"):
  *   SoftwareList.txt                  the products the server updates, one file name a line
- *   <Product>/Version.txt             the newest version, e.g. 6.1.4
+ *   <Product>/Version.txt             the newest version, e.g. 3.0.0.2
  *   <Product>/Description.txt         "desc~title" of that version
  *   <Product>/Update/FileList.txt     the update files, one a line: App.zip and <version>.zip
  *   <Product>/Update/App/App.zip      the whole program

@@ -1,0 +1,419 @@
+namespace Updator
+{
+    partial class Form_Updator
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form_Updator));
+            this.UpdatePanel = new System.Windows.Forms.Panel();
+            this.lblBytesReceived = new System.Windows.Forms.Label();
+            this.lblCount = new System.Windows.Forms.Label();
+            this.lblCheck = new System.Windows.Forms.Label();
+            this.progressBar1 = new System.Windows.Forms.ProgressBar();
+            this.btn_OpenPrimarySoftware = new System.Windows.Forms.Button();
+            this.btn_Save = new System.Windows.Forms.Button();
+            this.btn_UpdateNoDownload = new System.Windows.Forms.Button();
+            this.btn_Update = new System.Windows.Forms.Button();
+            this.label1 = new System.Windows.Forms.Label();
+            this.label2 = new System.Windows.Forms.Label();
+            this.lblCurentVer = new System.Windows.Forms.Label();
+            this.lblNewVer = new System.Windows.Forms.Label();
+            this.pictureBox2 = new System.Windows.Forms.PictureBox();
+            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.panel1 = new System.Windows.Forms.Panel();
+            this.tabControl1 = new System.Windows.Forms.TabControl();
+            this.tabPage1 = new System.Windows.Forms.TabPage();
+            this.tabPage2 = new System.Windows.Forms.TabPage();
+            this.groupBox1 = new System.Windows.Forms.GroupBox();
+            this.btn_ChIpServer = new System.Windows.Forms.Button();
+            this.txt_IPSever = new System.Windows.Forms.TextBox();
+            this.label3 = new System.Windows.Forms.Label();
+            this.UpdatePanel.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            this.panel1.SuspendLayout();
+            this.tabControl1.SuspendLayout();
+            this.tabPage1.SuspendLayout();
+            this.tabPage2.SuspendLayout();
+            this.groupBox1.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // UpdatePanel
+            // 
+            this.UpdatePanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.UpdatePanel.Controls.Add(this.lblBytesReceived);
+            this.UpdatePanel.Controls.Add(this.lblCount);
+            this.UpdatePanel.Controls.Add(this.lblCheck);
+            this.UpdatePanel.Controls.Add(this.progressBar1);
+            this.UpdatePanel.Controls.Add(this.btn_OpenPrimarySoftware);
+            this.UpdatePanel.Controls.Add(this.btn_Save);
+            this.UpdatePanel.Controls.Add(this.btn_UpdateNoDownload);
+            this.UpdatePanel.Controls.Add(this.btn_Update);
+            this.UpdatePanel.Controls.Add(this.label1);
+            this.UpdatePanel.Controls.Add(this.label2);
+            this.UpdatePanel.Controls.Add(this.lblCurentVer);
+            this.UpdatePanel.Controls.Add(this.lblNewVer);
+            this.UpdatePanel.Location = new System.Drawing.Point(379, 6);
+            this.UpdatePanel.Name = "UpdatePanel";
+            this.UpdatePanel.Size = new System.Drawing.Size(491, 278);
+            this.UpdatePanel.TabIndex = 0;
+            // 
+            // lblBytesReceived
+            // 
+            this.lblBytesReceived.BackColor = System.Drawing.Color.Transparent;
+            this.lblBytesReceived.Font = new System.Drawing.Font("Calibri", 9.75F, System.Drawing.FontStyle.Bold);
+            this.lblBytesReceived.Location = new System.Drawing.Point(129, 224);
+            this.lblBytesReceived.Name = "lblBytesReceived";
+            this.lblBytesReceived.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.lblBytesReceived.Size = new System.Drawing.Size(355, 23);
+            this.lblBytesReceived.TabIndex = 63;
+            this.lblBytesReceived.Text = "Percent(%)";
+            this.lblBytesReceived.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            // 
+            // lblCount
+            // 
+            this.lblCount.BackColor = System.Drawing.Color.Transparent;
+            this.lblCount.Font = new System.Drawing.Font("Calibri", 9.75F, System.Drawing.FontStyle.Bold);
+            this.lblCount.Location = new System.Drawing.Point(8, 224);
+            this.lblCount.Name = "lblCount";
+            this.lblCount.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.lblCount.Size = new System.Drawing.Size(115, 22);
+            this.lblCount.TabIndex = 64;
+            this.lblCount.Text = "Total File";
+            this.lblCount.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            // 
+            // lblCheck
+            // 
+            this.lblCheck.BackColor = System.Drawing.Color.Transparent;
+            this.lblCheck.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
+            this.lblCheck.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.lblCheck.Location = new System.Drawing.Point(8, 166);
+            this.lblCheck.Name = "lblCheck";
+            this.lblCheck.Padding = new System.Windows.Forms.Padding(0, 10, 0, 0);
+            this.lblCheck.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.lblCheck.Size = new System.Drawing.Size(476, 56);
+            this.lblCheck.TabIndex = 62;
+            // 
+            // progressBar1
+            // 
+            this.progressBar1.Location = new System.Drawing.Point(8, 250);
+            this.progressBar1.Name = "progressBar1";
+            this.progressBar1.Size = new System.Drawing.Size(476, 23);
+            this.progressBar1.TabIndex = 65;
+            // 
+            // btn_OpenPrimarySoftware
+            // 
+            this.btn_OpenPrimarySoftware.BackColor = System.Drawing.Color.MediumPurple;
+            this.btn_OpenPrimarySoftware.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.btn_OpenPrimarySoftware.ForeColor = System.Drawing.Color.White;
+            this.btn_OpenPrimarySoftware.Image = global::Updator.Properties.Resources.Alpha_Dista_Icon_0509011111;
+            this.btn_OpenPrimarySoftware.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btn_OpenPrimarySoftware.Location = new System.Drawing.Point(169, 122);
+            this.btn_OpenPrimarySoftware.Name = "btn_OpenPrimarySoftware";
+            this.btn_OpenPrimarySoftware.Padding = new System.Windows.Forms.Padding(10, 0, 7, 0);
+            this.btn_OpenPrimarySoftware.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.btn_OpenPrimarySoftware.Size = new System.Drawing.Size(315, 38);
+            this.btn_OpenPrimarySoftware.TabIndex = 3;
+            this.btn_OpenPrimarySoftware.Text = "اجرای نرم افزار اصلی و خروج از برنامه بروزرسانی";
+            this.btn_OpenPrimarySoftware.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.btn_OpenPrimarySoftware.UseVisualStyleBackColor = false;
+            this.btn_OpenPrimarySoftware.Click += new System.EventHandler(this.btn_OpenPrimarySoftware_Click);
+            // 
+            // btn_Save
+            // 
+            this.btn_Save.BackColor = System.Drawing.Color.MediumPurple;
+            this.btn_Save.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.btn_Save.ForeColor = System.Drawing.Color.White;
+            this.btn_Save.Image = global::Updator.Properties.Resources.Save_icon;
+            this.btn_Save.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btn_Save.Location = new System.Drawing.Point(169, 84);
+            this.btn_Save.Name = "btn_Save";
+            this.btn_Save.Padding = new System.Windows.Forms.Padding(14, 0, 7, 0);
+            this.btn_Save.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.btn_Save.Size = new System.Drawing.Size(315, 38);
+            this.btn_Save.TabIndex = 2;
+            this.btn_Save.Text = "ذخیره فایل های اجرایی و نصب دستی توسط کاربر";
+            this.btn_Save.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.btn_Save.UseVisualStyleBackColor = false;
+            this.btn_Save.Click += new System.EventHandler(this.btn_Save_Click);
+            // 
+            // btn_UpdateNoDownload
+            // 
+            this.btn_UpdateNoDownload.BackColor = System.Drawing.Color.MediumPurple;
+            this.btn_UpdateNoDownload.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.btn_UpdateNoDownload.ForeColor = System.Drawing.Color.White;
+            this.btn_UpdateNoDownload.Image = global::Updator.Properties.Resources.Symbol_Refresh_211;
+            this.btn_UpdateNoDownload.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btn_UpdateNoDownload.Location = new System.Drawing.Point(169, 46);
+            this.btn_UpdateNoDownload.Name = "btn_UpdateNoDownload";
+            this.btn_UpdateNoDownload.Padding = new System.Windows.Forms.Padding(10, 0, 7, 0);
+            this.btn_UpdateNoDownload.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.btn_UpdateNoDownload.Size = new System.Drawing.Size(315, 38);
+            this.btn_UpdateNoDownload.TabIndex = 1;
+            this.btn_UpdateNoDownload.Text = "بروزرسانی نرم افزار بدون دانلود فایل";
+            this.btn_UpdateNoDownload.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.btn_UpdateNoDownload.UseVisualStyleBackColor = false;
+            this.btn_UpdateNoDownload.Click += new System.EventHandler(this.btn_UpdateNoDownload_Click);
+            // 
+            // btn_Update
+            // 
+            this.btn_Update.BackColor = System.Drawing.Color.MediumPurple;
+            this.btn_Update.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.btn_Update.ForeColor = System.Drawing.Color.White;
+            this.btn_Update.Image = global::Updator.Properties.Resources.Network_Download_icon;
+            this.btn_Update.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btn_Update.Location = new System.Drawing.Point(169, 8);
+            this.btn_Update.Name = "btn_Update";
+            this.btn_Update.Padding = new System.Windows.Forms.Padding(10, 0, 7, 0);
+            this.btn_Update.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.btn_Update.Size = new System.Drawing.Size(315, 38);
+            this.btn_Update.TabIndex = 0;
+            this.btn_Update.Text = "دانلود فایل ها و بروزرسانی خودکار نرم افزار";
+            this.btn_Update.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.btn_Update.UseVisualStyleBackColor = false;
+            this.btn_Update.Click += new System.EventHandler(this.btn_Update_Click);
+            // 
+            // label1
+            // 
+            this.label1.BackColor = System.Drawing.Color.Transparent;
+            this.label1.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.label1.Location = new System.Drawing.Point(87, 8);
+            this.label1.Name = "label1";
+            this.label1.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.label1.Size = new System.Drawing.Size(71, 20);
+            this.label1.TabIndex = 56;
+            this.label1.Text = "نسخه جاری:";
+            this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            // 
+            // label2
+            // 
+            this.label2.BackColor = System.Drawing.Color.Transparent;
+            this.label2.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.label2.Location = new System.Drawing.Point(89, 47);
+            this.label2.Name = "label2";
+            this.label2.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.label2.Size = new System.Drawing.Size(69, 21);
+            this.label2.TabIndex = 57;
+            this.label2.Text = "نسخه جدید:";
+            this.label2.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            // 
+            // lblCurentVer
+            // 
+            this.lblCurentVer.BackColor = System.Drawing.Color.Transparent;
+            this.lblCurentVer.Location = new System.Drawing.Point(11, 8);
+            this.lblCurentVer.Name = "lblCurentVer";
+            this.lblCurentVer.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.lblCurentVer.Size = new System.Drawing.Size(70, 21);
+            this.lblCurentVer.TabIndex = 58;
+            this.lblCurentVer.Text = "|";
+            this.lblCurentVer.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            // 
+            // lblNewVer
+            // 
+            this.lblNewVer.BackColor = System.Drawing.Color.Transparent;
+            this.lblNewVer.Location = new System.Drawing.Point(11, 47);
+            this.lblNewVer.Name = "lblNewVer";
+            this.lblNewVer.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.lblNewVer.Size = new System.Drawing.Size(70, 21);
+            this.lblNewVer.TabIndex = 59;
+            this.lblNewVer.Text = "|";
+            this.lblNewVer.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            // 
+            // pictureBox2
+            // 
+            this.pictureBox2.BackColor = System.Drawing.Color.Transparent;
+            this.pictureBox2.Image = global::Updator.Properties.Resources.zenlaza4;
+            this.pictureBox2.Location = new System.Drawing.Point(3, 203);
+            this.pictureBox2.Name = "pictureBox2";
+            this.pictureBox2.Size = new System.Drawing.Size(362, 71);
+            this.pictureBox2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.pictureBox2.TabIndex = 65;
+            this.pictureBox2.TabStop = false;
+            // 
+            // pictureBox1
+            // 
+            this.pictureBox1.BackColor = System.Drawing.Color.Transparent;
+            this.pictureBox1.Image = global::Updator.Properties.Resources.update;
+            this.pictureBox1.Location = new System.Drawing.Point(3, 2);
+            this.pictureBox1.Name = "pictureBox1";
+            this.pictureBox1.Size = new System.Drawing.Size(362, 202);
+            this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
+            this.pictureBox1.TabIndex = 64;
+            this.pictureBox1.TabStop = false;
+            // 
+            // panel1
+            // 
+            this.panel1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.panel1.Controls.Add(this.pictureBox2);
+            this.panel1.Controls.Add(this.pictureBox1);
+            this.panel1.Location = new System.Drawing.Point(3, 6);
+            this.panel1.Name = "panel1";
+            this.panel1.Size = new System.Drawing.Size(370, 278);
+            this.panel1.TabIndex = 1;
+            // 
+            // tabControl1
+            // 
+            this.tabControl1.Controls.Add(this.tabPage1);
+            this.tabControl1.Controls.Add(this.tabPage2);
+            this.tabControl1.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.tabControl1.Location = new System.Drawing.Point(1, 1);
+            this.tabControl1.Name = "tabControl1";
+            this.tabControl1.RightToLeftLayout = true;
+            this.tabControl1.SelectedIndex = 0;
+            this.tabControl1.Size = new System.Drawing.Size(883, 325);
+            this.tabControl1.TabIndex = 2;
+            // 
+            // tabPage1
+            // 
+            this.tabPage1.BackColor = System.Drawing.Color.FromArgb(192, 192, 255);
+            this.tabPage1.Controls.Add(this.UpdatePanel);
+            this.tabPage1.Controls.Add(this.panel1);
+            this.tabPage1.Location = new System.Drawing.Point(4, 28);
+            this.tabPage1.Name = "tabPage1";
+            this.tabPage1.Padding = new System.Windows.Forms.Padding(3);
+            this.tabPage1.Size = new System.Drawing.Size(875, 293);
+            this.tabPage1.TabIndex = 0;
+            this.tabPage1.Text = "آپدیت نرم افزار";
+            // 
+            // tabPage2
+            // 
+            this.tabPage2.BackColor = System.Drawing.Color.FromArgb(192, 192, 255);
+            this.tabPage2.Controls.Add(this.groupBox1);
+            this.tabPage2.Location = new System.Drawing.Point(4, 28);
+            this.tabPage2.Name = "tabPage2";
+            this.tabPage2.Padding = new System.Windows.Forms.Padding(3);
+            this.tabPage2.Size = new System.Drawing.Size(875, 293);
+            this.tabPage2.TabIndex = 1;
+            this.tabPage2.Text = "تنظیمات کلی";
+            // 
+            // groupBox1
+            // 
+            this.groupBox1.Controls.Add(this.btn_ChIpServer);
+            this.groupBox1.Controls.Add(this.txt_IPSever);
+            this.groupBox1.Controls.Add(this.label3);
+            this.groupBox1.Location = new System.Drawing.Point(35, 16);
+            this.groupBox1.Name = "groupBox1";
+            this.groupBox1.Size = new System.Drawing.Size(799, 100);
+            this.groupBox1.TabIndex = 0;
+            this.groupBox1.TabStop = false;
+            this.groupBox1.Text = "تغییر سرور";
+            // 
+            // btn_ChIpServer
+            // 
+            this.btn_ChIpServer.BackColor = System.Drawing.Color.MediumPurple;
+            this.btn_ChIpServer.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.btn_ChIpServer.ForeColor = System.Drawing.Color.White;
+            this.btn_ChIpServer.Image = global::Updator.Properties.Resources.Symbol_Refresh_211;
+            this.btn_ChIpServer.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btn_ChIpServer.Location = new System.Drawing.Point(22, 36);
+            this.btn_ChIpServer.Name = "btn_ChIpServer";
+            this.btn_ChIpServer.Padding = new System.Windows.Forms.Padding(10, 0, 7, 0);
+            this.btn_ChIpServer.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.btn_ChIpServer.Size = new System.Drawing.Size(261, 38);
+            this.btn_ChIpServer.TabIndex = 1;
+            this.btn_ChIpServer.Text = "تغییر و اتصال به سرور";
+            this.btn_ChIpServer.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.btn_ChIpServer.UseVisualStyleBackColor = false;
+            this.btn_ChIpServer.Click += new System.EventHandler(this.btn_ChIpServer_Click);
+            // 
+            // txt_IPSever
+            // 
+            this.txt_IPSever.Font = new System.Drawing.Font("Calibri", 16F, System.Drawing.FontStyle.Bold);
+            this.txt_IPSever.Location = new System.Drawing.Point(289, 39);
+            this.txt_IPSever.Name = "txt_IPSever";
+            this.txt_IPSever.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.txt_IPSever.Size = new System.Drawing.Size(388, 34);
+            this.txt_IPSever.TabIndex = 0;
+            // 
+            // label3
+            // 
+            this.label3.BackColor = System.Drawing.Color.Transparent;
+            this.label3.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.label3.Location = new System.Drawing.Point(676, 45);
+            this.label3.Name = "label3";
+            this.label3.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.label3.Size = new System.Drawing.Size(105, 20);
+            this.label3.TabIndex = 57;
+            this.label3.Text = "آی پی / دامنه سرور";
+            this.label3.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            // 
+            // Form_Updator
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.BackColor = System.Drawing.Color.FromArgb(192, 192, 255);
+            this.ClientSize = new System.Drawing.Size(887, 330);
+            this.Controls.Add(this.tabControl1);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Fixed3D;
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "Form_Updator";
+            this.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+            this.Text = " بروزرسانی نرم افزار";
+            this.Load += new System.EventHandler(this.Form_Updator_Load);
+            this.UpdatePanel.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            this.panel1.ResumeLayout(false);
+            this.tabControl1.ResumeLayout(false);
+            this.tabPage1.ResumeLayout(false);
+            this.tabPage2.ResumeLayout(false);
+            this.groupBox1.ResumeLayout(false);
+            this.groupBox1.PerformLayout();
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+
+        private System.Windows.Forms.Panel UpdatePanel;
+        private System.Windows.Forms.PictureBox pictureBox2;
+        private System.Windows.Forms.PictureBox pictureBox1;
+        private System.Windows.Forms.Label lblBytesReceived;
+        private System.Windows.Forms.Label lblCount;
+        private System.Windows.Forms.Label lblCheck;
+        private System.Windows.Forms.ProgressBar progressBar1;
+        private System.Windows.Forms.Button btn_OpenPrimarySoftware;
+        private System.Windows.Forms.Button btn_Save;
+        private System.Windows.Forms.Button btn_UpdateNoDownload;
+        private System.Windows.Forms.Button btn_Update;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblCurentVer;
+        private System.Windows.Forms.Label lblNewVer;
+        private System.Windows.Forms.Panel panel1;
+        private System.Windows.Forms.TabControl tabControl1;
+        private System.Windows.Forms.TabPage tabPage1;
+        private System.Windows.Forms.TabPage tabPage2;
+        private System.Windows.Forms.GroupBox groupBox1;
+        private System.Windows.Forms.Button btn_ChIpServer;
+        private System.Windows.Forms.TextBox txt_IPSever;
+        private System.Windows.Forms.Label label3;
+    }
+}

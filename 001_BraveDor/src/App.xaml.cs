@@ -68,6 +68,7 @@ namespace BraveDor
             catch (Exception)
             {
                 new Windows.PersianMessageBox().Show("در هنگام بارگذاری فایل های نرم افزار مشکلی رخ داده است." + "\n" + " لطفا با پشتیبانی تماس بگیرید.", "خطا", BraveDor.Windows.PMBButtons.OK, BraveDor.Windows.PMBIcons.Error);
+                Current.Shutdown();
                 return;
             }
             EventManager.RegisterClassHandler(typeof(TextBox),

@@ -35,7 +35,7 @@ namespace BraveDor.Model
         {
             get
             {
-                return Convert.ToDateTime(this.ADate + " " + this.ATime);
+                return PersianDate.ToDateTime(this.ADate).Add(Convert.ToDateTime(this.ATime).TimeOfDay);
             }
         }
 

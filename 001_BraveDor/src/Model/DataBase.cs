@@ -420,7 +420,7 @@ namespace BraveDor.Model
 
         public static void DeleteRepeatedRows()
         {
-            AccessDB.ExecuteCommand<Attendance_Tbl>("DELETE * FROM DailyWork_Tbl AS C1 WHERE ID <> (SELECT MAX(ID) FROM DailyWork_Tbl AS C2 WHERE C2.PersonnelID = C1.PersonnelID and C2.IODate = C1.IODate and C2.BeginTime = C1.BeginTime and C1.EndTime = C2.EndTime);");
+            AccessDB.ExecuteCommand<Attendance_Tbl>("DELETE * FROM DailyWork_Tbl AS C1 WHERE ID <> (SELECT MAX(ID) FROM DailyWork_Tbl AS C2 WHERE C2.PersonnelID = C1.PersonnelID and C2.WorkDate = C1.WorkDate);");
         }
     }
 

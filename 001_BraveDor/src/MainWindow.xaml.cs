@@ -524,6 +524,9 @@ namespace BraveDor
                     {
                         // ignored
                     }
+                    // DragMove swallows the button release, so the drag ends here.
+                    this.lbdown = false;
+                    this.movelock = false;
                 }
             }
         }

@@ -327,8 +327,8 @@ namespace BraveDor.Sources
                 if (!movelock)
                 {
                     movelock = true;
-                    // DragMove throws if the left button is no longer down; that case is ignored,
-                    // and the flags are cleared on button up.
+                    // DragMove returns only once the left button is up and swallows that release,
+                    // and throws if the button is no longer down (ignored), so the flags are cleared here.
                     try
                     {
                         this.DragMove();
@@ -336,6 +336,8 @@ namespace BraveDor.Sources
                     catch
                     {
                     }
+                    lbdown = false;
+                    movelock = false;
                 }
             }
         }

@@ -82,12 +82,6 @@ namespace BraveDor.Windows
                 tbkStatus.Text = "وضعیت : در حال محاسبه ...";
                 Utils.UpdateUI();
 
-                // Old daily rows for this range and these personnel are removed first, so
-                // recalculating does not leave duplicates.
-                // Only the daily mode writes them again, so only it deletes them.
-                if (Daily)
-                    DailyWork_Tbl.DeleteByDateRangeAndPersonnel(pdpBDate.DateString, pdpEDate.DateString, SelectedPersonnel);
-
                 List<IOInfo_Tbl> ios = IOInfo_Tbl.SelectByDateRange(pdpBDate.DateString, pdpEDate.DateString);
                 List<Permission_Tbl> perperiod= Permission_Tbl.SelectByDateRange(pdpBDate.DateString, pdpEDate.DateString);
 
@@ -98,6 +92,12 @@ namespace BraveDor.Windows
                     new PersianMessageBox().Show("در بازه انتخاب شده هیچ ورود و خروجی برای افراد منتخب ثبت نشده است.\nلطفا با دستگاه ارتباط برقرار کرده سپس اطلاعات تردد در این بازه را توسط فرم دریافت داده های تردد فراخوانی کنید.", "خطا", PMBButtons.OK, PMBIcons.Error);
                     return;
                 }
+
+                // Old daily rows for this range and these personnel are removed first, so
+                // recalculating does not leave duplicates.
+                // Only the daily mode writes them again, once the range has punches, so only then are they deleted.
+                if (Daily)
+                    DailyWork_Tbl.DeleteByDateRangeAndPersonnel(pdpBDate.DateString, pdpEDate.DateString, SelectedPersonnel);
 
                 List<WorkCalendar_Tbl> wcls = WorkCalendar_Tbl.SelectAll();
                 List<WorkCalendarDetail_Tbl> wcdtls = WorkCalendarDetail_Tbl.SelectAll();

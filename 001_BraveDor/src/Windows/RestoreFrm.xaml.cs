@@ -109,7 +109,11 @@ namespace BraveDor.Windows
                         if (!string.IsNullOrEmpty(App.Settings.AppPassword) && !string.IsNullOrEmpty(App.Settings.AppUsername))
                         {
                             //Update settings
-                            Settings_Tbl.Update(App.Settings);
+                            if (!Settings_Tbl.Update(App.Settings))
+                            {
+                                new PersianMessageBox().Show("بازیابی فایل پشتیبان با خطا مواجه شد.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                                return;
+                            }
                         }
                         PersianMessageBox persianMessageBox = new PersianMessageBox();
                         persianMessageBox.Show("فایل پشتیبان با موفقیت بازیابی شد.", "پیام", PMBButtons.OK, PMBIcons.Notification);

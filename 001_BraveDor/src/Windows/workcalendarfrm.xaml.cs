@@ -350,9 +350,9 @@ namespace BraveDor.Windows
             catch (Exception ex)
             {
                 ErrorHandler.ErrorHandleCustomMessage(ex, "عملیات ناموفق بود.");
+                result = false;
             }
-            // An exception is reported through ErrorHandler, and the value of result at that point
-            // is returned.
+            // An exception is reported through ErrorHandler, and false is returned.
             return result;
         }
 

@@ -96,10 +96,11 @@ namespace BraveDor.Windows
             }
 
             // Entry into tbxCode is limited to digits, but a value longer than int's range still
-            // makes int.Parse throw here. This line sits outside the try block.
-            int Code = int.Parse(tbxCode.Text);
-            // The duplicate check runs only against the loaded list. Editing skips this check, so
-            // an edit can give a person another person's code.
+            // makes int.Parse throw here; that is reported as a failure, as on edit.
+            int Code;
+            try { Code = int.Parse(tbxCode.Text); }
+            catch (Exception ex) { ErrorHandler.ErrorHandleCustomMessage(ex, "عملیات ناموفق بود."); return; }
+            // The duplicate check runs only against the loaded list, here and on edit.
             if (PersonnelList.Where(r => r.PersonnelCode == Code).FirstOrDefault() != null)
             {
                 new PersianMessageBox().Show("شناسه کاربری وارد شده تکراری است.", "اخطار", PMBButtons.OK, PMBIcons.Warning);
@@ -172,6 +173,11 @@ namespace BraveDor.Windows
                 // Update runs. If Update returns false or throws, the grid still holds the new
                 // values.
                 Personnel_Tbl Pt = dgrPersonnel.SelectedItem as Personnel_Tbl;
+                if (PersonnelList.Where(r => r.PersonnelCode == Code && r.ID != Pt.ID).FirstOrDefault() != null)
+                {
+                    new PersianMessageBox().Show("شناسه کاربری وارد شده تکراری است.", "اخطار", PMBButtons.OK, PMBIcons.Warning);
+                    return;
+                }
                 Pt.PersonnelCode = Code;
                 Pt.Name = tbxName.Text;
                 Pt.Family = tbxFamily.Text;

@@ -239,7 +239,7 @@ namespace BraveDor.Windows
                 }
 
                 // The button is disabled before the await so a second click cannot send another
-                // request while one is in flight; it is re-enabled at once only on failure.
+                // request while one is in flight; it is re-enabled at once only on failure or an exception.
                 if (GetCodeCount < 3)
                 {
                     btnGetCode.IsEnabled = false;
@@ -270,6 +270,7 @@ namespace BraveDor.Windows
             }
             catch (Exception ex)
             {
+                btnGetCode.IsEnabled = true;
                 ErrorHandler.ErrorHandle(ex, true);
             }
         }

@@ -296,7 +296,18 @@ namespace BraveDor.Windows
             IODataLst.Clear();
 
             DataTable dt = new DataTable();
-            string[] Lines = File.ReadAllLines(tbxAddress.Text);
+            string[] Lines;
+            try
+            {
+                Lines = File.ReadAllLines(tbxAddress.Text);
+            }
+            catch (Exception ex)
+            {
+                this.Cursor = Cursors.Arrow;
+                tbkStatus.Text = "وضعیت : اطلاعات ثبت نشد!";
+                ErrorHandler.ErrorHandleCustomMessage(ex, "عملیات با موفقیت انجام نشد!");
+                return;
+            }
             prgLoad.Maximum = Lines.Length;
 
             int curLine = 0;
@@ -347,10 +358,11 @@ namespace BraveDor.Windows
             Utils.UpdateUI();
 
             prgRegi.Maximum = 4;
-            // Stored records for the range are deleted before the new ones are built, so an import
-            // that yields nothing still leaves the range empty.
-            IOInfo_Tbl.DeleteByDateRange(dpkBDate.DateString, dpkEDate.DateString);
+            // Stored records for the range are deleted once the new ones are built, so an import
+            // that yields nothing still leaves the range empty; a failed pairing keeps them.
             List<IOInfo_Tbl> iioo = RegisterAttendanceToIOInfoTbl(IODataLst, dpkBDate.DateString, dpkEDate.DateString);
+            if (iioo != null)
+                IOInfo_Tbl.DeleteByDateRange(dpkBDate.DateString, dpkEDate.DateString);
             if (iioo != null && iioo.Count > 0)
             {
                 tbkStatus.Text = "وضعیت : در حال ثبت اطلاعات ...";
@@ -378,7 +390,7 @@ namespace BraveDor.Windows
                 dgrIOInfo.ItemsSource = null;
                 dgrIOInfo.ItemsSource = iioo;
             }
-            else
+            else if (iioo != null)
             {
                 tbkStatus.Text = "وضعیت : هیچ ورود و خروجی در این بازه یافت نشد!";
                 new PersianMessageBox().Show("هیچ ورود و خروجی در این بازه یافت نشد!", "خطا", PMBButtons.OK, PMBIcons.Error);
@@ -666,10 +678,12 @@ namespace BraveDor.Windows
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any exception discards every pair built so far, and the caller then reports that
-                // nothing was found.
+                // Any exception discards every pair built so far and is reported here; the caller
+                // then keeps the stored records.
+                tbkStatus.Text = "وضعیت : اطلاعات ثبت نشد!";
+                ErrorHandler.ErrorHandleCustomMessage(ex, "عملیات با موفقیت انجام نشد!");
                 finalVal = null;
             }
 

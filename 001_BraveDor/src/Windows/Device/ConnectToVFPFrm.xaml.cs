@@ -317,6 +317,7 @@ namespace BraveDor.Windows.Device
             {
                 BelroroUtils.ErrorHandler.ErrorHandle(ex, false);
                new PersianMessageBox().Show("خواندن اطلاعات از دستگاه با موفقیت انجام نشد.", "خطا", Button: PMBButtons.OK, Icon: PMBIcons.Error);
+                axFP_CLOCK.EnableDevice(devno, 1);
             }
             // Restores the cursor after both success and exception. The early-return path resets
             // it itself.

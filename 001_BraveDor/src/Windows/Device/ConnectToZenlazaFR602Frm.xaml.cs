@@ -40,8 +40,8 @@ namespace BraveDor.Windows.Device
         #region Initialized
         /// <summary>
         /// Machine number passed to every device call. Starts at 1 and is replaced when a device is
-        /// picked, or when fetch and admin removal parse the number box; connect and clock setting
-        /// use whatever value it holds at that moment.
+        /// picked, or when connect, fetch and admin removal parse the number box (connect keeps it
+        /// when the box is empty); clock setting uses whatever value it holds at that moment.
         /// </summary>
         int MachineNumber = 1;
         /// <summary>
@@ -134,6 +134,8 @@ namespace BraveDor.Windows.Device
             {
                 if (!IsConnected)
                 {
+                    if (!string.IsNullOrEmpty(tbxDevNo.Text))
+                        MachineNumber = Convert.ToInt32(tbxDevNo.Text);
                     // Convert.ToInt32 throws on an empty or non-numeric port or password, which
                     // lands in the catch below, so the password box must hold digits.
                     if (sbxpc.SBXPCDLL.ConnectTcpip(MachineNumber, tbxDevIP.Text, Convert.ToInt32(tbxDevPort.Text), Convert.ToInt32(tbxDevPass.Text)))
@@ -248,6 +250,9 @@ namespace BraveDor.Windows.Device
                     var Err = 0;
                     sbxpc.SBXPCDLL.GetLastError(MachineNumber, out Err);
                     new PersianMessageBox().Show("در زمان خواندن اطلاعات دستگاه خطا رخ داده است.\nکد خطا : " + Err, "پیام", PMBButtons.OK, PMBIcons.Information);
+                    sbxpc.SBXPCDLL.EnableDevice(MachineNumber, 1);
+                    this.Cursor = null;
+                    return;
                 }
                 else
                 {
@@ -274,8 +279,8 @@ namespace BraveDor.Windows.Device
                     }
                 }
 
-                // Reached after either branch, so the device goes back online whether or not the
-                // log was read.
+                // Reached once the log was read; a failed read brings the device back online above
+                // and writes no file.
                 sbxpc.SBXPCDLL.EnableDevice(MachineNumber, 1);
 
 
@@ -372,6 +377,7 @@ namespace BraveDor.Windows.Device
                             if (!sbxpc.SBXPCDLL.ModifyPrivilege(MachineNumber, vEnrollNumber, MachineNumber, vPassWordMode, vMachinePrivilege))
                             {
                                 new PersianMessageBox().Show("عملیات با موفقیت انجام نشد.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                                sbxpc.SBXPCDLL.EnableDevice(MachineNumber, 1);
                                 return;
                             }
                         }

@@ -90,9 +90,9 @@ namespace BraveDor.Windows.Device
                 // minus one. A non-numeric or out-of-range port throws and the catch below clears
                 // it.
                 if (Commander == null) { Commander = new CCommands(Convert.ToInt16(tbxDevPort.Text) - 1, null, null, TcpServerDeviceConnection); }
-                // The UDP check runs only when the protocol is switched; if it was already UDP,
-                // connection is assumed without a check.
-                if (CCommands.Protocol != CUDP.ProtocolType.UDP)
+                // The UDP check runs when the protocol is switched and whenever UDP is not ready, so
+                // a failed attempt is checked again on the next click.
+                if (CCommands.Protocol != CUDP.ProtocolType.UDP || !Commander.udp_is_initialized)
                 {
                     CCommands.Protocol = CUDP.ProtocolType.UDP;
                     if (!Commander.udp_is_initialized) { tbkStatus.Text = "خطا در اتصال با دستگاه!"; this.Cursor = Cursors.Arrow; new PersianMessageBox().Show("خطا در ارتباط با دستگاه", "خطا", PMBButtons.OK, PMBIcons.Error); return; }
@@ -153,32 +153,36 @@ namespace BraveDor.Windows.Device
                 List<string> RFLogsStrings; int RecordCountReadFromFile;
                 // Unlike the other screen, the date range goes to the device call itself, with a
                 // 5000 timeout and 5 retries; MinValue means no bound for an empty picker.
-                if (Commander.GetLogData(false, BDate, EDate, tbxDevIP.Text, Convert.ToInt16(tbxDevPort.Text), true, 5000, 5, out RFLogsStrings, 0, out RecordCountReadFromFile) == CUDP.ResultCode.SUCCESS)
+                try
                 {
-                    // An empty result is treated the same as a failed request and the file is not
-                    // written.
-                    if (RFLogsStrings.Count > 0)
+                    if (Commander.GetLogData(false, BDate, EDate, tbxDevIP.Text, Convert.ToInt16(tbxDevPort.Text), true, 5000, 5, out RFLogsStrings, 0, out RecordCountReadFromFile) == CUDP.ResultCode.SUCCESS)
                     {
-                        // This repeats the check above and is always true here.
-                        if (!string.IsNullOrEmpty(tbxAddress.Text))
+                        // An empty result is treated the same as a failed request and the file is not
+                        // written.
+                        if (RFLogsStrings.Count > 0)
                         {
-                            try
+                            // This repeats the check above and is always true here.
+                            if (!string.IsNullOrEmpty(tbxAddress.Text))
                             {
-                                File.WriteAllLines(tbxAddress.Text, RFLogsStrings);
-                                new PersianMessageBox().Show("ورود و خروج ها با موفقیت ذخیره شد.", "پیام", PMBButtons.OK, PMBIcons.None);
-                                OpenFileFrm openFirm = new OpenFileFrm(pdpBDate.DateString, pdpEDate.DateString, tbxAddress.Text);
-                                openFirm.ShowDialog();
+                                try
+                                {
+                                    File.WriteAllLines(tbxAddress.Text, RFLogsStrings);
+                                    new PersianMessageBox().Show("ورود و خروج ها با موفقیت ذخیره شد.", "پیام", PMBButtons.OK, PMBIcons.None);
+                                    OpenFileFrm openFirm = new OpenFileFrm(pdpBDate.DateString, pdpEDate.DateString, tbxAddress.Text);
+                                    openFirm.ShowDialog();
+                                }
+                                catch { new PersianMessageBox().Show("ثبت اطلاعات با موفقیت انجام نشد.", "خطا", PMBButtons.OK, PMBIcons.Error); }
                             }
-                            catch { new PersianMessageBox().Show("ثبت اطلاعات با موفقیت انجام نشد.", "خطا", PMBButtons.OK, PMBIcons.Error); }
                         }
+                        else { new PersianMessageBox().Show("ثبت اطلاعات با موفقیت انجام نشد\nلطفا تنظیمات شبکه خود را بررسی کنید", "خطا", PMBButtons.OK, PMBIcons.Error); }
                     }
                     else { new PersianMessageBox().Show("ثبت اطلاعات با موفقیت انجام نشد\nلطفا تنظیمات شبکه خود را بررسی کنید", "خطا", PMBButtons.OK, PMBIcons.Error); }
                 }
-                else { new PersianMessageBox().Show("ثبت اطلاعات با موفقیت انجام نشد\nلطفا تنظیمات شبکه خود را بررسی کنید", "خطا", PMBButtons.OK, PMBIcons.Error); }
+                catch (Exception ex) { this.Cursor = Cursors.Arrow; ErrorHandler.ErrorHandleCustomMessage(ex, "هنگام دریافت اطلاعات خطا رخ داده است."); }
             }
             else { new PersianMessageBox().Show("مسیر فایل را مشخص کنید.", "اخطار", PMBButtons.OK, PMBIcons.Warning); }
-            // The cursor is reset on every path, but an exception from GetLogData or the port
-            // conversion is not caught here and skips it.
+            // The cursor is reset on every path, an exception from GetLogData or the port
+            // conversion included.
             this.Cursor = Cursors.Arrow;
         }
 

@@ -94,12 +94,13 @@ namespace BraveDor.Windows.Device
             try
             {
                 // An empty or non-numeric port throws here, and the catch reports a connection
-                // error.
+                // error, as does a non-numeric number. Empty number and password boxes send 1 and "0".
                 int port = int.Parse(tbxDevPort.Text);
+                iMachineNumber = string.IsNullOrEmpty(tbxDevNo.Text) ? 1 : int.Parse(tbxDevNo.Text);
                 this.FingerPrintclass = new FKClass.FingerPrint();
 
                 // A return value of 1 means connected; any other value is treated as failure.
-                int isConnect = this.FingerPrintclass.ConnectToDevice(tbxDevIP.Text, port, "0", 1);
+                int isConnect = this.FingerPrintclass.ConnectToDevice(tbxDevIP.Text, port, string.IsNullOrEmpty(tbxDevPass.Text) ? "0" : tbxDevPass.Text, iMachineNumber);
 
                 this.Cursor = Cursors.Arrow;
                 if (isConnect == 1)

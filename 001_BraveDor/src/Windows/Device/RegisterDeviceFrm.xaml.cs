@@ -123,7 +123,12 @@ namespace BraveDor.Windows.Device
             }
 
             // Names are compared exactly, case and spaces included, against the list loaded in
-            // memory.
+            // memory; until that list has loaded nothing is registered.
+            if (DeviceList == null)
+            {
+                new PersianMessageBox().Show("عملیات ناموفق بود.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                return;
+            }
             if (DeviceList.Where(r => r.DName == tbxDevName.Text).FirstOrDefault() != null)
             {
                 new PersianMessageBox().Show("نام دستگاه وارد شده تکراری است.", "اخطار", PMBButtons.OK, PMBIcons.Warning);

@@ -60,7 +60,7 @@ namespace DorlaVia
                 }
             }
         }
-        static Regex regex = new Regex(@"-?\d+(?:\.\d+)?");
+        static Regex regex = new Regex(@"^-?\d+(?:\.\d*)?$");
 
         public DoubleNumberCtrl()
         {
@@ -77,11 +77,11 @@ namespace DorlaVia
         {
             try
             {
-                // IsMatch looks for a number anywhere in the string. With text present, the
-                // current text is tested; otherwise the typed characters are tested. No match
-                // marks the input handled, so it is not inserted.
+                // The whole text must be a number, a trailing dot allowed while typing. With text
+                // present, the text as it would read after the input is tested; otherwise the typed
+                // characters are tested. No match marks the input handled, so it is not inserted.
                 if (!string.IsNullOrEmpty(tbxNumber.Text))
-                    e.Handled = !regex.IsMatch(tbxNumber.Text);
+                    e.Handled = !regex.IsMatch(tbxNumber.Text.Remove(tbxNumber.SelectionStart, tbxNumber.SelectionLength).Insert(tbxNumber.SelectionStart, e.Text));
                 else
                     e.Handled = !regex.IsMatch(e.Text);
             }

@@ -228,10 +228,10 @@ namespace DorlaVia
         private void BtnCalendar_Click(object sender, RoutedEventArgs e)
         {
             // The popup calendar is seeded with the typed date only when all three boxes are
-            // filled.
+            // filled and hold a date the calendar can convert.
             if (!String.IsNullOrEmpty(tbxYear.Text) && !String.IsNullOrEmpty(tbxMonth.Text) && !String.IsNullOrEmpty(tbxDay.Text))
             {
-                pd.Date = PersianDate.GetPersianDate(tbxYear.Text + "." + tbxMonth.Text + "." + tbxDay.Text, '.').Value;
+                pd.Date = PersianDate.GetPersianDate(tbxYear.Text + "." + tbxMonth.Text + "." + tbxDay.Text, '.') ?? pd.Date;
             }
             popup.IsOpen = false;
             Point point = btnCalendar.TransformToAncestor(this).Transform(new Point(0, 0));
@@ -276,7 +276,7 @@ namespace DorlaVia
                     Int32 nLastDay = PersianDate.GetLastDayOfMonth(nYear, nMonth);
                     if (nDay > nLastDay)
                     {
-                        DateString = tbxYear.Text + "/" + tbxMonth.Text.PadLeft(2, '0') + "/" + nLastDay.ToString().PadLeft(2, '0');
+                        DateString = strDate[0] + "/" + tbxMonth.Text.PadLeft(2, '0') + "/" + nLastDay.ToString().PadLeft(2, '0');
                     }
                     DateTime? d = PersianDate.GetPersianDate(DateString, '/');
                     if (d != null)

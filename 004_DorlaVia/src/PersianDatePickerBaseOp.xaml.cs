@@ -24,8 +24,8 @@ namespace DorlaVia
                 dp.IsSet = true;
                 // Writing Date back from inside its own change callback sets the same value again.
                 // Its only visible effect is the IsSet flag, which keeps Loaded from overwriting
-                // the date with today.
-                dp.Date = (DateTime)e.NewValue;
+                // the date with CurDate.
+                dp.SetCurrentValue(DateProperty, e.NewValue);
             }
         }
         public DateTime Date
@@ -138,17 +138,16 @@ namespace DorlaVia
         #region Control Events
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // A date given before Loaded is kept; otherwise Date starts as CurDate. That is the
+            // process start time, or the last day clicked in any instance that has a Click
+            // handler.
             if (!IsSet)
             {
-                Date = DateTime.Now;
+                Date = CurDate;
             }
             griDays.Visibility = Visibility.Visible;
             griMonths.Visibility = Visibility.Hidden;
             griYears.Visibility = Visibility.Hidden;
-            // This runs after the IsSet check, so Date always ends up as CurDate. That is the
-            // process start time, or the last day clicked in any instance that has a Click
-            // handler.
-            Date = CurDate;
             Reset();
         }
         private void btnNextMonth_Click(object sender, RoutedEventArgs e)
@@ -532,8 +531,8 @@ namespace DorlaVia
             if (Click != null)
             {
                 // CurDate is static and is only updated when a Click handler is attached.
-                // UserControl_Loaded restores Date from it, so every instance of this control
-                // reopens on the last date picked here.
+                // UserControl_Loaded starts Date from it, so every instance of this control that
+                // has no date yet opens on the last date picked here.
                 CurDate = Date;
                 Click.Invoke(sender, e);
             }

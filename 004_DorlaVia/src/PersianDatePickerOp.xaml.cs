@@ -22,14 +22,14 @@ namespace DorlaVia
 
        bool IsSet = false;  
        /// <summary>
-       /// Static, so every picker in the process starts from the same date and shares the last date
-       /// clicked.
+       /// Static, so every picker in the process that is given no date starts from the same date,
+       /// the last date clicked.
        /// </summary>
        private static DateTime CurDate = DateTime.Now;
 
        /// <summary>
-       /// Marks that a value has arrived through the property so that Loaded does not put in the
-       /// current time; null values are ignored.
+       /// Marks that a value has arrived through the property so that Loaded does not put in
+       /// CurDate; null values are ignored.
        /// </summary>
        private static void OnDatePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
        {
@@ -37,7 +37,7 @@ namespace DorlaVia
            if (e.NewValue != null)
            {
                pPicker.IsSet = true;            
-               pPicker.Date = (DateTime)e.NewValue;
+               pPicker.SetCurrentValue(DateProperty, e.NewValue);
            }
        }
 
@@ -153,16 +153,15 @@ namespace DorlaVia
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loaded afterwards always sets Date to the shared CurDate, which replaces the value
-            // chosen here.
+            // A date set before Loaded, or picked before a reload, is kept; otherwise Date starts
+            // as the shared CurDate.
             if (IsSet == false)
             {
-                Date = DateTime.Now;
+                Date = CurDate;
             }
             griDays.Visibility = Visibility.Visible;
             griMonths.Visibility = Visibility.Hidden;
             griYears.Visibility = Visibility.Hidden;
-            Date = CurDate;
             Reset();
         }
 
@@ -566,7 +565,7 @@ namespace DorlaVia
             OnSelectedDateChanged();
 
             // CurDate is static and shared by all instances; it changes only when a Click handler
-            // is attached, and Loaded sets Date back to it.
+            // is attached, and Loaded starts a picker with no date from it.
             if (Click != null)
             {
                 CurDate = Date;

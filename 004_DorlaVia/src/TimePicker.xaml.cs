@@ -129,9 +129,9 @@ namespace DorlaVia
             set
             {
                 if (Second)
-                    Text = value.ToString("HH:mm:ss");
+                    Text = value.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 else
-                    Text = value.ToString("HH:mm");
+                    Text = value.ToString("HH:mm", CultureInfo.InvariantCulture);
             }
         }
 

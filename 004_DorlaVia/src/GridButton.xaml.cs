@@ -50,7 +50,7 @@ namespace DorlaVia
 
                 v.IsSet = true;
                 // Equal to the current value, so the callback is not raised again.
-                v.Horizontal = (bool)e.NewValue;
+                v.SetCurrentValue(HorizontalProperty, e.NewValue);
             }
         }
         public GridButton()
@@ -68,7 +68,7 @@ namespace DorlaVia
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if (!IsSet) Horizontal = false;
+            if (!IsSet) SetCurrentValue(HorizontalProperty, false);
 
             // With no icon, the caption spans all three columns and is centred. This is applied
             // only on load.

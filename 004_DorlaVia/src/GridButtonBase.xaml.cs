@@ -50,7 +50,7 @@ namespace DorlaVia
 
                 v.IsSet = true;
                 // Same value as the current one, so WPF does not re-enter this callback.
-                v.Horizontal = (bool)e.NewValue;
+                v.SetCurrentValue(HorizontalProperty, e.NewValue);
             }
         }
         public GridButtonBase()
@@ -68,7 +68,7 @@ namespace DorlaVia
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if(!IsSet) Horizontal = false;
+            if(!IsSet) SetCurrentValue(HorizontalProperty, false);
 
             // Runs only at load. Setting Icon or Horizontal afterwards neither undoes nor redoes
             // the centring.

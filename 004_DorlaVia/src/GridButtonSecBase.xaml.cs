@@ -54,7 +54,7 @@ namespace DorlaVia
 
                 v.IsSet = true;
                 // The value equals the current one, so WPF does not call this callback again.
-                v.Horizontal = (bool)e.NewValue;
+                v.SetCurrentValue(HorizontalProperty, e.NewValue);
             }
         }
 
@@ -73,7 +73,7 @@ namespace DorlaVia
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if (!IsSet) Horizontal = false;
+            if (!IsSet) SetCurrentValue(HorizontalProperty, false);
 
             if (Horizontal && imgHor.Source == null)
             {

@@ -79,7 +79,7 @@ namespace DorlaVia
                 gbs.IsSet = true;
                 // Assigning the value it already holds raises no new change, so this does not
                 // recurse.
-                gbs.Horizontal = (Boolean)e.NewValue;
+                gbs.SetCurrentValue(HorizontalProperty, e.NewValue);
             }
         }
         Boolean IsSet = false;
@@ -95,7 +95,7 @@ namespace DorlaVia
         {
             if (!IsSet)
             {
-                this.Horizontal = false;
+                this.SetCurrentValue(HorizontalProperty, false);
             }
             // Checked only at load: with no icon the caption is centred across all three columns
             // instead of sitting beside an empty image column. Later icon changes do not undo

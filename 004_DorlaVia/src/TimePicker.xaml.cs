@@ -23,7 +23,7 @@ namespace DorlaVia
             TimePicker ctl = d as TimePicker;
             if (e.NewValue != null)
             {
-                ctl.Text = (string)e.NewValue;
+                ctl.SetCurrentValue(TextProperty, e.NewValue);
                 if (ctl.Text != null)
                 {
                     if (!string.IsNullOrEmpty(ctl.Text))
@@ -181,7 +181,7 @@ namespace DorlaVia
             // tbxSec.
             if (e.NewValue != null)
             {
-                ctl.Second = (bool)e.NewValue;
+                ctl.SetCurrentValue(SecondProperty, e.NewValue);
                 if (ctl.tbxSec != null)
                 {
                     if (ctl.Second)

@@ -126,8 +126,11 @@ namespace DorlaVia
         private void TbxSingle_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Assigning Text here raises TextChanged again only if something was stripped; the
-            // second pass finds nothing left to remove.
+            // second pass finds nothing left to remove. The caret keeps its distance from the end,
+            // as assigning Text moves it to the start.
+            int caret = tbxSingle.CaretIndex - tbxSingle.Text.Length;
             tbxSingle.Text = regex.Replace(tbxSingle.Text, string.Empty);
+            tbxSingle.CaretIndex = Math.Max(0, tbxSingle.Text.Length + caret);
             // Unlike the decimal box there is no empty check, so with no MaxLength set (0) an
             // emptied box also moves focus to the decimal part.
             if (tbxSingle.Text.Length == SingleLength)
@@ -151,7 +154,9 @@ namespace DorlaVia
 
         private void tbxDecimal_TextChanged(object sender, TextChangedEventArgs e)
         {
+            int caret = tbxDecimal.CaretIndex - tbxDecimal.Text.Length;
             tbxDecimal.Text = regex.Replace(tbxDecimal.Text, string.Empty);
+            tbxDecimal.CaretIndex = Math.Max(0, tbxDecimal.Text.Length + caret);
             // The empty check stops an unlimited box (MaxLength 0) from jumping away when cleared.
             if (!string.IsNullOrEmpty(tbxDecimal.Text) && (tbxDecimal.Text.Length == this.DecimalLength))
             {

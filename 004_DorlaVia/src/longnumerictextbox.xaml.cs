@@ -93,7 +93,10 @@ namespace DorlaVia
         {
             // Normalises foreign digits before stripping, so they are kept as Latin digits instead
             // of being deleted.
+            // The caret keeps its distance from the end, as assigning Text moves it to the start.
+            int caret = tbxNum.CaretIndex - tbxNum.Text.Length;
             tbxNum.Text = regex.Replace(Utils.CheckNonstandardDigits(tbxNum.Text), string.Empty);
+            tbxNum.CaretIndex = Math.Max(0, tbxNum.Text.Length + caret);
             // The empty check stops a box with no limit (MaxLength 0) from moving focus when
             // cleared.
             if (!string.IsNullOrEmpty(tbxNum.Text) && (tbxNum.Text.Length == this.MaxLength))

@@ -103,7 +103,10 @@ namespace DorlaVia
         {
             // Normalising before stripping keeps foreign digits as Latin digits instead of
             // deleting them.
+            // The caret keeps its distance from the end, as assigning Text moves it to the start.
+            int caret = tbxNum.CaretIndex - tbxNum.Text.Length;
             tbxNum.Text = regex.Replace(Utils.CheckNonstandardDigits(tbxNum.Text), string.Empty);
+            tbxNum.CaretIndex = Math.Max(0, tbxNum.Text.Length + caret);
             // The empty check stops a box with no limit (MaxLength 0) from moving focus when
             // cleared.
             if (!string.IsNullOrEmpty(tbxNum.Text) && (tbxNum.Text.Length == this.MaxLength))

@@ -125,6 +125,8 @@ namespace DorlaVia
                     tbxNum.Text = string.Format("{0:#,##0.##}", GetValue());
                     // Replacing Text resets the caret, so it is moved back to the end.
                     tbxNum.Select(tbxNum.Text.Length, 0);
+                    // Typed input reaches Text too, as the number without grouping.
+                    SetCurrentValue(TextProperty, GetValue().ToString());
                     if (NumberChanged != null)
                     {
                         NumberChanged.Invoke(sender, e);

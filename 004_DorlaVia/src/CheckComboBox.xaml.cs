@@ -111,11 +111,13 @@ namespace DorlaVia
         }
         void SetSelectedValue(object item)
         {
-            // Works only with a path and a non-null item, and the item's type must have a public
-            // property of exactly that name.
+            // Works only with a path; a null item clears the value, and any other item's type must
+            // have a public property of exactly that name.
             if (!string.IsNullOrEmpty(SelectedValuePath))
                 if (item != null)
                     selectedvalue = item.GetType().GetProperty(SelectedValuePath).GetValue(item);
+                else
+                    selectedvalue = null;
         }
 
         public IEnumerable ItemsSource

@@ -23,7 +23,7 @@ namespace DorlaVia
             TimePicker ctl = d as TimePicker;
             if (e.NewValue != null)
             {
-                ctl.Text = (string)e.NewValue;
+                ctl.SetCurrentValue(TextProperty, e.NewValue);
                 if (ctl.Text != null)
                 {
                     if (!string.IsNullOrEmpty(ctl.Text))
@@ -129,9 +129,9 @@ namespace DorlaVia
             set
             {
                 if (Second)
-                    Text = value.ToString("HH:mm:ss");
+                    Text = value.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 else
-                    Text = value.ToString("HH:mm");
+                    Text = value.ToString("HH:mm", CultureInfo.InvariantCulture);
             }
         }
 
@@ -181,7 +181,7 @@ namespace DorlaVia
             // tbxSec.
             if (e.NewValue != null)
             {
-                ctl.Second = (bool)e.NewValue;
+                ctl.SetCurrentValue(SecondProperty, e.NewValue);
                 if (ctl.tbxSec != null)
                 {
                     if (ctl.Second)

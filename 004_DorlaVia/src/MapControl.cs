@@ -266,9 +266,9 @@ namespace DorlaVia
         }
 
         /// <summary>
-        /// When the last child is a polygon, it removes that child, the one before it, and the last
-        /// SelectedLocation entry, then raises the change event. Otherwise it removes only the last
-        /// child, leaving the list untouched and raising no event.
+        /// When the last child is a picked point's layer, it removes that layer and the last
+        /// SelectedLocation entry, then raises the change event. When it is the DisplayLocation
+        /// marker, it removes only that child, leaving the list untouched and raising no event.
         /// </summary>
         private void btnRemoveLast_Click(object sender, RoutedEventArgs e)
         {
@@ -276,10 +276,9 @@ namespace DorlaVia
             {
                 int last = mapBing.Children.Count - 1;
 
-                if (mapBing.Children[last] is MapPolygon)
+                if (mapBing.Children[last] != PreLocation)
                 {
                     mapBing.Children.RemoveAt(last);
-                    mapBing.Children.RemoveAt(last - 1);
 
                     if (SelectedLocation != null && SelectedLocation.Count > 0)
                     {

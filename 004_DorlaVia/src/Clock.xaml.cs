@@ -85,7 +85,7 @@ namespace DorlaVia
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             // Stops ticking while hidden. Loaded starts it again.
-            timer.Stop();
+            timer?.Stop();
         }
 
         private void UserControl_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)

@@ -89,7 +89,7 @@ namespace DorlaVia
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            timer.Stop();
+            timer?.Stop();
         }
 
         private void UserControl_MouseEnter(object sender, MouseEventArgs e)

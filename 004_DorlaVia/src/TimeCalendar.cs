@@ -100,7 +100,7 @@ namespace DorlaVia
                        this.ShiftList = shifts;
                        // An empty list, or a first shift with no date, returns before any drawing
                        // and before LoadCompleted is raised.
-                       if (this.ShiftList.Count == 0)
+                       if (this.ShiftList == null || this.ShiftList.Count == 0)
                        {
                            return;
                        }
@@ -421,7 +421,7 @@ namespace DorlaVia
                                        int jump1 = (int)(sub_board1.X2 / w);
 
                                        int col2_ = (fricol + j) - jump1;
-                                       if (col2_ < fricol)
+                                       if (col2_ <= fricol)
                                        {
                                            int _jump1 = jump1;
                                            jump1 -= (fricol - col2_) + 1;

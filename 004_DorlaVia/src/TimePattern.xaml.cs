@@ -32,7 +32,7 @@ namespace DorlaVia
         /// <summary>
         /// Number of leading rows that hold only the acceptable margin reaching back before the
         /// first shift's day. UpdateDayCaptions starts dating this many days before StartDate. It
-        /// holds the value left by the last shift SetShifts processed, or the one given to
+        /// holds the value SetShifts found for the first shift, or the one given to
         /// UpdateDayCaptions.
         /// </summary>
         int PreDaysCount;
@@ -373,6 +373,7 @@ namespace DorlaVia
             // Rebuilds every row from the shifts list. Each shift can spill into earlier rows
             // through its before-margin and into later rows through its duration and after-margin.
             EmptyFirstDay = false;
+            PreDaysCount = 0;
             stpDays.Children.Clear();
             if (shifts == null || shifts.Count == 0) return;
             // lastID tracks the ID of the previous shift so that a repeated ID can decide when a
@@ -389,7 +390,6 @@ namespace DorlaVia
 
                 int nextday = 0;
                 int nextacceptday = 0;
-                PreDaysCount = 0;
                 int preday = 0;
 
                 // StartTime is parsed as a time of day, so start falls on today's date. Any day
@@ -847,6 +847,7 @@ namespace DorlaVia
             if (shifts != null)
             {
                 shifts.Clear();
+                SelectedShift.Clear();
                 EmptyFirstDay = false;
                 stpDays.Children.Clear();
                 tbkTotalDay.Text = "تعداد کل روزها : 0";

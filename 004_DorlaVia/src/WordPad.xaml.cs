@@ -180,9 +180,20 @@ namespace DorlaVia
                 Editing = true;
                 TextRange range = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
                 FileStream fStream = new FileStream(filename, FileMode.OpenOrCreate);
-                range.Load(fStream, DataFormats.XamlPackage);
-                fStream.Close();
-                Editing = false;
+                try
+                {
+                    range.Load(fStream, DataFormats.XamlPackage);
+                }
+                catch (Exception ex)
+                {
+                    // A file in another format is reported instead of thrown.
+                    BelroroUtils.ErrorHandler.ErrorHandle(ex);
+                }
+                finally
+                {
+                    fStream.Close();
+                    Editing = false;
+                }
             }
         }
         /// <summary>
@@ -288,7 +299,9 @@ namespace DorlaVia
                     var textRun = navigator.GetTextInRun(LogicalDirection.Forward);
                     if (!textFinded)
                     {
-                        // Only the first occurrence of the first character in a run is tried.
+                        // The first occurrence of the first character after the navigator is
+                        // tried; a mismatch tries again from the next character, a match goes on
+                        // after its end.
                         index = textRun.IndexOf(text[0]);
                         if (index > -1)
                         {
@@ -299,15 +312,15 @@ namespace DorlaVia
                                 textFinded = true;
                                 // The run ended before text did, so the search continues in the
                                 // next text run.
-                                end = navigator.GetPositionAtOffset(index);
+                                end = navigator.GetPositionAtOffset(index + 1 - len);
                             }
                             else if (result == 1)
                             {
                                 // found, we don't need looking to next parts
                                 len = 0;
                                 textFinded = false;
-                                end = navigator.GetPositionAtOffset(index);
-                                start = navigator.GetPositionAtOffset(len);
+                                end = navigator.GetPositionAtOffset(index - text.Length);
+                                start = navigator.GetPositionAtOffset(index, LogicalDirection.Forward);
 
                                 // A null or empty replace means highlight only.
                                 if (string.IsNullOrEmpty(replace))
@@ -318,6 +331,16 @@ namespace DorlaVia
                                 {
                                     Replace(end, start, replace);
                                 }
+                                navigator = start;
+                                continue;
+                            }
+                            else
+                            {
+                                // Mismatch: the search goes on from the character after this try's
+                                // first one.
+                                navigator = navigator.GetPositionAtOffset(index - len + 1);
+                                len = 0;
+                                continue;
                             }
                         }
                     }
@@ -332,7 +355,7 @@ namespace DorlaVia
                             // found, we don't need looking to next parts
                             len = 0;
                             textFinded = false;
-                            start = navigator.GetPositionAtOffset(index);
+                            start = navigator.GetPositionAtOffset(index, LogicalDirection.Forward);
                             if (string.IsNullOrEmpty(replace))
                             {
                                 HighlightText(end, start, highlight);
@@ -341,13 +364,17 @@ namespace DorlaVia
                             {
                                 Replace(end, start, replace);
                             }
+                            navigator = start;
+                            continue;
                         }
                         else if (result == -1)
                         {
-                            // Mismatch: the partial match is dropped and the next run starts a
-                            // fresh search.
+                            // Mismatch: the partial match is dropped and the search starts again
+                            // after its first character.
+                            navigator = end.GetPositionAtOffset(1);
                             len = 0;
                             textFinded = false;
+                            continue;
                         }
                     }
                 }

@@ -96,6 +96,7 @@ namespace DorlaVia
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            timer.Stop();
             NotificationClosed?.Invoke(this.ID);
         }
     }

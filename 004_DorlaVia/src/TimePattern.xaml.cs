@@ -22,6 +22,7 @@ namespace DorlaVia
         /// </summary>
         bool addednewday;
         bool EmptyFirstDay;
+        int PreDays;
         /// <summary>
         /// Set by the insert menu or the add button before InsertShift is raised: 0 appends, 1
         /// inserts after the first selected shift, and 2 inserts before it. AddShift reads the
@@ -32,8 +33,8 @@ namespace DorlaVia
         /// <summary>
         /// Number of leading rows that hold only the acceptable margin reaching back before the
         /// first shift's day. UpdateDayCaptions starts dating this many days before StartDate. It
-        /// holds the value SetShifts found for the first shift, or the one given to
-        /// UpdateDayCaptions.
+        /// holds the value SetShifts found for the first shift; the count given to
+        /// UpdateDayCaptions is kept apart in PreDays.
         /// </summary>
         int PreDaysCount;
         /// <summary>
@@ -648,7 +649,7 @@ namespace DorlaVia
         }
         public void UpdateDayCaptions(string StartDate, int PreDays)
         {
-            this.PreDaysCount = PreDays;
+            this.PreDays = PreDays;
             this.StartDate = StartDate;
             UpdateDayCaptions();
         }

@@ -92,10 +92,10 @@ namespace PrileTro
     public class cls_TestDll
     {
         [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "LoadLibrary")]
-        public static extern int LoadLibrary(string lpLibFileName);
+        public static extern IntPtr LoadLibrary(string lpLibFileName);
 
         [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "FreeLibrary")]
-        public static extern bool FreeLibrary(int hLibModule);
+        public static extern bool FreeLibrary(IntPtr hLibModule);
 
         /// <summary>
         /// Loads the library through the normal Windows search and frees it at once, so the result
@@ -103,12 +103,12 @@ namespace PrileTro
         /// </summary>
         public bool IsDllRegistered(string DllName)
         {
-            int vLibModule = LoadLibrary(DllName);
+            IntPtr vLibModule = LoadLibrary(DllName);
 
-            if (vLibModule > 0)
+            if (vLibModule != IntPtr.Zero)
                 FreeLibrary(vLibModule);
 
-            return vLibModule > 0;
+            return vLibModule != IntPtr.Zero;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 
@@ -6,9 +7,9 @@ namespace PrileTro
     public class TestDll
     {
         [DllImport("kernel32")]
-        public static extern int LoadLibrary(string lpLibFileName);// Return: 0 If unsuccessful
+        public static extern IntPtr LoadLibrary(string lpLibFileName);// Return: 0 If unsuccessful
         [DllImport("kernel32")]
-        public static extern bool FreeLibrary(int hLibModule);
+        public static extern bool FreeLibrary(IntPtr hLibModule);
 
         /// <summary>
         /// Loads the library only to test it and frees the handle at once, so the check leaves
@@ -16,12 +17,12 @@ namespace PrileTro
         /// </summary>
         public bool IsDllRegistered(string DllName)
         {
-            int lib = LoadLibrary(DllName);
-            if (lib > 0)
+            IntPtr lib = LoadLibrary(DllName);
+            if (lib != IntPtr.Zero)
                 FreeLibrary(lib);
 
 
-            if (lib > 0)
+            if (lib != IntPtr.Zero)
                 return true;
             return false;
         }

@@ -1028,6 +1028,7 @@ namespace Updator
 
                 if (cls_PublicClass.NewVersion == "")
                 {
+                    Start_Stop_Service(true);
                     MessageBox.Show("ورژنی برای نرم افزار یافت نشد", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Stop, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     this.Cursor = Cursors.Default;
                     btn_Update.Enabled = true;
@@ -1038,6 +1039,7 @@ namespace Updator
                 Response<cls_BeforDownload> _Response = await cls_PublicClass.ListFileAsync(cls_PublicClass.SoftwareName);
                 if (!_Response.IsSuccess)
                 {
+                    Start_Stop_Service(true);
                     cls_WriteToFile.WriteToFileError(_Response.Message, cls_PublicClass.LogPath_Error);
 
                     MessageBox.Show("خطا در دریافت لیست فایل", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Stop, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
@@ -1052,6 +1054,7 @@ namespace Updator
                     int newVersion = int.Parse(cls_PublicClass.NewVersion.Trim().Replace(".", ""));
                     if (currentVersion >= newVersion)
                     {
+                        Start_Stop_Service(true);
                         this.Invoke(new Action(() =>
                         {
                             this.Cursor = Cursors.Default;
@@ -1179,6 +1182,7 @@ namespace Updator
                         }
                         if (ErrorComplete)
                         {
+                            Start_Stop_Service(true);
                             this.Invoke(new Action(() =>
                             {
                                 this.Cursor = Cursors.Default;

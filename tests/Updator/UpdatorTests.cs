@@ -123,6 +123,23 @@ namespace Tests.Updator
         }
 
         [Fact]
+        public void Update_on_the_newest_version_starts_again_the_services_it_stopped()
+        {
+            string log = Path.Combine(cls_PublicClass.LogPath_Error, DateTime.Now.ToString("yyyy-MM-dd") + ".txt");
+            Func<string> read = () => File.Exists(log) ? File.ReadAllText(log) : "";
+            int before = read().Length;
+            cls_PublicClass.SetCurrentVersion("3.0.0.2");
+            using (UpdatorWindow window = Loaded())
+            {
+                // As where the Online service ran when the update stopped it; here starting it is only logged.
+                typeof(global::Updator.Form_Updator).GetField("Running_Online", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window.Form, true);
+                window.Call("btn_Update_Click");
+                UpdatorWindow.WaitFor(() => window.Said("از آخرین نسخه"));
+                UpdatorWindow.WaitFor(() => read().Substring(before).Contains("Start ServiceBelroro_Online"), 10);
+            }
+        }
+
+        [Fact]
         public void Update_without_download_copies_the_extracted_update_again()
         {
             Extracted();

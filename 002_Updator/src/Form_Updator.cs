@@ -999,6 +999,7 @@ namespace Updator
                 Count = 0;
                 downSize = 0;
                 TotalDown = 0;
+                progressBar1.Value = 0;
                 FirstDown.Clear();
                 ErrorComplete = false;
                 if (!Start_Stop_Service(false))

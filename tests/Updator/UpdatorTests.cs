@@ -123,6 +123,23 @@ namespace Tests.Updator
         }
 
         [Fact]
+        public void A_second_update_counts_its_progress_from_zero()
+        {
+            cls_PublicClass.SetCurrentVersion("3.0.0.1");
+            using (UpdatorWindow window = Loaded())
+            {
+                window.Call("btn_Update_Click");
+                UpdatorWindow.WaitFor(() => Installed() == "3.0.0.2", 120);
+                cls_PublicClass.SetCurrentVersion("3.0.0.1");
+                window.Call("btn_Update_Click");
+                UpdatorWindow.WaitFor(() => Installed() == "3.0.0.2", 120);
+
+                string[] downloaded = window.Text("lblBytesReceived").Split(' ');
+                Assert.Equal(downloaded[4], downloaded[1]);
+            }
+        }
+
+        [Fact]
         public void Update_on_the_newest_version_starts_again_the_services_it_stopped()
         {
             string log = Path.Combine(cls_PublicClass.LogPath_Error, DateTime.Now.ToString("yyyy-MM-dd") + ".txt");

@@ -890,7 +890,7 @@ namespace Updator
                 {
                     foreach (System.Diagnostics.Process Myproc in System.Diagnostics.Process.GetProcesses())
                     {
-                        if (Myproc.ProcessName.Contains(Processname))
+                        if (string.Equals(Myproc.ProcessName, Processname, StringComparison.OrdinalIgnoreCase))
                         {
                             Myproc.Kill();
                         }

@@ -157,6 +157,22 @@ namespace Tests.Updator
         }
 
         [Fact]
+        public void Start_leaves_running_another_program_whose_name_holds_the_product_name()
+        {
+            string other = Path.Combine(Path.GetTempPath(), "ZenlazaTool_" + Guid.NewGuid().ToString("N"), "ZenlazaTool");
+            Directory.CreateDirectory(Path.GetDirectoryName(other));
+            File.Copy("/bin/sleep", other);
+            Process.Start("chmod", "+x " + other).WaitForExit();
+            using (Process running = Process.Start(other, "120"))
+            {
+                using (UpdatorWindow window = Loaded())
+                    Assert.False(running.HasExited);
+                running.Kill();
+            }
+            Directory.Delete(Path.GetDirectoryName(other), true);
+        }
+
+        [Fact]
         public void Update_without_download_copies_the_extracted_update_again()
         {
             Extracted();

@@ -563,7 +563,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_Public.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_Public.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_Public.Refresh();
                             }
                             catch (Exception)
@@ -572,7 +572,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_PushZKT.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_PushZKT.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_PushZKT.Refresh();
                             }
                             catch (Exception)
@@ -582,7 +582,7 @@ namespace Updator
 
                             try
                             {
-                                cls_Public.ServiceBelroro_ZKT.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_ZKT.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_ZKT.Refresh();
 
                             }
@@ -592,7 +592,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_Suprema.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_Suprema.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_Suprema.Refresh();
                             }
                             catch (Exception)
@@ -601,7 +601,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_TrustOne.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_TrustOne.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_TrustOne.Refresh();
                             }
                             catch (Exception)
@@ -610,7 +610,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_Virdi.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_Virdi.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_Virdi.Refresh();
                             }
                             catch (Exception)
@@ -619,7 +619,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_Timmy.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_Timmy.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_Timmy.Refresh();
                             }
                             catch (Exception)
@@ -735,9 +735,9 @@ namespace Updator
                                 cls_WriteToFile.WriteToFileError("Error in Function Start_Stop_Service=> Stop ServiceBelroro_Online=>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
                             }
 
-                            cls_Public.ServiceBelroro_TcpClient.WaitForStatus(ServiceControllerStatus.Stopped);
+                            cls_Public.ServiceBelroro_TcpClient.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                             cls_Public.ServiceBelroro_TcpClient.Refresh();
-                            cls_Public.ServiceBelroro_Online.WaitForStatus(ServiceControllerStatus.Stopped);
+                            cls_Public.ServiceBelroro_Online.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                             cls_Public.ServiceBelroro_Online.Refresh();
 
 
@@ -780,7 +780,7 @@ namespace Updator
                                 cls_WriteToFile.WriteToFileError("Error in Function Start_Stop_Service=> Stop ServiceBelroro_Online=>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
                             }
 
-                            cls_Public.ServiceBelroro_Online.WaitForStatus(ServiceControllerStatus.Stopped);
+                            cls_Public.ServiceBelroro_Online.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                             cls_Public.ServiceBelroro_Online.Refresh();
 
 

@@ -186,6 +186,7 @@ namespace Updator
                     }
                     System.Diagnostics.Debug.WriteLine("Error in Function UpdateApp =>" + Environment.NewLine + "Unzip file " + zipFileName + ex.ToString());
                     cls_WriteToFile.WriteToFileError("Error in Function UpdateApp(Unzip file " + zipFileName + ")  =>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
+                    StrMsg.Add("Error in Function UpdateApp(Unzip file " + zipFileName + ")  =>" + Environment.NewLine + ex.Message);
                 }
 
             }

@@ -140,6 +140,21 @@ namespace Tests.Updator
         }
 
         [Fact]
+        public void An_archive_that_does_not_extract_is_reported_and_the_version_kept()
+        {
+            File.WriteAllText(Path.Combine(server.Root, "Zenlaza", "Update", "Files", "3002.zip"), "not a zip");
+            cls_PublicClass.SetCurrentVersion("3.0.0.1");
+            using (UpdatorWindow window = Loaded())
+            {
+                window.Call("btn_Update_Click");
+                UpdatorWindow.WaitFor(() => window.Said("با خطا همراه گردید") || Installed() == "3.0.0.2", 120);
+
+                Assert.True(window.Said("3002.zip"));
+                Assert.Equal("3.0.0.1", Installed());
+            }
+        }
+
+        [Fact]
         public void Update_on_the_newest_version_starts_again_the_services_it_stopped()
         {
             string log = Path.Combine(cls_PublicClass.LogPath_Error, DateTime.Now.ToString("yyyy-MM-dd") + ".txt");

@@ -186,6 +186,7 @@ namespace Updator
                     }
                     System.Diagnostics.Debug.WriteLine("Error in Function UpdateApp =>" + Environment.NewLine + "Unzip file " + zipFileName + ex.ToString());
                     cls_WriteToFile.WriteToFileError("Error in Function UpdateApp(Unzip file " + zipFileName + ")  =>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
+                    StrMsg.Add("Error in Function UpdateApp(Unzip file " + zipFileName + ")  =>" + Environment.NewLine + ex.Message);
                 }
 
             }
@@ -563,7 +564,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_Public.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_Public.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_Public.Refresh();
                             }
                             catch (Exception)
@@ -572,7 +573,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_PushZKT.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_PushZKT.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_PushZKT.Refresh();
                             }
                             catch (Exception)
@@ -582,7 +583,7 @@ namespace Updator
 
                             try
                             {
-                                cls_Public.ServiceBelroro_ZKT.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_ZKT.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_ZKT.Refresh();
 
                             }
@@ -592,7 +593,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_Suprema.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_Suprema.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_Suprema.Refresh();
                             }
                             catch (Exception)
@@ -601,7 +602,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_TrustOne.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_TrustOne.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_TrustOne.Refresh();
                             }
                             catch (Exception)
@@ -610,7 +611,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_Virdi.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_Virdi.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_Virdi.Refresh();
                             }
                             catch (Exception)
@@ -619,7 +620,7 @@ namespace Updator
                             }
                             try
                             {
-                                cls_Public.ServiceBelroro_Timmy.WaitForStatus(ServiceControllerStatus.Stopped);
+                                cls_Public.ServiceBelroro_Timmy.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 cls_Public.ServiceBelroro_Timmy.Refresh();
                             }
                             catch (Exception)
@@ -735,9 +736,9 @@ namespace Updator
                                 cls_WriteToFile.WriteToFileError("Error in Function Start_Stop_Service=> Stop ServiceBelroro_Online=>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
                             }
 
-                            cls_Public.ServiceBelroro_TcpClient.WaitForStatus(ServiceControllerStatus.Stopped);
+                            cls_Public.ServiceBelroro_TcpClient.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                             cls_Public.ServiceBelroro_TcpClient.Refresh();
-                            cls_Public.ServiceBelroro_Online.WaitForStatus(ServiceControllerStatus.Stopped);
+                            cls_Public.ServiceBelroro_Online.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                             cls_Public.ServiceBelroro_Online.Refresh();
 
 
@@ -780,7 +781,7 @@ namespace Updator
                                 cls_WriteToFile.WriteToFileError("Error in Function Start_Stop_Service=> Stop ServiceBelroro_Online=>" + Environment.NewLine + ex.ToString(), cls_PublicClass.LogPath_Error);
                             }
 
-                            cls_Public.ServiceBelroro_Online.WaitForStatus(ServiceControllerStatus.Stopped);
+                            cls_Public.ServiceBelroro_Online.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                             cls_Public.ServiceBelroro_Online.Refresh();
 
 
@@ -890,7 +891,7 @@ namespace Updator
                 {
                     foreach (System.Diagnostics.Process Myproc in System.Diagnostics.Process.GetProcesses())
                     {
-                        if (Myproc.ProcessName.Contains(Processname))
+                        if (string.Equals(Myproc.ProcessName, Processname, StringComparison.OrdinalIgnoreCase))
                         {
                             Myproc.Kill();
                         }
@@ -999,6 +1000,7 @@ namespace Updator
                 Count = 0;
                 downSize = 0;
                 TotalDown = 0;
+                progressBar1.Value = 0;
                 FirstDown.Clear();
                 ErrorComplete = false;
                 if (!Start_Stop_Service(false))
@@ -1028,6 +1030,7 @@ namespace Updator
 
                 if (cls_PublicClass.NewVersion == "")
                 {
+                    Start_Stop_Service(true);
                     MessageBox.Show("ورژنی برای نرم افزار یافت نشد", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Stop, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     this.Cursor = Cursors.Default;
                     btn_Update.Enabled = true;
@@ -1038,6 +1041,7 @@ namespace Updator
                 Response<cls_BeforDownload> _Response = await cls_PublicClass.ListFileAsync(cls_PublicClass.SoftwareName);
                 if (!_Response.IsSuccess)
                 {
+                    Start_Stop_Service(true);
                     cls_WriteToFile.WriteToFileError(_Response.Message, cls_PublicClass.LogPath_Error);
 
                     MessageBox.Show("خطا در دریافت لیست فایل", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Stop, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
@@ -1052,6 +1056,7 @@ namespace Updator
                     int newVersion = int.Parse(cls_PublicClass.NewVersion.Trim().Replace(".", ""));
                     if (currentVersion >= newVersion)
                     {
+                        Start_Stop_Service(true);
                         this.Invoke(new Action(() =>
                         {
                             this.Cursor = Cursors.Default;
@@ -1179,6 +1184,7 @@ namespace Updator
                         }
                         if (ErrorComplete)
                         {
+                            Start_Stop_Service(true);
                             this.Invoke(new Action(() =>
                             {
                                 this.Cursor = Cursors.Default;

@@ -123,6 +123,71 @@ namespace Tests.Updator
         }
 
         [Fact]
+        public void A_second_update_counts_its_progress_from_zero()
+        {
+            cls_PublicClass.SetCurrentVersion("3.0.0.1");
+            using (UpdatorWindow window = Loaded())
+            {
+                window.Call("btn_Update_Click");
+                UpdatorWindow.WaitFor(() => Installed() == "3.0.0.2", 120);
+                cls_PublicClass.SetCurrentVersion("3.0.0.1");
+                window.Call("btn_Update_Click");
+                UpdatorWindow.WaitFor(() => Installed() == "3.0.0.2", 120);
+
+                string[] downloaded = window.Text("lblBytesReceived").Split(' ');
+                Assert.Equal(downloaded[4], downloaded[1]);
+            }
+        }
+
+        [Fact]
+        public void An_archive_that_does_not_extract_is_reported_and_the_version_kept()
+        {
+            File.WriteAllText(Path.Combine(server.Root, "Zenlaza", "Update", "Files", "3002.zip"), "not a zip");
+            cls_PublicClass.SetCurrentVersion("3.0.0.1");
+            using (UpdatorWindow window = Loaded())
+            {
+                window.Call("btn_Update_Click");
+                UpdatorWindow.WaitFor(() => window.Said("با خطا همراه گردید") || Installed() == "3.0.0.2", 120);
+
+                Assert.True(window.Said("3002.zip"));
+                Assert.Equal("3.0.0.1", Installed());
+            }
+        }
+
+        [Fact]
+        public void Update_on_the_newest_version_starts_again_the_services_it_stopped()
+        {
+            string log = Path.Combine(cls_PublicClass.LogPath_Error, DateTime.Now.ToString("yyyy-MM-dd") + ".txt");
+            Func<string> read = () => File.Exists(log) ? File.ReadAllText(log) : "";
+            int before = read().Length;
+            cls_PublicClass.SetCurrentVersion("3.0.0.2");
+            using (UpdatorWindow window = Loaded())
+            {
+                // As where the Online service ran when the update stopped it; here starting it is only logged.
+                typeof(global::Updator.Form_Updator).GetField("Running_Online", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window.Form, true);
+                window.Call("btn_Update_Click");
+                UpdatorWindow.WaitFor(() => window.Said("از آخرین نسخه"));
+                UpdatorWindow.WaitFor(() => read().Substring(before).Contains("Start ServiceBelroro_Online"), 10);
+            }
+        }
+
+        [Fact]
+        public void Start_leaves_running_another_program_whose_name_holds_the_product_name()
+        {
+            string other = Path.Combine(Path.GetTempPath(), "ZenlazaTool_" + Guid.NewGuid().ToString("N"), "ZenlazaTool");
+            Directory.CreateDirectory(Path.GetDirectoryName(other));
+            File.Copy("/bin/sleep", other);
+            Process.Start("chmod", "+x " + other).WaitForExit();
+            using (Process running = Process.Start(other, "120"))
+            {
+                using (UpdatorWindow window = Loaded())
+                    Assert.False(running.HasExited);
+                running.Kill();
+            }
+            Directory.Delete(Path.GetDirectoryName(other), true);
+        }
+
+        [Fact]
         public void Update_without_download_copies_the_extracted_update_again()
         {
             Extracted();

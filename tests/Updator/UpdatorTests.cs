@@ -20,7 +20,7 @@ namespace Tests.Updator
         private readonly string bin = ProgramFolder();
         private readonly string spUpdator = Path.Combine(Path.GetTempPath(), "SpUpdator");
         private readonly string address = cls_PublicClass.ServerAddress;
-        // The installed version as the build ships it beside the program (001_BraveDor/Version.txt).
+        // The installed version as the build ships it beside the program (BraveDor/Version.txt).
         private readonly string shipped;
 
         public UpdatorTests()

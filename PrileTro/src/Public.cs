@@ -1,6 +1,6 @@
 /*
- * Declares shared enumerations for sync actions, device commands, device lookups, activation
- * results, batch results and user roles.
+ * Declares shared enumerations for sync actions, access-control data types, device commands, device
+ * lookups, activation results and user roles.
  */
 using System;
 using System.Data.SqlClient;

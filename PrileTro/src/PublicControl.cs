@@ -1,6 +1,6 @@
 /*
- * Declares enumerations for message kinds, how a response is delivered, notification channels,
- * device status lookups, and message box icons and buttons.
+ * Declares the event that carries read data with its response and message kinds, and enumerations
+ * for notification channels, device status lookups, and message box icons and buttons.
  */
 using PrileTro;
 using Newtonsoft.Json;

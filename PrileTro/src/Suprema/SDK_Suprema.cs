@@ -210,7 +210,7 @@ namespace PrileTro.Suprema
 
         #endregion
 
-        #region region MyRegion
+        #region Device
 
         /// <summary>
         /// Order matters: the SSL handler must be registered before BS2_Initialize, and the device
@@ -367,7 +367,7 @@ namespace PrileTro.Suprema
                 uint i = 0;
                 // Walks the native array with a stride of size_be; the third record starts at
                 // eventBuf + 2 * size_be.
-                for (Int64 element_item = 0; element_item < (long)numEvent; element_item++)
+                for (Int64 element_item = 0; element_item < numEvent; element_item++)
                 {
                     // Progress counts from 1, so the last report equals numEvent.
                     i++;
@@ -411,7 +411,7 @@ namespace PrileTro.Suprema
         /// </summary>
         private bool GetLogMsg(BS2Event eventLog, ref string Msg, ref List<Cls_Log> LstLog)
         {
-            bool Flage = false;
+            bool added = false;
             try
             {
                 switch ((BS2EventCodeEnum)eventLog.code)
@@ -450,7 +450,7 @@ namespace PrileTro.Suprema
                             clslog.Att_InOutMode = 0;
 
                             LstLog.Add(clslog);
-                            Flage = true;
+                            added = true;
                         }
                         break;
            
@@ -465,7 +465,7 @@ namespace PrileTro.Suprema
             {
 
             }
-            return Flage;
+            return added;
 
 
 
@@ -534,9 +534,7 @@ namespace PrileTro.Suprema
         /// </summary>
         public BS2ErrorCode DeleteLogData()
         {
-            BS2ErrorCode sdkResult;
-            sdkResult = (BS2ErrorCode)API.BS2_ClearLog(sdkContext, deviceID);
-            return sdkResult;
+            return (BS2ErrorCode)API.BS2_ClearLog(sdkContext, deviceID);
 
         }
 

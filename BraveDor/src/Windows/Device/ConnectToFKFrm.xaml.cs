@@ -33,14 +33,14 @@ namespace BraveDor.Windows.Device
         public ConnectToFKFrm()
         {
             InitializeComponent();
-            // Loads saved devices after the window shows. Only DType 3 devices are listed for this
+            // Loads saved devices after the window shows. Only FK devices are listed for this
             // clock kind.
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
                 try 
                 {
                 DeviceList = Device_Tbl.SelectAll();
-                cbxDev.ItemsSource = DeviceList.Where(r => r.DType == 3).ToList();
+                cbxDev.ItemsSource = DeviceList.Where(r => r.DType == (int)DType.FK).ToList();
                 }
                 catch (Exception ex)
                 {

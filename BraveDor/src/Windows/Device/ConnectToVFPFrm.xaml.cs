@@ -51,8 +51,8 @@ namespace BraveDor.Windows.Device
                   try
                   {
                       var devs = Device_Tbl.SelectAll();
-                      // Only devices with DType 8 are listed for this clock kind.
-                      cbxDev.ItemsSource = devs.Where(r => r.DType == 8).ToList();
+                      // Only VingerPrint devices are listed for this clock kind.
+                      cbxDev.ItemsSource = devs.Where(r => r.DType == (int)DType.VingerPrint).ToList();
                   }
                   catch (Exception ex)
                   {

@@ -64,8 +64,8 @@ namespace BraveDor.Windows.Device
                 try
                 {
                     DeviceList = Device_Tbl.SelectAll();
-                    // Only devices whose DType is 10 are offered.
-                    cbxDev.ItemsSource = DeviceList.Where(r => r.DType == 10).ToList();
+                    // Only FR602 devices are offered.
+                    cbxDev.ItemsSource = DeviceList.Where(r => r.DType == (int)DType.FR602).ToList();
                 }
                 catch (Exception ex)
                 {

@@ -23,7 +23,7 @@ namespace BraveDor.Windows
         DateTime EDate;
         Attendance_Tbl preRec = new Attendance_Tbl() { ADate = "1300/01/01", ATime = "12:00", CardNo = 0 };
         List<Attendance_Tbl> IODataLst = new List<Attendance_Tbl>();
-        string bd, ed, pa;
+        string bd, ed, filePath;
         string[] strcard;
 
         List<Personnel_Tbl> PersonnelList;
@@ -43,7 +43,7 @@ namespace BraveDor.Windows
         {
             bd = bDate;
             ed = eDate;
-            pa = path;
+            filePath = path;
             InitializeComponent();
 
             // Runs at Background priority after construction, so PersonnelList is null until it
@@ -191,9 +191,9 @@ namespace BraveDor.Windows
                             preRec = adb;
 
                         }
-                        catch (Exception XX)
+                        catch (Exception ex)
                         {
-                            ErrorHandler.ErrorHandle(XX, true);
+                            ErrorHandler.ErrorHandle(ex, true);
                         }
                         IODataLst.Add(adb);
                     }
@@ -338,8 +338,7 @@ namespace BraveDor.Windows
                     // that changes; the row is never added to dtCol and serves only as a typed
                     // field bag.
                     if (r == null) return;
-                    bool ccc = CheckedDate(r, strcard);
-                    if (ccc == false)
+                    if (CheckedDate(r, strcard) == false)
                     {
                         return;
                     }
@@ -360,19 +359,19 @@ namespace BraveDor.Windows
             prgRegi.Maximum = 4;
             // Stored records for the range are deleted once the new ones are built, so an import
             // that yields nothing still leaves the range empty; a failed pairing keeps them.
-            List<IOInfo_Tbl> iioo = RegisterAttendanceToIOInfoTbl(IODataLst, dpkBDate.DateString, dpkEDate.DateString);
-            if (iioo != null)
+            List<IOInfo_Tbl> ioInfos = RegisterAttendanceToIOInfoTbl(IODataLst, dpkBDate.DateString, dpkEDate.DateString);
+            if (ioInfos != null)
                 IOInfo_Tbl.DeleteByDateRange(dpkBDate.DateString, dpkEDate.DateString);
-            if (iioo != null && iioo.Count > 0)
+            if (ioInfos != null && ioInfos.Count > 0)
             {
                 tbkStatus.Text = "وضعیت : در حال ثبت اطلاعات ...";
                 prgRegi.Value = 1;
                 Utils.UpdateUI();
                 // A bulk insert failure falls back to inserting rows one by one, so a single bad
                 // row does not lose the rest.
-                if (!IOInfo_Tbl.Insert(Utils.ToDataTable<IOInfo_Tbl>(iioo)))
+                if (!IOInfo_Tbl.Insert(Utils.ToDataTable<IOInfo_Tbl>(ioInfos)))
                 {
-                    foreach (var ioOne in iioo)
+                    foreach (var ioOne in ioInfos)
                     {
                         IOInfo_Tbl.Insert(ioOne);
                     }
@@ -388,9 +387,9 @@ namespace BraveDor.Windows
 
                 new PersianMessageBox().Show("عملیات با موفقیت انجام شد.", "پیام", PMBButtons.OK, PMBIcons.Notification);
                 dgrIOInfo.ItemsSource = null;
-                dgrIOInfo.ItemsSource = iioo;
+                dgrIOInfo.ItemsSource = ioInfos;
             }
-            else if (iioo != null)
+            else if (ioInfos != null)
             {
                 tbkStatus.Text = "وضعیت : هیچ ورود و خروجی در این بازه یافت نشد!";
                 new PersianMessageBox().Show("هیچ ورود و خروجی در این بازه یافت نشد!", "خطا", PMBButtons.OK, PMBIcons.Error);
@@ -702,7 +701,7 @@ namespace BraveDor.Windows
             // Preselects the first real format (FK), and the Load button is enabled even when no
             // path was passed in.
             cbxFileType.SelectedIndex = 1;
-            tbxAddress.Text = pa;
+            tbxAddress.Text = filePath;
             btnLoad.IsEnabled = true;
         }
 

@@ -295,7 +295,7 @@ namespace BraveDor.Windows
 
         private void CbxMarriageState_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            // Indexes 0 and 2 are single and other. For these, the marriage date is locked and
+            // Indexes 0 and 2 are single and divorced. For these, the marriage date is locked and
             // filled with today's Shamsi date, so a date is still saved even though it does not
             // apply.
             if (cbxMarriageState.SelectedIndex == 0 || cbxMarriageState.SelectedIndex == 2)

@@ -157,7 +157,7 @@ namespace BraveDor.Windows
         private void BtnEdi_Click(object sender, RoutedEventArgs e)
         {
             ShiftType_Tbl vShiftType = dgrShiftType.SelectedItem as ShiftType_Tbl;
-            // The checks above require a row to be selected. With no selection, vShiftType would
+            // The check below requires a row to be selected. With no selection, vShiftType would
             // be null when the fields are copied into it.
             if (dgrShiftType.SelectedItem == null)
             {

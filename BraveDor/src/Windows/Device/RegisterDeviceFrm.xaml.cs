@@ -13,7 +13,7 @@ using Window = System.Windows.Window;
 namespace BraveDor.Windows.Device
 {
     /// <summary>
-    /// Interaction logic for Widows/Device/RegisterDeviceFrm
+    /// Interaction logic for Windows/Device/RegisterDeviceFrm
     /// </summary>
     public partial class RegisterDeviceFrm : BelroroWindow
     {

@@ -170,8 +170,8 @@ namespace BraveDor.Windows
 
                 // A duplicate means the same person, date and both times; the same day with
                 // different times is still allowed.
-                var dta = IOInfoList.Where(r => r.PersonnelID == data.PersonnelID && r.IODate == data.IODate && r.BeginTime == data.BeginTime && r.EndTime == data.EndTime).FirstOrDefault();
-                if (dta != null)
+                var duplicate = IOInfoList.Where(r => r.PersonnelID == data.PersonnelID && r.IODate == data.IODate && r.BeginTime == data.BeginTime && r.EndTime == data.EndTime).FirstOrDefault();
+                if (duplicate != null)
                 {
                     new PersianMessageBox().Show("چنین ورود خروجی قبلا ثبت شده است.", "خطا", PMBButtons.OK, PMBIcons.Error);
                     return;

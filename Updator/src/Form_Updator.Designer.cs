@@ -20,7 +20,7 @@ namespace Updator
             this.lblBytesReceived = new System.Windows.Forms.Label();
             this.lblCount = new System.Windows.Forms.Label();
             this.lblCheck = new System.Windows.Forms.Label();
-            this.progressBar1 = new System.Windows.Forms.ProgressBar();
+            this.progressBarDownload = new System.Windows.Forms.ProgressBar();
             this.btn_OpenPrimarySoftware = new System.Windows.Forms.Button();
             this.btn_Save = new System.Windows.Forms.Button();
             this.btn_UpdateNoDownload = new System.Windows.Forms.Button();
@@ -55,7 +55,7 @@ namespace Updator
             this.UpdatePanel.Controls.Add(this.lblBytesReceived);
             this.UpdatePanel.Controls.Add(this.lblCount);
             this.UpdatePanel.Controls.Add(this.lblCheck);
-            this.UpdatePanel.Controls.Add(this.progressBar1);
+            this.UpdatePanel.Controls.Add(this.progressBarDownload);
             this.UpdatePanel.Controls.Add(this.btn_OpenPrimarySoftware);
             this.UpdatePanel.Controls.Add(this.btn_Save);
             this.UpdatePanel.Controls.Add(this.btn_UpdateNoDownload);
@@ -105,12 +105,12 @@ namespace Updator
             this.lblCheck.Size = new System.Drawing.Size(476, 56);
             this.lblCheck.TabIndex = 62;
             // 
-            // progressBar1
+            // progressBarDownload
             // 
-            this.progressBar1.Location = new System.Drawing.Point(8, 250);
-            this.progressBar1.Name = "progressBar1";
-            this.progressBar1.Size = new System.Drawing.Size(476, 23);
-            this.progressBar1.TabIndex = 65;
+            this.progressBarDownload.Location = new System.Drawing.Point(8, 250);
+            this.progressBarDownload.Name = "progressBarDownload";
+            this.progressBarDownload.Size = new System.Drawing.Size(476, 23);
+            this.progressBarDownload.TabIndex = 65;
             // 
             // btn_OpenPrimarySoftware
             // 
@@ -384,7 +384,7 @@ namespace Updator
         private System.Windows.Forms.Label lblBytesReceived;
         private System.Windows.Forms.Label lblCount;
         private System.Windows.Forms.Label lblCheck;
-        private System.Windows.Forms.ProgressBar progressBar1;
+        private System.Windows.Forms.ProgressBar progressBarDownload;
         private System.Windows.Forms.Button btn_OpenPrimarySoftware;
         private System.Windows.Forms.Button btn_Save;
         private System.Windows.Forms.Button btn_UpdateNoDownload;

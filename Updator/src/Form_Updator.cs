@@ -53,7 +53,7 @@ namespace Updator
                         FirstDown f = FirstDown.FirstOrDefault(a => a.FileName == FileName);
                         if (f == null)
                         {
-                            progressBar1.Value = progressBar1.Value + int.Parse(Math.Truncate(BytesIn).ToString());
+                            progressBarDownload.Value = progressBarDownload.Value + int.Parse(Math.Truncate(BytesIn).ToString());
                             FirstDown.Add(new FirstDown()
                             {
                                 FileName = FileName,
@@ -64,10 +64,10 @@ namespace Updator
                         {
                             double diff = BytesIn - f.FileSize_Down;
 
-                            progressBar1.Value = progressBar1.Value + int.Parse(Math.Truncate(diff).ToString());
+                            progressBarDownload.Value = progressBarDownload.Value + int.Parse(Math.Truncate(diff).ToString());
                             f.FileSize_Down = BytesIn;
                         }
-                        double z = Math.Round((progressBar1.Value / 1024.0 / 1024.0), 3);
+                        double z = Math.Round((progressBarDownload.Value / 1024.0 / 1024.0), 3);
 
                         lblBytesReceived.Text = "Downloaded " + z.ToString() + " MB of " + TotalDown.ToString() + " MB";
                     }));
@@ -1000,7 +1000,7 @@ namespace Updator
                 Count = 0;
                 downSize = 0;
                 TotalDown = 0;
-                progressBar1.Value = 0;
+                progressBarDownload.Value = 0;
                 FirstDown.Clear();
                 ErrorComplete = false;
                 if (!Start_Stop_Service(false))
@@ -1128,8 +1128,8 @@ namespace Updator
                             if (downSize != 0)
                             {
                                 lblBytesReceived.Text = "Downloaded " + 0.ToString() + " MB of " + TotalDown.ToString() + " MB";
-                                progressBar1.Minimum = 0;
-                                progressBar1.Maximum = (int)downSize;
+                                progressBarDownload.Minimum = 0;
+                                progressBarDownload.Maximum = (int)downSize;
                             }
                         }));
 

@@ -25,8 +25,8 @@ namespace Updator
             this.btn_Save = new System.Windows.Forms.Button();
             this.btn_UpdateNoDownload = new System.Windows.Forms.Button();
             this.btn_Update = new System.Windows.Forms.Button();
-            this.label1 = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblCurrentVerTitle = new System.Windows.Forms.Label();
+            this.lblNewVerTitle = new System.Windows.Forms.Label();
             this.lblCurentVer = new System.Windows.Forms.Label();
             this.lblNewVer = new System.Windows.Forms.Label();
             this.panel1 = new System.Windows.Forms.Panel();
@@ -38,7 +38,7 @@ namespace Updator
             this.panel2 = new System.Windows.Forms.Panel();
             this.btn_ChIpServer = new System.Windows.Forms.Button();
             this.txt_IPSever = new System.Windows.Forms.TextBox();
-            this.label3 = new System.Windows.Forms.Label();
+            this.lblServerAddress = new System.Windows.Forms.Label();
             this.UpdatePanel.SuspendLayout();
             this.panel1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
@@ -60,8 +60,8 @@ namespace Updator
             this.UpdatePanel.Controls.Add(this.btn_Save);
             this.UpdatePanel.Controls.Add(this.btn_UpdateNoDownload);
             this.UpdatePanel.Controls.Add(this.btn_Update);
-            this.UpdatePanel.Controls.Add(this.label1);
-            this.UpdatePanel.Controls.Add(this.label2);
+            this.UpdatePanel.Controls.Add(this.lblCurrentVerTitle);
+            this.UpdatePanel.Controls.Add(this.lblNewVerTitle);
             this.UpdatePanel.Controls.Add(this.lblCurentVer);
             this.UpdatePanel.Controls.Add(this.lblNewVer);
             this.UpdatePanel.Location = new System.Drawing.Point(379, 6);
@@ -184,29 +184,29 @@ namespace Updator
             this.btn_Update.UseVisualStyleBackColor = false;
             this.btn_Update.Click += new System.EventHandler(this.btn_Update_Click);
             // 
-            // label1
+            // lblCurrentVerTitle
             // 
-            this.label1.BackColor = System.Drawing.Color.Transparent;
-            this.label1.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.label1.Location = new System.Drawing.Point(87, 15);
-            this.label1.Name = "label1";
-            this.label1.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            this.label1.Size = new System.Drawing.Size(71, 20);
-            this.label1.TabIndex = 56;
-            this.label1.Text = "نسخه جاری:";
-            this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblCurrentVerTitle.BackColor = System.Drawing.Color.Transparent;
+            this.lblCurrentVerTitle.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.lblCurrentVerTitle.Location = new System.Drawing.Point(87, 15);
+            this.lblCurrentVerTitle.Name = "lblCurrentVerTitle";
+            this.lblCurrentVerTitle.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.lblCurrentVerTitle.Size = new System.Drawing.Size(71, 20);
+            this.lblCurrentVerTitle.TabIndex = 56;
+            this.lblCurrentVerTitle.Text = "نسخه جاری:";
+            this.lblCurrentVerTitle.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // label2
+            // lblNewVerTitle
             // 
-            this.label2.BackColor = System.Drawing.Color.Transparent;
-            this.label2.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.label2.Location = new System.Drawing.Point(89, 54);
-            this.label2.Name = "label2";
-            this.label2.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            this.label2.Size = new System.Drawing.Size(69, 21);
-            this.label2.TabIndex = 57;
-            this.label2.Text = "نسخه جدید:";
-            this.label2.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblNewVerTitle.BackColor = System.Drawing.Color.Transparent;
+            this.lblNewVerTitle.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.lblNewVerTitle.Location = new System.Drawing.Point(89, 54);
+            this.lblNewVerTitle.Name = "lblNewVerTitle";
+            this.lblNewVerTitle.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.lblNewVerTitle.Size = new System.Drawing.Size(69, 21);
+            this.lblNewVerTitle.TabIndex = 57;
+            this.lblNewVerTitle.Text = "نسخه جدید:";
+            this.lblNewVerTitle.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // lblCurentVer
             // 
@@ -303,7 +303,7 @@ namespace Updator
             this.panel2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.panel2.Controls.Add(this.btn_ChIpServer);
             this.panel2.Controls.Add(this.txt_IPSever);
-            this.panel2.Controls.Add(this.label3);
+            this.panel2.Controls.Add(this.lblServerAddress);
             this.panel2.Location = new System.Drawing.Point(35, 24);
             this.panel2.Name = "panel2";
             this.panel2.Size = new System.Drawing.Size(799, 100);
@@ -336,17 +336,17 @@ namespace Updator
             this.txt_IPSever.Size = new System.Drawing.Size(388, 34);
             this.txt_IPSever.TabIndex = 0;
             // 
-            // label3
+            // lblServerAddress
             // 
-            this.label3.BackColor = System.Drawing.Color.Transparent;
-            this.label3.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.label3.Location = new System.Drawing.Point(679, 42);
-            this.label3.Name = "label3";
-            this.label3.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            this.label3.Size = new System.Drawing.Size(105, 20);
-            this.label3.TabIndex = 57;
-            this.label3.Text = "آی پی / دامنه سرور";
-            this.label3.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblServerAddress.BackColor = System.Drawing.Color.Transparent;
+            this.lblServerAddress.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.lblServerAddress.Location = new System.Drawing.Point(679, 42);
+            this.lblServerAddress.Name = "lblServerAddress";
+            this.lblServerAddress.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.lblServerAddress.Size = new System.Drawing.Size(105, 20);
+            this.lblServerAddress.TabIndex = 57;
+            this.lblServerAddress.Text = "آی پی / دامنه سرور";
+            this.lblServerAddress.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // Form_Updator
             // 
@@ -389,8 +389,8 @@ namespace Updator
         private System.Windows.Forms.Button btn_Save;
         private System.Windows.Forms.Button btn_UpdateNoDownload;
         private System.Windows.Forms.Button btn_Update;
-        private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblCurrentVerTitle;
+        private System.Windows.Forms.Label lblNewVerTitle;
         private System.Windows.Forms.Label lblCurentVer;
         private System.Windows.Forms.Label lblNewVer;
         private System.Windows.Forms.Panel panel1;
@@ -399,7 +399,7 @@ namespace Updator
         private System.Windows.Forms.TabPage tabPage2;
         private System.Windows.Forms.Button btn_ChIpServer;
         private System.Windows.Forms.TextBox txt_IPSever;
-        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.Label lblServerAddress;
         private System.Windows.Forms.Panel panel2;
     }
 }

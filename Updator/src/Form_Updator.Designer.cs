@@ -29,24 +29,24 @@ namespace Updator
             this.lblNewVerTitle = new System.Windows.Forms.Label();
             this.lblCurentVer = new System.Windows.Forms.Label();
             this.lblNewVer = new System.Windows.Forms.Label();
-            this.panel1 = new System.Windows.Forms.Panel();
+            this.PicturePanel = new System.Windows.Forms.Panel();
             this.pictureBox2 = new System.Windows.Forms.PictureBox();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.tabControl1 = new System.Windows.Forms.TabControl();
             this.tabPage1 = new System.Windows.Forms.TabPage();
             this.tabPage2 = new System.Windows.Forms.TabPage();
-            this.panel2 = new System.Windows.Forms.Panel();
+            this.ServerPanel = new System.Windows.Forms.Panel();
             this.btn_ChIpServer = new System.Windows.Forms.Button();
             this.txt_IPSever = new System.Windows.Forms.TextBox();
             this.lblServerAddress = new System.Windows.Forms.Label();
             this.UpdatePanel.SuspendLayout();
-            this.panel1.SuspendLayout();
+            this.PicturePanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.tabControl1.SuspendLayout();
             this.tabPage1.SuspendLayout();
             this.tabPage2.SuspendLayout();
-            this.panel2.SuspendLayout();
+            this.ServerPanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // UpdatePanel
@@ -230,15 +230,15 @@ namespace Updator
             this.lblNewVer.Text = "|";
             this.lblNewVer.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // panel1
+            // PicturePanel
             // 
-            this.panel1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.panel1.Controls.Add(this.pictureBox2);
-            this.panel1.Controls.Add(this.pictureBox1);
-            this.panel1.Location = new System.Drawing.Point(3, 6);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(370, 278);
-            this.panel1.TabIndex = 1;
+            this.PicturePanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.PicturePanel.Controls.Add(this.pictureBox2);
+            this.PicturePanel.Controls.Add(this.pictureBox1);
+            this.PicturePanel.Location = new System.Drawing.Point(3, 6);
+            this.PicturePanel.Name = "PicturePanel";
+            this.PicturePanel.Size = new System.Drawing.Size(370, 278);
+            this.PicturePanel.TabIndex = 1;
             // 
             // pictureBox2
             // 
@@ -278,7 +278,7 @@ namespace Updator
             // 
             this.tabPage1.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
             this.tabPage1.Controls.Add(this.UpdatePanel);
-            this.tabPage1.Controls.Add(this.panel1);
+            this.tabPage1.Controls.Add(this.PicturePanel);
             this.tabPage1.Location = new System.Drawing.Point(4, 28);
             this.tabPage1.Name = "tabPage1";
             this.tabPage1.Padding = new System.Windows.Forms.Padding(3);
@@ -289,7 +289,7 @@ namespace Updator
             // tabPage2
             // 
             this.tabPage2.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
-            this.tabPage2.Controls.Add(this.panel2);
+            this.tabPage2.Controls.Add(this.ServerPanel);
             this.tabPage2.Location = new System.Drawing.Point(4, 28);
             this.tabPage2.Name = "tabPage2";
             this.tabPage2.Padding = new System.Windows.Forms.Padding(3);
@@ -297,17 +297,17 @@ namespace Updator
             this.tabPage2.TabIndex = 1;
             this.tabPage2.Text = "تنظیمات کلی";
             // 
-            // panel2
+            // ServerPanel
             // 
-            this.panel2.BackColor = System.Drawing.Color.FromArgb(206, 206, 206);
-            this.panel2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.panel2.Controls.Add(this.btn_ChIpServer);
-            this.panel2.Controls.Add(this.txt_IPSever);
-            this.panel2.Controls.Add(this.lblServerAddress);
-            this.panel2.Location = new System.Drawing.Point(35, 24);
-            this.panel2.Name = "panel2";
-            this.panel2.Size = new System.Drawing.Size(799, 100);
-            this.panel2.TabIndex = 1;
+            this.ServerPanel.BackColor = System.Drawing.Color.FromArgb(206, 206, 206);
+            this.ServerPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.ServerPanel.Controls.Add(this.btn_ChIpServer);
+            this.ServerPanel.Controls.Add(this.txt_IPSever);
+            this.ServerPanel.Controls.Add(this.lblServerAddress);
+            this.ServerPanel.Location = new System.Drawing.Point(35, 24);
+            this.ServerPanel.Name = "ServerPanel";
+            this.ServerPanel.Size = new System.Drawing.Size(799, 100);
+            this.ServerPanel.TabIndex = 1;
             // 
             // btn_ChIpServer
             // 
@@ -366,14 +366,14 @@ namespace Updator
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form_Updator_FormClosing);
             this.Load += new System.EventHandler(this.Form_Updator_Load);
             this.UpdatePanel.ResumeLayout(false);
-            this.panel1.ResumeLayout(false);
+            this.PicturePanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.tabControl1.ResumeLayout(false);
             this.tabPage1.ResumeLayout(false);
             this.tabPage2.ResumeLayout(false);
-            this.panel2.ResumeLayout(false);
-            this.panel2.PerformLayout();
+            this.ServerPanel.ResumeLayout(false);
+            this.ServerPanel.PerformLayout();
             this.ResumeLayout(false);
 
         }
@@ -393,13 +393,13 @@ namespace Updator
         private System.Windows.Forms.Label lblNewVerTitle;
         private System.Windows.Forms.Label lblCurentVer;
         private System.Windows.Forms.Label lblNewVer;
-        private System.Windows.Forms.Panel panel1;
+        private System.Windows.Forms.Panel PicturePanel;
         private System.Windows.Forms.TabControl tabControl1;
         private System.Windows.Forms.TabPage tabPage1;
         private System.Windows.Forms.TabPage tabPage2;
         private System.Windows.Forms.Button btn_ChIpServer;
         private System.Windows.Forms.TextBox txt_IPSever;
         private System.Windows.Forms.Label lblServerAddress;
-        private System.Windows.Forms.Panel panel2;
+        private System.Windows.Forms.Panel ServerPanel;
     }
 }

@@ -39,7 +39,7 @@ namespace Updator
         public Form_Updator()
         {
             InitializeComponent();
-            Program.Set_Theme(this, panel1, panel2, UpdatePanel, btn_Update, btn_UpdateNoDownload, btn_OpenPrimarySoftware, btn_ChIpServer);
+            Program.Set_Theme(this, PicturePanel, ServerPanel, UpdatePanel, btn_Update, btn_UpdateNoDownload, btn_OpenPrimarySoftware, btn_ChIpServer);
         }
 
         private void DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)

@@ -30,8 +30,8 @@ namespace Updator
             this.lblCurentVer = new System.Windows.Forms.Label();
             this.lblNewVer = new System.Windows.Forms.Label();
             this.PicturePanel = new System.Windows.Forms.Panel();
-            this.pictureBox2 = new System.Windows.Forms.PictureBox();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.picLogo = new System.Windows.Forms.PictureBox();
+            this.picUpdate = new System.Windows.Forms.PictureBox();
             this.tabControl1 = new System.Windows.Forms.TabControl();
             this.tabPage1 = new System.Windows.Forms.TabPage();
             this.tabPage2 = new System.Windows.Forms.TabPage();
@@ -41,8 +41,8 @@ namespace Updator
             this.lblServerAddress = new System.Windows.Forms.Label();
             this.UpdatePanel.SuspendLayout();
             this.PicturePanel.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picLogo)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picUpdate)).BeginInit();
             this.tabControl1.SuspendLayout();
             this.tabPage1.SuspendLayout();
             this.tabPage2.SuspendLayout();
@@ -233,34 +233,34 @@ namespace Updator
             // PicturePanel
             // 
             this.PicturePanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.PicturePanel.Controls.Add(this.pictureBox2);
-            this.PicturePanel.Controls.Add(this.pictureBox1);
+            this.PicturePanel.Controls.Add(this.picLogo);
+            this.PicturePanel.Controls.Add(this.picUpdate);
             this.PicturePanel.Location = new System.Drawing.Point(3, 6);
             this.PicturePanel.Name = "PicturePanel";
             this.PicturePanel.Size = new System.Drawing.Size(370, 278);
             this.PicturePanel.TabIndex = 1;
             // 
-            // pictureBox2
+            // picLogo
             // 
-            this.pictureBox2.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox2.Image = global::Updator.Properties.Resources.zenlaza4;
-            this.pictureBox2.Location = new System.Drawing.Point(21, 216);
-            this.pictureBox2.Name = "pictureBox2";
-            this.pictureBox2.Size = new System.Drawing.Size(322, 52);
-            this.pictureBox2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.pictureBox2.TabIndex = 65;
-            this.pictureBox2.TabStop = false;
+            this.picLogo.BackColor = System.Drawing.Color.Transparent;
+            this.picLogo.Image = global::Updator.Properties.Resources.zenlaza4;
+            this.picLogo.Location = new System.Drawing.Point(21, 216);
+            this.picLogo.Name = "picLogo";
+            this.picLogo.Size = new System.Drawing.Size(322, 52);
+            this.picLogo.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.picLogo.TabIndex = 65;
+            this.picLogo.TabStop = false;
             // 
-            // pictureBox1
+            // picUpdate
             // 
-            this.pictureBox1.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox1.Image = global::Updator.Properties.Resources.update;
-            this.pictureBox1.Location = new System.Drawing.Point(3, 2);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(362, 202);
-            this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
-            this.pictureBox1.TabIndex = 64;
-            this.pictureBox1.TabStop = false;
+            this.picUpdate.BackColor = System.Drawing.Color.Transparent;
+            this.picUpdate.Image = global::Updator.Properties.Resources.update;
+            this.picUpdate.Location = new System.Drawing.Point(3, 2);
+            this.picUpdate.Name = "picUpdate";
+            this.picUpdate.Size = new System.Drawing.Size(362, 202);
+            this.picUpdate.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
+            this.picUpdate.TabIndex = 64;
+            this.picUpdate.TabStop = false;
             // 
             // tabControl1
             // 
@@ -367,8 +367,8 @@ namespace Updator
             this.Load += new System.EventHandler(this.Form_Updator_Load);
             this.UpdatePanel.ResumeLayout(false);
             this.PicturePanel.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picLogo)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picUpdate)).EndInit();
             this.tabControl1.ResumeLayout(false);
             this.tabPage1.ResumeLayout(false);
             this.tabPage2.ResumeLayout(false);
@@ -379,8 +379,8 @@ namespace Updator
         }
 
         private System.Windows.Forms.Panel UpdatePanel;
-        private System.Windows.Forms.PictureBox pictureBox2;
-        private System.Windows.Forms.PictureBox pictureBox1;
+        private System.Windows.Forms.PictureBox picLogo;
+        private System.Windows.Forms.PictureBox picUpdate;
         private System.Windows.Forms.Label lblBytesReceived;
         private System.Windows.Forms.Label lblCount;
         private System.Windows.Forms.Label lblCheck;

@@ -32,9 +32,9 @@ namespace Updator
             this.PicturePanel = new System.Windows.Forms.Panel();
             this.picLogo = new System.Windows.Forms.PictureBox();
             this.picUpdate = new System.Windows.Forms.PictureBox();
-            this.tabControl1 = new System.Windows.Forms.TabControl();
-            this.tabPage1 = new System.Windows.Forms.TabPage();
-            this.tabPage2 = new System.Windows.Forms.TabPage();
+            this.tabMain = new System.Windows.Forms.TabControl();
+            this.tabUpdate = new System.Windows.Forms.TabPage();
+            this.tabSettings = new System.Windows.Forms.TabPage();
             this.ServerPanel = new System.Windows.Forms.Panel();
             this.btn_ChIpServer = new System.Windows.Forms.Button();
             this.txt_IPSever = new System.Windows.Forms.TextBox();
@@ -43,9 +43,9 @@ namespace Updator
             this.PicturePanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.picLogo)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.picUpdate)).BeginInit();
-            this.tabControl1.SuspendLayout();
-            this.tabPage1.SuspendLayout();
-            this.tabPage2.SuspendLayout();
+            this.tabMain.SuspendLayout();
+            this.tabUpdate.SuspendLayout();
+            this.tabSettings.SuspendLayout();
             this.ServerPanel.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -262,40 +262,40 @@ namespace Updator
             this.picUpdate.TabIndex = 64;
             this.picUpdate.TabStop = false;
             // 
-            // tabControl1
+            // tabMain
             // 
-            this.tabControl1.Controls.Add(this.tabPage1);
-            this.tabControl1.Controls.Add(this.tabPage2);
-            this.tabControl1.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.tabControl1.Location = new System.Drawing.Point(1, 1);
-            this.tabControl1.Name = "tabControl1";
-            this.tabControl1.RightToLeftLayout = true;
-            this.tabControl1.SelectedIndex = 0;
-            this.tabControl1.Size = new System.Drawing.Size(883, 325);
-            this.tabControl1.TabIndex = 2;
+            this.tabMain.Controls.Add(this.tabUpdate);
+            this.tabMain.Controls.Add(this.tabSettings);
+            this.tabMain.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.tabMain.Location = new System.Drawing.Point(1, 1);
+            this.tabMain.Name = "tabMain";
+            this.tabMain.RightToLeftLayout = true;
+            this.tabMain.SelectedIndex = 0;
+            this.tabMain.Size = new System.Drawing.Size(883, 325);
+            this.tabMain.TabIndex = 2;
             // 
-            // tabPage1
+            // tabUpdate
             // 
-            this.tabPage1.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
-            this.tabPage1.Controls.Add(this.UpdatePanel);
-            this.tabPage1.Controls.Add(this.PicturePanel);
-            this.tabPage1.Location = new System.Drawing.Point(4, 28);
-            this.tabPage1.Name = "tabPage1";
-            this.tabPage1.Padding = new System.Windows.Forms.Padding(3);
-            this.tabPage1.Size = new System.Drawing.Size(875, 293);
-            this.tabPage1.TabIndex = 0;
-            this.tabPage1.Text = "آپدیت نرم افزار";
+            this.tabUpdate.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
+            this.tabUpdate.Controls.Add(this.UpdatePanel);
+            this.tabUpdate.Controls.Add(this.PicturePanel);
+            this.tabUpdate.Location = new System.Drawing.Point(4, 28);
+            this.tabUpdate.Name = "tabUpdate";
+            this.tabUpdate.Padding = new System.Windows.Forms.Padding(3);
+            this.tabUpdate.Size = new System.Drawing.Size(875, 293);
+            this.tabUpdate.TabIndex = 0;
+            this.tabUpdate.Text = "آپدیت نرم افزار";
             // 
-            // tabPage2
+            // tabSettings
             // 
-            this.tabPage2.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
-            this.tabPage2.Controls.Add(this.ServerPanel);
-            this.tabPage2.Location = new System.Drawing.Point(4, 28);
-            this.tabPage2.Name = "tabPage2";
-            this.tabPage2.Padding = new System.Windows.Forms.Padding(3);
-            this.tabPage2.Size = new System.Drawing.Size(875, 293);
-            this.tabPage2.TabIndex = 1;
-            this.tabPage2.Text = "تنظیمات کلی";
+            this.tabSettings.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
+            this.tabSettings.Controls.Add(this.ServerPanel);
+            this.tabSettings.Location = new System.Drawing.Point(4, 28);
+            this.tabSettings.Name = "tabSettings";
+            this.tabSettings.Padding = new System.Windows.Forms.Padding(3);
+            this.tabSettings.Size = new System.Drawing.Size(875, 293);
+            this.tabSettings.TabIndex = 1;
+            this.tabSettings.Text = "تنظیمات کلی";
             // 
             // ServerPanel
             // 
@@ -354,7 +354,7 @@ namespace Updator
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.FromArgb(206, 206, 206);
             this.ClientSize = new System.Drawing.Size(887, 330);
-            this.Controls.Add(this.tabControl1);
+            this.Controls.Add(this.tabMain);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Fixed3D;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
@@ -369,9 +369,9 @@ namespace Updator
             this.PicturePanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.picLogo)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.picUpdate)).EndInit();
-            this.tabControl1.ResumeLayout(false);
-            this.tabPage1.ResumeLayout(false);
-            this.tabPage2.ResumeLayout(false);
+            this.tabMain.ResumeLayout(false);
+            this.tabUpdate.ResumeLayout(false);
+            this.tabSettings.ResumeLayout(false);
             this.ServerPanel.ResumeLayout(false);
             this.ServerPanel.PerformLayout();
             this.ResumeLayout(false);
@@ -394,9 +394,9 @@ namespace Updator
         private System.Windows.Forms.Label lblCurentVer;
         private System.Windows.Forms.Label lblNewVer;
         private System.Windows.Forms.Panel PicturePanel;
-        private System.Windows.Forms.TabControl tabControl1;
-        private System.Windows.Forms.TabPage tabPage1;
-        private System.Windows.Forms.TabPage tabPage2;
+        private System.Windows.Forms.TabControl tabMain;
+        private System.Windows.Forms.TabPage tabUpdate;
+        private System.Windows.Forms.TabPage tabSettings;
         private System.Windows.Forms.Button btn_ChIpServer;
         private System.Windows.Forms.TextBox txt_IPSever;
         private System.Windows.Forms.Label lblServerAddress;

@@ -67,9 +67,9 @@ namespace Updator
                             progressBarDownload.Value = progressBarDownload.Value + int.Parse(Math.Truncate(diff).ToString());
                             f.FileSize_Down = BytesIn;
                         }
-                        double z = Math.Round((progressBarDownload.Value / 1024.0 / 1024.0), 3);
+                        double downloadedMB = Math.Round((progressBarDownload.Value / 1024.0 / 1024.0), 3);
 
-                        lblBytesReceived.Text = "Downloaded " + z.ToString() + " MB of " + TotalDown.ToString() + " MB";
+                        lblBytesReceived.Text = "Downloaded " + downloadedMB.ToString() + " MB of " + TotalDown.ToString() + " MB";
                     }));
         }
         private void AsyncCompleted(object sender, AsyncCompletedEventArgs e)

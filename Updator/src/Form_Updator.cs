@@ -1162,8 +1162,8 @@ namespace Updator
 
                         }
 
-                        bool isSub = false;
-                        while (isSub == false)
+                        bool allDownloaded = false;
+                        while (allDownloaded == false)
                         {
                             if (ErrorComplete)
                             {
@@ -1171,7 +1171,7 @@ namespace Updator
                             }
                             if (Count >= CountUpdate)
                             {
-                                isSub = true;
+                                allDownloaded = true;
 
                                 Thread.Sleep(10000);
                                 this.Invoke(new Action(() =>

@@ -20,33 +20,33 @@ namespace Updator
             this.lblBytesReceived = new System.Windows.Forms.Label();
             this.lblCount = new System.Windows.Forms.Label();
             this.lblCheck = new System.Windows.Forms.Label();
-            this.progressBar1 = new System.Windows.Forms.ProgressBar();
+            this.progressBarDownload = new System.Windows.Forms.ProgressBar();
             this.btn_OpenPrimarySoftware = new System.Windows.Forms.Button();
             this.btn_Save = new System.Windows.Forms.Button();
             this.btn_UpdateNoDownload = new System.Windows.Forms.Button();
             this.btn_Update = new System.Windows.Forms.Button();
-            this.label1 = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblCurrentVerTitle = new System.Windows.Forms.Label();
+            this.lblNewVerTitle = new System.Windows.Forms.Label();
             this.lblCurentVer = new System.Windows.Forms.Label();
             this.lblNewVer = new System.Windows.Forms.Label();
-            this.panel1 = new System.Windows.Forms.Panel();
-            this.pictureBox2 = new System.Windows.Forms.PictureBox();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
-            this.tabControl1 = new System.Windows.Forms.TabControl();
-            this.tabPage1 = new System.Windows.Forms.TabPage();
-            this.tabPage2 = new System.Windows.Forms.TabPage();
-            this.panel2 = new System.Windows.Forms.Panel();
+            this.PicturePanel = new System.Windows.Forms.Panel();
+            this.picLogo = new System.Windows.Forms.PictureBox();
+            this.picUpdate = new System.Windows.Forms.PictureBox();
+            this.tabMain = new System.Windows.Forms.TabControl();
+            this.tabUpdate = new System.Windows.Forms.TabPage();
+            this.tabSettings = new System.Windows.Forms.TabPage();
+            this.ServerPanel = new System.Windows.Forms.Panel();
             this.btn_ChIpServer = new System.Windows.Forms.Button();
             this.txt_IPSever = new System.Windows.Forms.TextBox();
-            this.label3 = new System.Windows.Forms.Label();
+            this.lblServerAddress = new System.Windows.Forms.Label();
             this.UpdatePanel.SuspendLayout();
-            this.panel1.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
-            this.tabControl1.SuspendLayout();
-            this.tabPage1.SuspendLayout();
-            this.tabPage2.SuspendLayout();
-            this.panel2.SuspendLayout();
+            this.PicturePanel.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.picLogo)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picUpdate)).BeginInit();
+            this.tabMain.SuspendLayout();
+            this.tabUpdate.SuspendLayout();
+            this.tabSettings.SuspendLayout();
+            this.ServerPanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // UpdatePanel
@@ -55,13 +55,13 @@ namespace Updator
             this.UpdatePanel.Controls.Add(this.lblBytesReceived);
             this.UpdatePanel.Controls.Add(this.lblCount);
             this.UpdatePanel.Controls.Add(this.lblCheck);
-            this.UpdatePanel.Controls.Add(this.progressBar1);
+            this.UpdatePanel.Controls.Add(this.progressBarDownload);
             this.UpdatePanel.Controls.Add(this.btn_OpenPrimarySoftware);
             this.UpdatePanel.Controls.Add(this.btn_Save);
             this.UpdatePanel.Controls.Add(this.btn_UpdateNoDownload);
             this.UpdatePanel.Controls.Add(this.btn_Update);
-            this.UpdatePanel.Controls.Add(this.label1);
-            this.UpdatePanel.Controls.Add(this.label2);
+            this.UpdatePanel.Controls.Add(this.lblCurrentVerTitle);
+            this.UpdatePanel.Controls.Add(this.lblNewVerTitle);
             this.UpdatePanel.Controls.Add(this.lblCurentVer);
             this.UpdatePanel.Controls.Add(this.lblNewVer);
             this.UpdatePanel.Location = new System.Drawing.Point(379, 6);
@@ -105,12 +105,12 @@ namespace Updator
             this.lblCheck.Size = new System.Drawing.Size(476, 56);
             this.lblCheck.TabIndex = 62;
             // 
-            // progressBar1
+            // progressBarDownload
             // 
-            this.progressBar1.Location = new System.Drawing.Point(8, 250);
-            this.progressBar1.Name = "progressBar1";
-            this.progressBar1.Size = new System.Drawing.Size(476, 23);
-            this.progressBar1.TabIndex = 65;
+            this.progressBarDownload.Location = new System.Drawing.Point(8, 250);
+            this.progressBarDownload.Name = "progressBarDownload";
+            this.progressBarDownload.Size = new System.Drawing.Size(476, 23);
+            this.progressBarDownload.TabIndex = 65;
             // 
             // btn_OpenPrimarySoftware
             // 
@@ -184,29 +184,29 @@ namespace Updator
             this.btn_Update.UseVisualStyleBackColor = false;
             this.btn_Update.Click += new System.EventHandler(this.btn_Update_Click);
             // 
-            // label1
+            // lblCurrentVerTitle
             // 
-            this.label1.BackColor = System.Drawing.Color.Transparent;
-            this.label1.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.label1.Location = new System.Drawing.Point(87, 15);
-            this.label1.Name = "label1";
-            this.label1.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            this.label1.Size = new System.Drawing.Size(71, 20);
-            this.label1.TabIndex = 56;
-            this.label1.Text = "نسخه جاری:";
-            this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblCurrentVerTitle.BackColor = System.Drawing.Color.Transparent;
+            this.lblCurrentVerTitle.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.lblCurrentVerTitle.Location = new System.Drawing.Point(87, 15);
+            this.lblCurrentVerTitle.Name = "lblCurrentVerTitle";
+            this.lblCurrentVerTitle.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.lblCurrentVerTitle.Size = new System.Drawing.Size(71, 20);
+            this.lblCurrentVerTitle.TabIndex = 56;
+            this.lblCurrentVerTitle.Text = "نسخه جاری:";
+            this.lblCurrentVerTitle.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // label2
+            // lblNewVerTitle
             // 
-            this.label2.BackColor = System.Drawing.Color.Transparent;
-            this.label2.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.label2.Location = new System.Drawing.Point(89, 54);
-            this.label2.Name = "label2";
-            this.label2.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            this.label2.Size = new System.Drawing.Size(69, 21);
-            this.label2.TabIndex = 57;
-            this.label2.Text = "نسخه جدید:";
-            this.label2.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblNewVerTitle.BackColor = System.Drawing.Color.Transparent;
+            this.lblNewVerTitle.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.lblNewVerTitle.Location = new System.Drawing.Point(89, 54);
+            this.lblNewVerTitle.Name = "lblNewVerTitle";
+            this.lblNewVerTitle.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.lblNewVerTitle.Size = new System.Drawing.Size(69, 21);
+            this.lblNewVerTitle.TabIndex = 57;
+            this.lblNewVerTitle.Text = "نسخه جدید:";
+            this.lblNewVerTitle.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // lblCurentVer
             // 
@@ -230,84 +230,84 @@ namespace Updator
             this.lblNewVer.Text = "|";
             this.lblNewVer.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // panel1
+            // PicturePanel
             // 
-            this.panel1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.panel1.Controls.Add(this.pictureBox2);
-            this.panel1.Controls.Add(this.pictureBox1);
-            this.panel1.Location = new System.Drawing.Point(3, 6);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(370, 278);
-            this.panel1.TabIndex = 1;
+            this.PicturePanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.PicturePanel.Controls.Add(this.picLogo);
+            this.PicturePanel.Controls.Add(this.picUpdate);
+            this.PicturePanel.Location = new System.Drawing.Point(3, 6);
+            this.PicturePanel.Name = "PicturePanel";
+            this.PicturePanel.Size = new System.Drawing.Size(370, 278);
+            this.PicturePanel.TabIndex = 1;
             // 
-            // pictureBox2
+            // picLogo
             // 
-            this.pictureBox2.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox2.Image = global::Updator.Properties.Resources.zenlaza4;
-            this.pictureBox2.Location = new System.Drawing.Point(21, 216);
-            this.pictureBox2.Name = "pictureBox2";
-            this.pictureBox2.Size = new System.Drawing.Size(322, 52);
-            this.pictureBox2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.pictureBox2.TabIndex = 65;
-            this.pictureBox2.TabStop = false;
+            this.picLogo.BackColor = System.Drawing.Color.Transparent;
+            this.picLogo.Image = global::Updator.Properties.Resources.zenlaza4;
+            this.picLogo.Location = new System.Drawing.Point(21, 216);
+            this.picLogo.Name = "picLogo";
+            this.picLogo.Size = new System.Drawing.Size(322, 52);
+            this.picLogo.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.picLogo.TabIndex = 65;
+            this.picLogo.TabStop = false;
             // 
-            // pictureBox1
+            // picUpdate
             // 
-            this.pictureBox1.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox1.Image = global::Updator.Properties.Resources.update;
-            this.pictureBox1.Location = new System.Drawing.Point(3, 2);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(362, 202);
-            this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
-            this.pictureBox1.TabIndex = 64;
-            this.pictureBox1.TabStop = false;
+            this.picUpdate.BackColor = System.Drawing.Color.Transparent;
+            this.picUpdate.Image = global::Updator.Properties.Resources.update;
+            this.picUpdate.Location = new System.Drawing.Point(3, 2);
+            this.picUpdate.Name = "picUpdate";
+            this.picUpdate.Size = new System.Drawing.Size(362, 202);
+            this.picUpdate.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
+            this.picUpdate.TabIndex = 64;
+            this.picUpdate.TabStop = false;
             // 
-            // tabControl1
+            // tabMain
             // 
-            this.tabControl1.Controls.Add(this.tabPage1);
-            this.tabControl1.Controls.Add(this.tabPage2);
-            this.tabControl1.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.tabControl1.Location = new System.Drawing.Point(1, 1);
-            this.tabControl1.Name = "tabControl1";
-            this.tabControl1.RightToLeftLayout = true;
-            this.tabControl1.SelectedIndex = 0;
-            this.tabControl1.Size = new System.Drawing.Size(883, 325);
-            this.tabControl1.TabIndex = 2;
+            this.tabMain.Controls.Add(this.tabUpdate);
+            this.tabMain.Controls.Add(this.tabSettings);
+            this.tabMain.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.tabMain.Location = new System.Drawing.Point(1, 1);
+            this.tabMain.Name = "tabMain";
+            this.tabMain.RightToLeftLayout = true;
+            this.tabMain.SelectedIndex = 0;
+            this.tabMain.Size = new System.Drawing.Size(883, 325);
+            this.tabMain.TabIndex = 2;
             // 
-            // tabPage1
+            // tabUpdate
             // 
-            this.tabPage1.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
-            this.tabPage1.Controls.Add(this.UpdatePanel);
-            this.tabPage1.Controls.Add(this.panel1);
-            this.tabPage1.Location = new System.Drawing.Point(4, 28);
-            this.tabPage1.Name = "tabPage1";
-            this.tabPage1.Padding = new System.Windows.Forms.Padding(3);
-            this.tabPage1.Size = new System.Drawing.Size(875, 293);
-            this.tabPage1.TabIndex = 0;
-            this.tabPage1.Text = "آپدیت نرم افزار";
+            this.tabUpdate.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
+            this.tabUpdate.Controls.Add(this.UpdatePanel);
+            this.tabUpdate.Controls.Add(this.PicturePanel);
+            this.tabUpdate.Location = new System.Drawing.Point(4, 28);
+            this.tabUpdate.Name = "tabUpdate";
+            this.tabUpdate.Padding = new System.Windows.Forms.Padding(3);
+            this.tabUpdate.Size = new System.Drawing.Size(875, 293);
+            this.tabUpdate.TabIndex = 0;
+            this.tabUpdate.Text = "آپدیت نرم افزار";
             // 
-            // tabPage2
+            // tabSettings
             // 
-            this.tabPage2.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
-            this.tabPage2.Controls.Add(this.panel2);
-            this.tabPage2.Location = new System.Drawing.Point(4, 28);
-            this.tabPage2.Name = "tabPage2";
-            this.tabPage2.Padding = new System.Windows.Forms.Padding(3);
-            this.tabPage2.Size = new System.Drawing.Size(875, 293);
-            this.tabPage2.TabIndex = 1;
-            this.tabPage2.Text = "تنظیمات کلی";
+            this.tabSettings.BackColor = System.Drawing.Color.FromArgb(226, 226, 226);
+            this.tabSettings.Controls.Add(this.ServerPanel);
+            this.tabSettings.Location = new System.Drawing.Point(4, 28);
+            this.tabSettings.Name = "tabSettings";
+            this.tabSettings.Padding = new System.Windows.Forms.Padding(3);
+            this.tabSettings.Size = new System.Drawing.Size(875, 293);
+            this.tabSettings.TabIndex = 1;
+            this.tabSettings.Text = "تنظیمات کلی";
             // 
-            // panel2
+            // ServerPanel
             // 
-            this.panel2.BackColor = System.Drawing.Color.FromArgb(206, 206, 206);
-            this.panel2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.panel2.Controls.Add(this.btn_ChIpServer);
-            this.panel2.Controls.Add(this.txt_IPSever);
-            this.panel2.Controls.Add(this.label3);
-            this.panel2.Location = new System.Drawing.Point(35, 24);
-            this.panel2.Name = "panel2";
-            this.panel2.Size = new System.Drawing.Size(799, 100);
-            this.panel2.TabIndex = 1;
+            this.ServerPanel.BackColor = System.Drawing.Color.FromArgb(206, 206, 206);
+            this.ServerPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.ServerPanel.Controls.Add(this.btn_ChIpServer);
+            this.ServerPanel.Controls.Add(this.txt_IPSever);
+            this.ServerPanel.Controls.Add(this.lblServerAddress);
+            this.ServerPanel.Location = new System.Drawing.Point(35, 24);
+            this.ServerPanel.Name = "ServerPanel";
+            this.ServerPanel.Size = new System.Drawing.Size(799, 100);
+            this.ServerPanel.TabIndex = 1;
             // 
             // btn_ChIpServer
             // 
@@ -336,17 +336,17 @@ namespace Updator
             this.txt_IPSever.Size = new System.Drawing.Size(388, 34);
             this.txt_IPSever.TabIndex = 0;
             // 
-            // label3
+            // lblServerAddress
             // 
-            this.label3.BackColor = System.Drawing.Color.Transparent;
-            this.label3.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
-            this.label3.Location = new System.Drawing.Point(679, 42);
-            this.label3.Name = "label3";
-            this.label3.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            this.label3.Size = new System.Drawing.Size(105, 20);
-            this.label3.TabIndex = 57;
-            this.label3.Text = "آی پی / دامنه سرور";
-            this.label3.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblServerAddress.BackColor = System.Drawing.Color.Transparent;
+            this.lblServerAddress.Font = new System.Drawing.Font("IRANYekan", 8F, System.Drawing.FontStyle.Bold);
+            this.lblServerAddress.Location = new System.Drawing.Point(679, 42);
+            this.lblServerAddress.Name = "lblServerAddress";
+            this.lblServerAddress.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.lblServerAddress.Size = new System.Drawing.Size(105, 20);
+            this.lblServerAddress.TabIndex = 57;
+            this.lblServerAddress.Text = "آی پی / دامنه سرور";
+            this.lblServerAddress.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // Form_Updator
             // 
@@ -354,7 +354,7 @@ namespace Updator
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.FromArgb(206, 206, 206);
             this.ClientSize = new System.Drawing.Size(887, 330);
-            this.Controls.Add(this.tabControl1);
+            this.Controls.Add(this.tabMain);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Fixed3D;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
@@ -366,40 +366,40 @@ namespace Updator
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form_Updator_FormClosing);
             this.Load += new System.EventHandler(this.Form_Updator_Load);
             this.UpdatePanel.ResumeLayout(false);
-            this.panel1.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
-            this.tabControl1.ResumeLayout(false);
-            this.tabPage1.ResumeLayout(false);
-            this.tabPage2.ResumeLayout(false);
-            this.panel2.ResumeLayout(false);
-            this.panel2.PerformLayout();
+            this.PicturePanel.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.picLogo)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picUpdate)).EndInit();
+            this.tabMain.ResumeLayout(false);
+            this.tabUpdate.ResumeLayout(false);
+            this.tabSettings.ResumeLayout(false);
+            this.ServerPanel.ResumeLayout(false);
+            this.ServerPanel.PerformLayout();
             this.ResumeLayout(false);
 
         }
 
         private System.Windows.Forms.Panel UpdatePanel;
-        private System.Windows.Forms.PictureBox pictureBox2;
-        private System.Windows.Forms.PictureBox pictureBox1;
+        private System.Windows.Forms.PictureBox picLogo;
+        private System.Windows.Forms.PictureBox picUpdate;
         private System.Windows.Forms.Label lblBytesReceived;
         private System.Windows.Forms.Label lblCount;
         private System.Windows.Forms.Label lblCheck;
-        private System.Windows.Forms.ProgressBar progressBar1;
+        private System.Windows.Forms.ProgressBar progressBarDownload;
         private System.Windows.Forms.Button btn_OpenPrimarySoftware;
         private System.Windows.Forms.Button btn_Save;
         private System.Windows.Forms.Button btn_UpdateNoDownload;
         private System.Windows.Forms.Button btn_Update;
-        private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblCurrentVerTitle;
+        private System.Windows.Forms.Label lblNewVerTitle;
         private System.Windows.Forms.Label lblCurentVer;
         private System.Windows.Forms.Label lblNewVer;
-        private System.Windows.Forms.Panel panel1;
-        private System.Windows.Forms.TabControl tabControl1;
-        private System.Windows.Forms.TabPage tabPage1;
-        private System.Windows.Forms.TabPage tabPage2;
+        private System.Windows.Forms.Panel PicturePanel;
+        private System.Windows.Forms.TabControl tabMain;
+        private System.Windows.Forms.TabPage tabUpdate;
+        private System.Windows.Forms.TabPage tabSettings;
         private System.Windows.Forms.Button btn_ChIpServer;
         private System.Windows.Forms.TextBox txt_IPSever;
-        private System.Windows.Forms.Label label3;
-        private System.Windows.Forms.Panel panel2;
+        private System.Windows.Forms.Label lblServerAddress;
+        private System.Windows.Forms.Panel ServerPanel;
     }
 }

@@ -39,7 +39,7 @@ namespace Updator
         public Form_Updator()
         {
             InitializeComponent();
-            Program.Set_Theme(this, panel1, panel2, UpdatePanel, btn_Update, btn_UpdateNoDownload, btn_OpenPrimarySoftware, btn_ChIpServer);
+            Program.Set_Theme(this, PicturePanel, ServerPanel, UpdatePanel, btn_Update, btn_UpdateNoDownload, btn_OpenPrimarySoftware, btn_ChIpServer);
         }
 
         private void DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
@@ -53,7 +53,7 @@ namespace Updator
                         FirstDown f = FirstDown.FirstOrDefault(a => a.FileName == FileName);
                         if (f == null)
                         {
-                            progressBar1.Value = progressBar1.Value + int.Parse(Math.Truncate(BytesIn).ToString());
+                            progressBarDownload.Value = progressBarDownload.Value + int.Parse(Math.Truncate(BytesIn).ToString());
                             FirstDown.Add(new FirstDown()
                             {
                                 FileName = FileName,
@@ -64,12 +64,12 @@ namespace Updator
                         {
                             double diff = BytesIn - f.FileSize_Down;
 
-                            progressBar1.Value = progressBar1.Value + int.Parse(Math.Truncate(diff).ToString());
+                            progressBarDownload.Value = progressBarDownload.Value + int.Parse(Math.Truncate(diff).ToString());
                             f.FileSize_Down = BytesIn;
                         }
-                        double z = Math.Round((progressBar1.Value / 1024.0 / 1024.0), 3);
+                        double downloadedMB = Math.Round((progressBarDownload.Value / 1024.0 / 1024.0), 3);
 
-                        lblBytesReceived.Text = "Downloaded " + z.ToString() + " MB of " + TotalDown.ToString() + " MB";
+                        lblBytesReceived.Text = "Downloaded " + downloadedMB.ToString() + " MB of " + TotalDown.ToString() + " MB";
                     }));
         }
         private void AsyncCompleted(object sender, AsyncCompletedEventArgs e)
@@ -1000,7 +1000,7 @@ namespace Updator
                 Count = 0;
                 downSize = 0;
                 TotalDown = 0;
-                progressBar1.Value = 0;
+                progressBarDownload.Value = 0;
                 FirstDown.Clear();
                 ErrorComplete = false;
                 if (!Start_Stop_Service(false))
@@ -1128,8 +1128,8 @@ namespace Updator
                             if (downSize != 0)
                             {
                                 lblBytesReceived.Text = "Downloaded " + 0.ToString() + " MB of " + TotalDown.ToString() + " MB";
-                                progressBar1.Minimum = 0;
-                                progressBar1.Maximum = (int)downSize;
+                                progressBarDownload.Minimum = 0;
+                                progressBarDownload.Maximum = (int)downSize;
                             }
                         }));
 
@@ -1162,8 +1162,8 @@ namespace Updator
 
                         }
 
-                        bool isSub = false;
-                        while (isSub == false)
+                        bool allDownloaded = false;
+                        while (allDownloaded == false)
                         {
                             if (ErrorComplete)
                             {
@@ -1171,7 +1171,7 @@ namespace Updator
                             }
                             if (Count >= CountUpdate)
                             {
-                                isSub = true;
+                                allDownloaded = true;
 
                                 Thread.Sleep(10000);
                                 this.Invoke(new Action(() =>

@@ -163,7 +163,7 @@ namespace BraveDor
 
                 cls_PublicClass.SoftwareName = App.SoftwareName;
 
-                cls_PublicClass.USA = cls_PublicClass.UpdatorServerAddress + cls_PublicClass.SoftwareName.Substring(0, cls_PublicClass.SoftwareName.LastIndexOf('.')) + "/";
+                cls_PublicClass.SoftwareAddress = cls_PublicClass.UpdatorServerAddress + cls_PublicClass.SoftwareName.Substring(0, cls_PublicClass.SoftwareName.LastIndexOf('.')) + "/";
 
                 cls_PublicClass.GetNewVersion();
 

@@ -34,7 +34,7 @@ namespace PrileTro
     {
         public static string SoftLocation = AppDomain.CurrentDomain.BaseDirectory;
         public static string ServerAddress = ReadSetting("ServerAddress.txt", "127.0.0.1:8000");
-        public static string USA = "";
+        public static string SoftwareAddress = "";
         public static string SoftwareName = "";
         public static string CurrentVersion = "";
         public static string NewVersion = "";
@@ -153,7 +153,7 @@ namespace PrileTro
         }
 
         /// <summary>
-        /// Reads the newest version of the product USA points at.
+        /// Reads the newest version of the product SoftwareAddress points at.
         /// </summary>
         public static void GetNewVersion()
         {
@@ -163,8 +163,8 @@ namespace PrileTro
             {
                 using (WebClient client = NewClient())
                 {
-                    string version = client.DownloadString(USA + "Version.txt");
-                    ReadNewVersion(version, ReadDescription(client, USA));
+                    string version = client.DownloadString(SoftwareAddress + "Version.txt");
+                    ReadNewVersion(version, ReadDescription(client, SoftwareAddress));
                 }
             }
             catch (Exception ex)

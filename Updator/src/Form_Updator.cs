@@ -911,7 +911,7 @@ namespace Updator
 
 
 
-                cls_PublicClass.USA = cls_PublicClass.UpdatorServerAddress + cls_PublicClass.SoftwareName.Substring(0,
+                cls_PublicClass.SoftwareAddress = cls_PublicClass.UpdatorServerAddress + cls_PublicClass.SoftwareName.Substring(0,
                               cls_PublicClass.SoftwareName.LastIndexOf('.')) + "/";
 
 
@@ -1144,7 +1144,7 @@ namespace Updator
                                 {
                                     var FileName = "App.zip";
                                     client.QueryString.Add("fileName", FileName);
-                                    var sourcePath = cls_PublicClass.USA + "Update/App/" + FileName;
+                                    var sourcePath = cls_PublicClass.SoftwareAddress + "Update/App/" + FileName;
                                     var outputPath = UpdatorPath + FileName;
 
                                     client.DownloadFileAsync(new Uri(sourcePath), outputPath);
@@ -1153,7 +1153,7 @@ namespace Updator
                                 {
                                     var FileName = downLoadFile[i - 1];
                                     client.QueryString.Add("fileName", FileName);
-                                    var sourcePath = cls_PublicClass.USA + "Update/Files/" + FileName;
+                                    var sourcePath = cls_PublicClass.SoftwareAddress + "Update/Files/" + FileName;
                                     var outputPath = UpdatorPath + FileName;
                                     client.DownloadFileAsync(new Uri(sourcePath), outputPath);
                                 }

@@ -269,12 +269,12 @@ namespace Tests.Updator
         [Fact]
         public async Task A_failed_version_read_tells_no_connection_server_error_and_no_version_apart()
         {
-            cls_PublicClass.USA = cls_PublicClass.UpdatorServerAddress + "Zenlaza/";
+            cls_PublicClass.SoftwareAddress = cls_PublicClass.UpdatorServerAddress + "Zenlaza/";
             cls_PublicClass.GetNewVersion();
             Assert.Equal("3.0.0.2", cls_PublicClass.NewVersion);
             Assert.Equal("بروزرسانی 3.0.0.2", cls_PublicClass.NewVersionDesc.Split('~')[1]);
 
-            cls_PublicClass.USA = cls_PublicClass.UpdatorServerAddress + "Other/";
+            cls_PublicClass.SoftwareAddress = cls_PublicClass.UpdatorServerAddress + "Other/";
             cls_PublicClass.GetNewVersion();
             Assert.Equal("", cls_PublicClass.NewVersion);
             Assert.Equal(0, cls_PublicClass.Result);

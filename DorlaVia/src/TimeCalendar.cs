@@ -147,11 +147,10 @@ namespace DorlaVia
                                Grid.SetColumn(t, fricol + j);
 
                                _ = this.griCalendar.Children.Add(t);
-                               var cd = new CalendarData();
-                               cd.Date = this.Year.ToString() + "/" + i.ToString("00") + "/" + j.ToString("00");
                                // The MenuItem, the day Border and every bar of this day share this
                                // CalendarData, so editing from any of them reports the same date.
-                               CalendarData cdata = cd;
+                               var cdata = new CalendarData();
+                               cdata.Date = this.Year.ToString() + "/" + i.ToString("00") + "/" + j.ToString("00");
 
                                var mitem = new MenuItem() { Header = "ویرایش" };
                                mitem.Click += new RoutedEventHandler(this.Mitem_Click);

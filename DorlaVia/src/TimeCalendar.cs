@@ -534,9 +534,9 @@ namespace DorlaVia
 
         private void Mitem_Click(object sender, RoutedEventArgs e)
         {
-            var index = ((sender as MenuItem).Tag as CalendarData);
+            var data = (sender as MenuItem).Tag as CalendarData;
             // The day's CalendarData is passed as the sender.
-            this.CellEditing?.Invoke(index, null);
+            this.CellEditing?.Invoke(data, null);
         }
 
         private void Line_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
@@ -573,20 +573,20 @@ namespace DorlaVia
             this.SelectedBorder = (sender as Border);
             this.SelectedBorder.Background = new SolidColorBrush(Color.FromArgb(100, 255, 170, 0));
 
-            var index = (sender as Border).Tag as CalendarData;
-            if (index.Shift == null || index.Shift.Count == 0)
+            var data = (sender as Border).Tag as CalendarData;
+            if (data.Shift == null || data.Shift.Count == 0)
             {
                 return;
             }
 
             this.tptPattern.ClearAllDays();
 
-            foreach (Shift line in index.Shift)
+            foreach (Shift line in data.Shift)
             {
                 this.tptPattern.AddShift(line.ID, line.Name, line.StartTime, line.Duration, line.BeforeAcceptable, line.AfterAcceptable, line.Vacation, line);
             }
 
-            this.tptPattern.UpdateDayCaptions(index.Date, 0);
+            this.tptPattern.UpdateDayCaptions(data.Date, 0);
 
             this.popShift.PlacementTarget = sender as UIElement;
             this.popShift.IsOpen = true;
@@ -594,20 +594,20 @@ namespace DorlaVia
 
         private void Line_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            var index = (sender as CalendarShiftLine).Tag as CalendarData;
-            if (index.Shift == null || index.Shift.Count == 0)
+            var data = (sender as CalendarShiftLine).Tag as CalendarData;
+            if (data.Shift == null || data.Shift.Count == 0)
             {
                 return;
             }
 
             this.tptPattern.ClearAllDays();
 
-            foreach (Shift line in index.Shift)
+            foreach (Shift line in data.Shift)
             {
                 this.tptPattern.AddShift(line.ID, line.Name, line.StartTime, line.Duration, line.BeforeAcceptable, line.AfterAcceptable, line.Vacation, line);
             }
 
-            this.tptPattern.UpdateDayCaptions(index.Date, 0);
+            this.tptPattern.UpdateDayCaptions(data.Date, 0);
 
             this.popShift.PlacementTarget = sender as UIElement;
             this.popShift.IsOpen = true;

@@ -371,16 +371,16 @@ namespace DorlaVia
                 // zero was parsed as "00:00" for the current date. A start on another calendar day
                 // therefore maps outside 0..848, for example the previous evening gives a negative
                 // x.
-                double a = start.Subtract(zero).TotalMinutes;
-                double b = end.Subtract(zero).TotalMinutes;
+                double startMinutes = start.Subtract(zero).TotalMinutes;
+                double endMinutes = end.Subtract(zero).TotalMinutes;
 
-                int x = (int)(a / 1440 * 848);
-                int x1 = (int)(b / 1440 * 848);
+                int startX = (int)(startMinutes / 1440 * 848);
+                int endX = (int)(endMinutes / 1440 * 848);
 
                 // Each line gets its own copies of the control's handlers. Lines are discarded
                 // only through RemoveAllTimes or the overlay rebuild, and the handlers are never
                 // detached.
-                ShiftLine line = new ShiftLine() { Stroke = color, X1 = x, X2 = x1, Shift = shift, IsWorkTime = timework, DisplayMenu = DisplayMenu, ToolTip = tooltip };
+                ShiftLine line = new ShiftLine() { Stroke = color, X1 = startX, X2 = endX, Shift = shift, IsWorkTime = timework, DisplayMenu = DisplayMenu, ToolTip = tooltip };
                 griTimeBorder.Children.Add(line);
                 // hidepart 0 shows both times, 1 hides the start label, 2 hides the end label, and
                 // any other value hides both.
@@ -422,13 +422,13 @@ namespace DorlaVia
         {
             try
             {
-                double a = start.Subtract(zerot).TotalMinutes;
-                double b = end.Subtract(zerot).TotalMinutes;
+                double startMinutes = start.Subtract(zerot).TotalMinutes;
+                double endMinutes = end.Subtract(zerot).TotalMinutes;
 
-                int x = (int)(a / 1440 * 848);
-                int x1 = (int)(b / 1440 * 848);
+                int startX = (int)(startMinutes / 1440 * 848);
+                int endX = (int)(endMinutes / 1440 * 848);
 
-                ShiftLine line = new ShiftLine() { Stroke = color, X1 = x, X2 = x1, Shift = shift, IsWorkTime = timework, DisplayMenu = DisplayMenu, ToolTip = tooltip };
+                ShiftLine line = new ShiftLine() { Stroke = color, X1 = startX, X2 = endX, Shift = shift, IsWorkTime = timework, DisplayMenu = DisplayMenu, ToolTip = tooltip };
                 griTimeBorder.Children.Add(line);
                 if (hidepart == 0)
                 {

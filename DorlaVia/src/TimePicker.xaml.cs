@@ -82,7 +82,7 @@ namespace DorlaVia
         /// </summary>
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
             "Text", typeof(string), typeof(TimePicker), 
-            new PropertyMetadata((string)null, new PropertyChangedCallback(OnTextPropertyChanged)));
+            new PropertyMetadata(null, new PropertyChangedCallback(OnTextPropertyChanged)));
 
         /// <summary>
         /// This is a plain property and not a dependency property, so it cannot be a binding
@@ -204,7 +204,7 @@ namespace DorlaVia
         /// The second property determines, if the "Second" textbox is used.
         /// </summary>
         public static readonly DependencyProperty SecondProperty = DependencyProperty.Register(
-            "Second", typeof(bool), typeof(TimePicker), new PropertyMetadata((bool)false, new PropertyChangedCallback(OnSecondPropertyChanged))
+            "Second", typeof(bool), typeof(TimePicker), new PropertyMetadata(false, new PropertyChangedCallback(OnSecondPropertyChanged))
         );
 
         /// <summary>

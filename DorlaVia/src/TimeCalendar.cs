@@ -260,8 +260,7 @@ namespace DorlaVia
                                    int col1 = fricol + j;
                                    int col = col1 + jump;
 
-                                   int row1 = i;
-                                   int row = row1;
+                                   int row = i;
                                    // The shift runs past midnight, so the bar spans extra columns.
                                    // The late grace bar moves to the next day's column.
                                    if (board.X2 > w)

@@ -58,7 +58,7 @@ namespace DorlaVia
             // DateTime.Parse of a bare time yields today's date at midnight. The DateTime
             // overloads measure from this point.
             zero = DateTime.Parse("00:00");
-            zerot = new TimeSpan(0, 0, 0);
+            zerot = TimeSpan.Zero;
 
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Geometry));
             Path p = new Path();

@@ -211,7 +211,7 @@ namespace DorlaVia
                                    // Midnight of the day the early grace period begins. If
                                    // BeforeAcceptable reaches back past midnight, this is the
                                    // previous day, so _bt still falls in 0..1439.
-                                   var sbt = bt.Date + new TimeSpan(00, 00, 00);
+                                   var sbt = bt.Date + TimeSpan.Zero;
 
                                    // Minutes from today's midnight. _at can go past 1439 when the
                                    // shift ends after midnight, and that makes board.X2 exceed w.

@@ -147,11 +147,10 @@ namespace DorlaVia
                                Grid.SetColumn(t, fricol + j);
 
                                _ = this.griCalendar.Children.Add(t);
-                               var cd = new CalendarData();
-                               cd.Date = this.Year.ToString() + "/" + i.ToString("00") + "/" + j.ToString("00");
                                // The MenuItem, the day Border and every bar of this day share this
                                // CalendarData, so editing from any of them reports the same date.
-                               CalendarData cdata = cd;
+                               var cdata = new CalendarData();
+                               cdata.Date = this.Year.ToString() + "/" + i.ToString("00") + "/" + j.ToString("00");
 
                                var mitem = new MenuItem() { Header = "ویرایش" };
                                mitem.Click += new RoutedEventHandler(this.Mitem_Click);
@@ -212,7 +211,7 @@ namespace DorlaVia
                                    // Midnight of the day the early grace period begins. If
                                    // BeforeAcceptable reaches back past midnight, this is the
                                    // previous day, so _bt still falls in 0..1439.
-                                   var sbt = bt.Date + new TimeSpan(00, 00, 00);
+                                   var sbt = bt.Date + TimeSpan.Zero;
 
                                    // Minutes from today's midnight. _at can go past 1439 when the
                                    // shift ends after midnight, and that makes board.X2 exceed w.
@@ -261,8 +260,7 @@ namespace DorlaVia
                                    int col1 = fricol + j;
                                    int col = col1 + jump;
 
-                                   int row1 = i;
-                                   int row = row1;
+                                   int row = i;
                                    // The shift runs past midnight, so the bar spans extra columns.
                                    // The late grace bar moves to the next day's column.
                                    if (board.X2 > w)
@@ -535,9 +533,9 @@ namespace DorlaVia
 
         private void Mitem_Click(object sender, RoutedEventArgs e)
         {
-            var index = ((sender as MenuItem).Tag as CalendarData);
+            var data = (sender as MenuItem).Tag as CalendarData;
             // The day's CalendarData is passed as the sender.
-            this.CellEditing?.Invoke(index, null);
+            this.CellEditing?.Invoke(data, null);
         }
 
         private void Line_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
@@ -574,20 +572,20 @@ namespace DorlaVia
             this.SelectedBorder = (sender as Border);
             this.SelectedBorder.Background = new SolidColorBrush(Color.FromArgb(100, 255, 170, 0));
 
-            var index = (sender as Border).Tag as CalendarData;
-            if (index.Shift == null || index.Shift.Count == 0)
+            var data = (sender as Border).Tag as CalendarData;
+            if (data.Shift == null || data.Shift.Count == 0)
             {
                 return;
             }
 
             this.tptPattern.ClearAllDays();
 
-            foreach (Shift line in index.Shift)
+            foreach (Shift line in data.Shift)
             {
                 this.tptPattern.AddShift(line.ID, line.Name, line.StartTime, line.Duration, line.BeforeAcceptable, line.AfterAcceptable, line.Vacation, line);
             }
 
-            this.tptPattern.UpdateDayCaptions(index.Date, 0);
+            this.tptPattern.UpdateDayCaptions(data.Date, 0);
 
             this.popShift.PlacementTarget = sender as UIElement;
             this.popShift.IsOpen = true;
@@ -595,20 +593,20 @@ namespace DorlaVia
 
         private void Line_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            var index = (sender as CalendarShiftLine).Tag as CalendarData;
-            if (index.Shift == null || index.Shift.Count == 0)
+            var data = (sender as CalendarShiftLine).Tag as CalendarData;
+            if (data.Shift == null || data.Shift.Count == 0)
             {
                 return;
             }
 
             this.tptPattern.ClearAllDays();
 
-            foreach (Shift line in index.Shift)
+            foreach (Shift line in data.Shift)
             {
                 this.tptPattern.AddShift(line.ID, line.Name, line.StartTime, line.Duration, line.BeforeAcceptable, line.AfterAcceptable, line.Vacation, line);
             }
 
-            this.tptPattern.UpdateDayCaptions(index.Date, 0);
+            this.tptPattern.UpdateDayCaptions(data.Date, 0);
 
             this.popShift.PlacementTarget = sender as UIElement;
             this.popShift.IsOpen = true;

@@ -87,13 +87,13 @@ namespace DorlaVia
         /// </summary>
         public double GetValue()
         {
-            double book = 0;
+            double amount = 0;
             try
             {
-                book = double.Parse(tbxNum.Text.Replace(",", string.Empty));
+                amount = double.Parse(tbxNum.Text.Replace(",", string.Empty));
             }
             catch { }
-            return (int)book;
+            return (int)amount;
         }
         public event TextChangedEventHandler NumberChanged;
         public AmountTextBox()
@@ -105,8 +105,7 @@ namespace DorlaVia
         {
             try
             {
-                var text = e.Text;
-                e.Handled = regex.IsMatch(text);
+                e.Handled = regex.IsMatch(e.Text);
             }
             catch (Exception)
             {

@@ -100,7 +100,7 @@ namespace DorlaVia
             // Checked only at load: with no icon the caption is centred across all three columns
             // instead of sitting beside an empty image column. Later icon changes do not undo
             // this.
-            if (Horizontal && (Boolean)(imgHor.Source == null))
+            if (Horizontal && imgHor.Source == null)
             {
                 tbkHorCaption.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
                 Grid.SetColumnSpan(tbkHorCaption, 3);

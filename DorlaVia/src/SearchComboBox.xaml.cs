@@ -216,8 +216,7 @@ namespace DorlaVia
                         if (lbxItems.SelectedItem != null)
                         {
                             settext = true;
-                            string text = lbxItems.SelectedItem?.GetType().GetProperty(DisplayMemberPath)?.GetValue(lbxItems.SelectedItem)?.ToString();
-                            tbxTexbox.Text = text;
+                            tbxTexbox.Text = lbxItems.SelectedItem?.GetType().GetProperty(DisplayMemberPath)?.GetValue(lbxItems.SelectedItem)?.ToString();
                             SetSelectedValue(lbxItems.SelectedItem);
                             settext = false;
                         }

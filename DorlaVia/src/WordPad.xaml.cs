@@ -288,8 +288,8 @@ namespace DorlaVia
             // True while a match begun in an earlier run waits for its remaining characters. len
             // holds how many are matched so far.
             bool textFinded = false;
-            var start = rtbEditor.Document.ContentStart;
-            var end = rtbEditor.Document.ContentStart;
+            var matchEnd = rtbEditor.Document.ContentStart;
+            var matchStart = rtbEditor.Document.ContentStart;
 
             var navigator = rtbEditor.Document.ContentStart;
             while (navigator != null)
@@ -312,26 +312,26 @@ namespace DorlaVia
                                 textFinded = true;
                                 // The run ended before text did, so the search continues in the
                                 // next text run.
-                                end = navigator.GetPositionAtOffset(index + 1 - len);
+                                matchStart = navigator.GetPositionAtOffset(index + 1 - len);
                             }
                             else if (result == 1)
                             {
                                 // found, we don't need looking to next parts
                                 len = 0;
                                 textFinded = false;
-                                end = navigator.GetPositionAtOffset(index - text.Length);
-                                start = navigator.GetPositionAtOffset(index, LogicalDirection.Forward);
+                                matchStart = navigator.GetPositionAtOffset(index - text.Length);
+                                matchEnd = navigator.GetPositionAtOffset(index, LogicalDirection.Forward);
 
                                 // A null or empty replace means highlight only.
                                 if (string.IsNullOrEmpty(replace))
                                 {
-                                    HighlightText(end, start, highlight);
+                                    HighlightText(matchStart, matchEnd, highlight);
                                 }
                                 else
                                 {
-                                    Replace(end, start, replace);
+                                    Replace(matchStart, matchEnd, replace);
                                 }
-                                navigator = start;
+                                navigator = matchEnd;
                                 continue;
                             }
                             else
@@ -355,23 +355,23 @@ namespace DorlaVia
                             // found, we don't need looking to next parts
                             len = 0;
                             textFinded = false;
-                            start = navigator.GetPositionAtOffset(index, LogicalDirection.Forward);
+                            matchEnd = navigator.GetPositionAtOffset(index, LogicalDirection.Forward);
                             if (string.IsNullOrEmpty(replace))
                             {
-                                HighlightText(end, start, highlight);
+                                HighlightText(matchStart, matchEnd, highlight);
                             }
                             else
                             {
-                                Replace(end, start, replace);
+                                Replace(matchStart, matchEnd, replace);
                             }
-                            navigator = start;
+                            navigator = matchEnd;
                             continue;
                         }
                         else if (result == -1)
                         {
                             // Mismatch: the partial match is dropped and the search starts again
                             // after its first character.
-                            navigator = end.GetPositionAtOffset(1);
+                            navigator = matchStart.GetPositionAtOffset(1);
                             len = 0;
                             textFinded = false;
                             continue;

@@ -419,9 +419,7 @@ namespace DorlaVia
             var richTextBoxXaml = XamlWriter.Save(rtbEditor);
             var doc = new XmlDocument();
             doc.LoadXml(richTextBoxXaml);
-            var clonedTbx = (RichTextBox)XamlReader.Load(new XmlNodeReader(doc));
-
-            return clonedTbx;
+            return (RichTextBox)XamlReader.Load(new XmlNodeReader(doc));
         }
         /// <summary>
         /// One keyword pass. Skipped while Editing is set.

@@ -330,23 +330,23 @@ namespace DorlaVia
             int year = pc.GetYear(Date);
 
             btnYearMonth.Content = PersianDate.GetMonth(mon) + " " + year.ToString();            
-            DateTime today = pc.ToDateTime(year, mon, 1, 0, 0, 0, 0);
+            DateTime firstDay = pc.ToDateTime(year, mon, 1, 0, 0, 0, 0);
 
             // The previous month rolls back to month 12 of the prior year when the shown month is
             // the first, so the leading cells get that month's length.
-            int r = mon - 1;
-            int mon1 = year;
-            if (r == 0)
+            int prevMonth = mon - 1;
+            int prevYear = year;
+            if (prevMonth == 0)
             {
-                r = 12;
-                mon1--;
+                prevMonth = 12;
+                prevYear--;
             }
            
-            int r2 = pc.GetDaysInMonth(mon1, r);
+            int prevDay = pc.GetDaysInMonth(prevYear, prevMonth);
 
             // Cell index of the first of the month within a row, so day n always sits in cell n +
-            // model - 1.
-            int model = PersianDate.GetDayNo((int)pc.GetDayOfWeek(today));
+            // firstCell - 1.
+            int firstCell = PersianDate.GetDayNo((int)pc.GetDayOfWeek(firstDay));
             int DaysInMonth = pc.GetDaysInMonth(year, mon);
             // Clears the border from the previously picked cell before the cells are filled again;
             // preday is a grid index from the earlier layout.
@@ -355,31 +355,31 @@ namespace DorlaVia
             days[preday].BorderBrush = Brushes.Transparent;
 
             // Leading cells show the previous month's last days counting down from its length, so
-            // cell model-1 holds that month's final day and cell 0 holds the earliest one.
-            for (int i = model - 1; i >= 0; i--)
+            // cell firstCell-1 holds that month's final day and cell 0 holds the earliest one.
+            for (int i = firstCell - 1; i >= 0; i--)
             {
                 days[i].IsEnabled = false;
-                days[i].Content = r2;
+                days[i].Content = prevDay;
                 days[i].Foreground = Brushes.LightGray;
                 days[i].Background = Brushes.Transparent;
-                r2--;
+                prevDay--;
             }
             // Index one past the last day of the shown month; cells from here to 41 show the next
             // month's days starting from 1.
-            int maxdaymodel = model + DaysInMonth;
-            for (int i = model; i < maxdaymodel; i++)
+            int endCell = firstCell + DaysInMonth;
+            for (int i = firstCell; i < endCell; i++)
             {
                 days[i].IsEnabled = true;
-                days[i].Content = (i + 1 - model);
+                days[i].Content = (i + 1 - firstCell);
                 days[i].Foreground = Brushes.White;
                 days[i].Background = Brushes.Transparent;
             }
             // The grid holds exactly 42 cells, six rows of seven, so any span of leading days plus
             // month length has to fit within 42.
-            for (int i = maxdaymodel; i < 42; i++)
+            for (int i = endCell; i < 42; i++)
             {
                 days[i].IsEnabled = false;
-                days[i].Content = (i + 1 - maxdaymodel);
+                days[i].Content = (i + 1 - endCell);
                 days[i].Foreground = Brushes.LightGray;
                 days[i].Background = Brushes.Transparent;
             }
@@ -390,9 +390,9 @@ namespace DorlaVia
 
             if (mon == monthNow && year == yearNow)
             {
-                // Today's cell index uses the same offset as the other days; with model 3 and
+                // Today's cell index uses the same offset as the other days; with firstCell 3 and
                 // today the 5th, the index is 7.
-                int i = dayNow + model - 1;
+                int i = dayNow + firstCell - 1;
                 days[i].Foreground = Brushes.WhiteSmoke;
                 days[i].Background = new SolidColorBrush(Color.FromArgb(255, 120, 180, 0));
             }
@@ -404,7 +404,7 @@ namespace DorlaVia
             {
                 if (pc.GetMonth(SelectedDate) == mon)
                 {
-                    int i = pc.GetDayOfMonth(SelectedDate) + model - 1;
+                    int i = pc.GetDayOfMonth(SelectedDate) + firstCell - 1;
                     days[i].BorderBrush = Brushes.OrangeRed;
                 }
             }
@@ -556,12 +556,12 @@ namespace DorlaVia
             days[preday].BorderBrush = Brushes.Transparent;
             btn.BorderBrush = Brushes.OrangeRed;           
         
-            DateTime today = pc.ToDateTime(year, mon, 1, 0, 0, 0, 0);
-            int model = PersianDate.GetDayNo((int)pc.GetDayOfWeek(today));
+            DateTime firstDay = pc.ToDateTime(year, mon, 1, 0, 0, 0, 0);
+            int firstCell = PersianDate.GetDayNo((int)pc.GetDayOfWeek(firstDay));
 
             // Stores the grid index of the picked cell so that Reset and the next pick can clear
             // its border.
-            preday = day + model - 1;
+            preday = day + firstCell - 1;
             OnSelectedDateChanged();
 
             // CurDate is static and shared by all instances; it changes only when a Click handler

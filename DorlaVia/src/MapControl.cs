@@ -243,7 +243,7 @@ namespace DorlaVia
         /// </summary>
         private LocationCollection CreateCirclePoints(Location center, double radius)
         {
-            double lat = radius / 6371000;
+            double angularDistance = radius / 6371000;
 
             double radlat = ToRadian(center.Latitude);
             double radlon = ToRadian(center.Longitude);
@@ -254,10 +254,10 @@ namespace DorlaVia
             {
                 double radial = ToRadian(i);
 
-                double latitude = Math.Asin((Math.Sin(radlat) * Math.Cos(lat)) + (Math.Cos(radlat) * Math.Sin(lat) * Math.Cos(radial)));
+                double latitude = Math.Asin((Math.Sin(radlat) * Math.Cos(angularDistance)) + (Math.Cos(radlat) * Math.Sin(angularDistance) * Math.Cos(radial)));
 
-                double longitude = radlon + Math.Atan2(Math.Sin(radial) * Math.Sin(lat) * Math.Cos(radlat),
-                                    Math.Cos(lat) - Math.Sin(radlat) * Math.Sin(latitude));
+                double longitude = radlon + Math.Atan2(Math.Sin(radial) * Math.Sin(angularDistance) * Math.Cos(radlat),
+                                    Math.Cos(angularDistance) - Math.Sin(radlat) * Math.Sin(latitude));
 
                 points.Add(new Location { Latitude = ToDegrees(latitude), Longitude = ToDegrees(longitude) });
             }

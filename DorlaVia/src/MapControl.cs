@@ -282,8 +282,7 @@ namespace DorlaVia
 
                     if (SelectedLocation != null && SelectedLocation.Count > 0)
                     {
-                        var it = SelectedLocation.LastOrDefault();
-                        SelectedLocation.Remove(it);
+                        SelectedLocation.Remove(SelectedLocation.LastOrDefault());
 
                         if (SelectedLocationChanged != null) { SelectedLocationChanged(sender, null); }
                     }

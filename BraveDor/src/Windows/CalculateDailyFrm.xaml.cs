@@ -1291,7 +1291,7 @@ namespace BraveDor.Windows
             }
         }
 
-        private void MehrWindow_Loaded(object sender, RoutedEventArgs e)
+        private void BelroroWindow_Loaded(object sender, RoutedEventArgs e)
         {
             if (!String.IsNullOrEmpty(bdate))
                 pdpBDate.DateString = bdate;

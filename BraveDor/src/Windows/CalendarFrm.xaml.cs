@@ -108,7 +108,7 @@ namespace BraveDor.Windows
             mp12.Holidays = calList;
 
             // Each grid gets the first day of its Persian month, e.g. curYear 1402 with month 7
-            // gives Belroro 1 of 1402 as a DateTime. PersianCalendar.ToDateTime throws if curYear
+            // gives Mehr 1 of 1402 as a DateTime. PersianCalendar.ToDateTime throws if curYear
             // leaves its supported range.
             mp01.Date = pc.ToDateTime(curYear, 1, 1, 0, 0, 0, 0);
             mp02.Date = pc.ToDateTime(curYear, 2, 1, 0, 0, 0, 0);

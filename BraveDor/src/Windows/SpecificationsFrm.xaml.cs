@@ -67,7 +67,7 @@ namespace BraveDor.Windows
         /// <summary>
         /// Escape is the only key handled; all others pass through unhandled.
         /// </summary>
-        private void SecurityMetroWindow_KeyDown(object sender, KeyEventArgs e)
+        private void Window_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Escape)
                 Close();

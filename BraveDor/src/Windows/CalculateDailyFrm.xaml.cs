@@ -579,7 +579,7 @@ namespace BraveDor.Windows
                 {
                     List<DailyWork_Tbl> lst = dgrCalculateDaily.ItemsSource as List<DailyWork_Tbl>;
 
-                    if (chxOnlyAbsence.IsChecked == true)
+                    if (chxOnlyPresence.IsChecked == true)
                     {
                         // Export under the "only presence" filter uses a temporary list of rows
                         // with AllPresence above zero. The full list is put back after the export.
@@ -608,7 +608,7 @@ namespace BraveDor.Windows
                             new PersianMessageBox().Show("عملیات با موفقیت انجام نشد", "خطا", PMBButtons.OK, PMBIcons.Error);
                         }
 
-                    if (chxOnlyAbsence.IsChecked == true)
+                    if (chxOnlyPresence.IsChecked == true)
                         dgrCalculateDaily.ItemsSource = lst;
                 }
                 else
@@ -639,7 +639,7 @@ namespace BraveDor.Windows
 
         public void CreateDailyColumns()
         {
-            if (chxOnlyAbsence.IsChecked == true)
+            if (chxOnlyPresence.IsChecked == true)
             {
                 dgrCalculateDaily.Columns.Clear();
                 dgrCalculateDaily.Columns.Add(new System.Windows.Controls.DataGridTextColumn { Header = "نام و نام خانوادگی", Binding = new System.Windows.Data.Binding("PersonnelName"), IsReadOnly = true });
@@ -676,7 +676,7 @@ namespace BraveDor.Windows
         }
         public void CreateMonthlyColumns()
         {
-            if (chxOnlyAbsence.IsChecked == true)
+            if (chxOnlyPresence.IsChecked == true)
             {
                 dgrCalculateDaily.Columns.Clear();
                 dgrCalculateDaily.Columns.Add(new System.Windows.Controls.DataGridTextColumn { Header = "نام و نام خانوادگی", Binding = new System.Windows.Data.Binding("PersonnelName"), IsReadOnly = true });
@@ -1301,12 +1301,12 @@ namespace BraveDor.Windows
                 Title = "گزارش و محاسبات ماهانه";
         }
 
-        private void ChxOnlyAbsence_Click(object sender, RoutedEventArgs e)
+        private void ChxOnlyPresence_Click(object sender, RoutedEventArgs e)
         {
             if (Daily)
             {
                 CreateDailyColumns();
-                if (chxOnlyAbsence.IsChecked == true)
+                if (chxOnlyPresence.IsChecked == true)
                 {
                     // += adds this predicate to any existing filter delegate rather than replacing
                     // it.

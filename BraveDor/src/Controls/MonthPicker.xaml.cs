@@ -182,9 +182,9 @@ namespace BraveDor.Controls
 
             // Index just after the last day. For example, start 3 with 31 days gives 34, so cells
             // 3 to 33 show 1 to 31 and cells 34 to 41 show 1 to 8.
-            int gapToday = startOfTheMonth + DaysInCurrentMonth;
+            int endOfTheMonth = startOfTheMonth + DaysInCurrentMonth;
 
-            for (int i = startOfTheMonth; i < gapToday; i++)
+            for (int i = startOfTheMonth; i < endOfTheMonth; i++)
             {
                 days[i].IsEnabled = true;
                 days[i].Content = i + 1 - startOfTheMonth;
@@ -195,10 +195,10 @@ namespace BraveDor.Controls
             }
 
             // Next-month cells restart at 1 and stay disabled, so they cannot be clicked.
-            for (int i = gapToday; i < 42; i++)
+            for (int i = endOfTheMonth; i < 42; i++)
             {
                 days[i].IsEnabled = false;
-                days[i].Content = i + 1 - gapToday;
+                days[i].Content = i + 1 - endOfTheMonth;
                 days[i].Foreground = Brushes.LightGray;
                 days[i].Background = Brushes.Transparent;
             }

@@ -89,7 +89,7 @@ namespace BraveDor.Model
         /// Minute totals for permissions. They are plain fields rather than properties, kept
         /// separate from the stored columns and filled by callers.
         /// </summary>
-        public int PMT = 0;//Permission Minute Total
+        public int PMT = 0;//Permission Mission Total
         public int PLT = 0;//Permission Leave Total
         public int POT = 0;//Permission Overtime Total
 

@@ -132,7 +132,7 @@ namespace BraveDor.Windows
         void SetHoliday(object sender, int m)
         {
             var day = int.Parse((sender as System.Windows.Controls.Button).Content.ToString());
-            // Reads the database again rather than calcList, so a toggle sees rows added since the
+            // Reads the database again rather than calList, so a toggle sees rows added since the
             // year was loaded.
             var dayList = Calendar_Tbl.SelectByDate(curYear, m, day);
             if (dayList == null || dayList.Count == 0)

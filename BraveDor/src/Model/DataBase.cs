@@ -187,7 +187,7 @@ namespace BraveDor.Model
         }
 
         /// <summary>
-        /// Unknown Status codes fall back to the same label as code 0.
+        /// Unknown Status codes fall back to the same label as Present (0).
         /// </summary>
         public string StatusName
         {
@@ -195,12 +195,12 @@ namespace BraveDor.Model
             {
                 switch (Status)
                 {
-                    case 0: return "حاضر";
-                    case 1: return "ناقص";
-                    case 2: return "غیبت";
-                    case 3: return "تعطیل";
-                    case 4: return "مرخصی";
-                    case 5: return "ماموریت";
+                    case (int)DailyWorkStatus.Present: return "حاضر";
+                    case (int)DailyWorkStatus.Incomplete: return "ناقص";
+                    case (int)DailyWorkStatus.Absence: return "غیبت";
+                    case (int)DailyWorkStatus.Holiday: return "تعطیل";
+                    case (int)DailyWorkStatus.Leave: return "مرخصی";
+                    case (int)DailyWorkStatus.Mission: return "ماموریت";
                     default: return "حاضر";
                 }
             }

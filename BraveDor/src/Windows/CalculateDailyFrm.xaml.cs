@@ -583,8 +583,7 @@ namespace BraveDor.Windows
                     {
                         // Export under the "only presence" filter uses a temporary list of rows
                         // with AllPresence above zero. The full list is put back after the export.
-                        List<DailyWork_Tbl> temp = lst.Where(r => r.AllPresence > 0).ToList();
-                        dgrCalculateDaily.ItemsSource = temp;
+                        dgrCalculateDaily.ItemsSource = lst.Where(r => r.AllPresence > 0).ToList();
                     }
 
                     ExportToExcel<DailyWork_Tbl, List<DailyWork_Tbl>> epExcel = new ExportToExcel<DailyWork_Tbl, List<DailyWork_Tbl>>(dgrCalculateDaily.ItemsSource as List<DailyWork_Tbl>, dgrCalculateDaily.Columns);

@@ -579,12 +579,11 @@ namespace BraveDor.Windows
                 {
                     List<DailyWork_Tbl> lst = dgrCalculateDaily.ItemsSource as List<DailyWork_Tbl>;
 
-                    if (chxOnlyAbsence.IsChecked == true)
+                    if (chxOnlyPresence.IsChecked == true)
                     {
                         // Export under the "only presence" filter uses a temporary list of rows
                         // with AllPresence above zero. The full list is put back after the export.
-                        List<DailyWork_Tbl> temp = lst.Where(r => r.AllPresence > 0).ToList();
-                        dgrCalculateDaily.ItemsSource = temp;
+                        dgrCalculateDaily.ItemsSource = lst.Where(r => r.AllPresence > 0).ToList();
                     }
 
                     ExportToExcel<DailyWork_Tbl, List<DailyWork_Tbl>> epExcel = new ExportToExcel<DailyWork_Tbl, List<DailyWork_Tbl>>(dgrCalculateDaily.ItemsSource as List<DailyWork_Tbl>, dgrCalculateDaily.Columns);
@@ -608,7 +607,7 @@ namespace BraveDor.Windows
                             new PersianMessageBox().Show("عملیات با موفقیت انجام نشد", "خطا", PMBButtons.OK, PMBIcons.Error);
                         }
 
-                    if (chxOnlyAbsence.IsChecked == true)
+                    if (chxOnlyPresence.IsChecked == true)
                         dgrCalculateDaily.ItemsSource = lst;
                 }
                 else
@@ -639,7 +638,7 @@ namespace BraveDor.Windows
 
         public void CreateDailyColumns()
         {
-            if (chxOnlyAbsence.IsChecked == true)
+            if (chxOnlyPresence.IsChecked == true)
             {
                 dgrCalculateDaily.Columns.Clear();
                 dgrCalculateDaily.Columns.Add(new System.Windows.Controls.DataGridTextColumn { Header = "نام و نام خانوادگی", Binding = new System.Windows.Data.Binding("PersonnelName"), IsReadOnly = true });
@@ -676,7 +675,7 @@ namespace BraveDor.Windows
         }
         public void CreateMonthlyColumns()
         {
-            if (chxOnlyAbsence.IsChecked == true)
+            if (chxOnlyPresence.IsChecked == true)
             {
                 dgrCalculateDaily.Columns.Clear();
                 dgrCalculateDaily.Columns.Add(new System.Windows.Controls.DataGridTextColumn { Header = "نام و نام خانوادگی", Binding = new System.Windows.Data.Binding("PersonnelName"), IsReadOnly = true });
@@ -1291,7 +1290,7 @@ namespace BraveDor.Windows
             }
         }
 
-        private void MehrWindow_Loaded(object sender, RoutedEventArgs e)
+        private void BelroroWindow_Loaded(object sender, RoutedEventArgs e)
         {
             if (!String.IsNullOrEmpty(bdate))
                 pdpBDate.DateString = bdate;
@@ -1301,12 +1300,12 @@ namespace BraveDor.Windows
                 Title = "گزارش و محاسبات ماهانه";
         }
 
-        private void ChxOnlyAbsence_Click(object sender, RoutedEventArgs e)
+        private void ChxOnlyPresence_Click(object sender, RoutedEventArgs e)
         {
             if (Daily)
             {
                 CreateDailyColumns();
-                if (chxOnlyAbsence.IsChecked == true)
+                if (chxOnlyPresence.IsChecked == true)
                 {
                     // += adds this predicate to any existing filter delegate rather than replacing
                     // it.

@@ -108,7 +108,7 @@ namespace BraveDor.Windows
             mp12.Holidays = calList;
 
             // Each grid gets the first day of its Persian month, e.g. curYear 1402 with month 7
-            // gives Belroro 1 of 1402 as a DateTime. PersianCalendar.ToDateTime throws if curYear
+            // gives Mehr 1 of 1402 as a DateTime. PersianCalendar.ToDateTime throws if curYear
             // leaves its supported range.
             mp01.Date = pc.ToDateTime(curYear, 1, 1, 0, 0, 0, 0);
             mp02.Date = pc.ToDateTime(curYear, 2, 1, 0, 0, 0, 0);
@@ -132,7 +132,7 @@ namespace BraveDor.Windows
         void SetHoliday(object sender, int m)
         {
             var day = int.Parse((sender as System.Windows.Controls.Button).Content.ToString());
-            // Reads the database again rather than calcList, so a toggle sees rows added since the
+            // Reads the database again rather than calList, so a toggle sees rows added since the
             // year was loaded.
             var dayList = Calendar_Tbl.SelectByDate(curYear, m, day);
             if (dayList == null || dayList.Count == 0)

@@ -3,6 +3,7 @@
  * fa-IR still comes with the Gregorian one.
  */
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 
 namespace BelroroUtils
@@ -13,11 +14,8 @@ namespace BelroroUtils
         {
             DateTimeFormatInfo info = culture.DateTimeFormat;
             PersianCalendar calendar = new PersianCalendar();
-            string[] months =
-            {
-                "فروردین", "اردیبهشت", "خرداد", "تیر", "مرداد", "شهریور",
-                "مهر", "آبان", "آذر", "دی", "بهمن", "اسفند", ""
-            };
+            // The format info takes 13 month names; the thirteenth stays empty.
+            string[] months = PersianDate.MonthNames.Concat(new[] { "" }).ToArray();
             info.MonthNames = months;
             info.AbbreviatedMonthNames = months;
             info.MonthGenitiveNames = months;

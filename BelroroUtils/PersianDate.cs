@@ -11,7 +11,7 @@ namespace BelroroUtils
     {
         private static readonly PersianCalendar pc = new PersianCalendar();
 
-        private static readonly string[] MonthNames =
+        internal static readonly string[] MonthNames =
         {
             "فروردین", "اردیبهشت", "خرداد", "تیر", "مرداد", "شهریور",
             "مهر", "آبان", "آذر", "دی", "بهمن", "اسفند"
